@@ -1,0 +1,11 @@
+using Telsaren.Compiler;
+using Telsaren.StdLib.Collections;
+using System.Text.Json.Serialization;
+
+namespace Telsaren.StdLib.Mobile;
+
+[JsonSourceGenerationOptions(WriteIndented = false)]
+[JsonSerializable(typeof(MobileCheckpointRecordDto))]
+internal sealed partial class CheckpointJsonContext : JsonSerializerContext
+{
+}

@@ -1,0 +1,24 @@
+using Telsaren.Mobile.Layout;
+using Telsaren.Mobile.Auditions;
+using Telsaren.Mobile.Composition;
+using Telsaren.Mobile.Diagnostics;
+using Telsaren.Mobile.Observation;
+using Telsaren.Mobile.Runtime;
+using Telsaren.Mobile.VmWork;
+using Telsaren.Mobile;
+using System;
+
+namespace Telsaren.StdLib.Mobile;
+
+/// <summary>
+/// A presentation is disposable; Post hands it actions to run, and Attach binds it to a token and a
+/// compiled manifest.
+/// </summary>
+public interface IMobilePresentation : IDisposable
+{
+    void Post(Action action);
+
+    void Attach(MobilePresentationToken token, MobileCompilationManifest construction);
+
+    void CancelContactsAndComposition();
+}
