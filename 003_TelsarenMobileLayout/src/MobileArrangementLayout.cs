@@ -42,8 +42,8 @@ public static class MobileArrangementLayout
             // Leftover width is split evenly on both sides of the column block.
             double block=content.X + (content.Width-total-projection.Spacing.InterGroupGap)/2;
             // In right-to-left layouts, primary goes on the right.
-            double pX=environment.Direction==LayoutDirection.LeftToRight?block:block+sWidth+projection.Spacing.InterGroupGap;
-            double sX=environment.Direction==LayoutDirection.LeftToRight?block+pWidth+projection.Spacing.InterGroupGap:block;
+            double pX=environment.Direction==MobileLayoutDirection.LeftToRight?block:block+sWidth+projection.Spacing.InterGroupGap;
+            double sX=environment.Direction==MobileLayoutDirection.LeftToRight?block+pWidth+projection.Spacing.InterGroupGap:block;
             p=new(pX,content.Y,pWidth,content.Height); s=new(sX,content.Y,sWidth,content.Height);
         } else {
             // Compact layout uses one centered column, capped at the wider group maximum. Both

@@ -4,4 +4,4 @@ namespace Telsaren.Mobile.Layout;
 /// Positional records only carry data for the stack width plan; Rows and Diagnostics are read-only
 /// lists, and Revision identifies a plan.
 /// </summary>
-public sealed record MobileControlIntrinsic(double Width,bool Visible,bool Interactive,bool FocusEligible=true,bool Expanded=true);public sealed record MobileControlHeight(double AssignedWidth,double Height);public sealed record MobileStackWidthPlan(long Revision,double MinimumTouchTarget,MobileContentGeometry Geometry,IReadOnlyList<MobilePlannedRow> Rows,IReadOnlyList<MobileLayoutNotice> Diagnostics);
+public sealed record MobileStackWidthPlan(long Revision,double MinimumTouchTarget,MobileContentGeometry Geometry,IReadOnlyList<MobilePlannedRow> Rows,IReadOnlyList<MobileLayoutNotice> Diagnostics);

@@ -1,6 +1,6 @@
 namespace Telsaren.Mobile.Layout;
 
-public sealed record MobileInitialPropertyDescriptor(string Name, string Attribute, string Label, string Section, MobileInitialPropertyKind Kind, string DefaultValue, string[]? Choices = null, string? EnumType = null)
+public sealed record MobileInitialPropertyDescriptor(string Name, string Attribute, string Label, string Section, MobileInitialPropertyKind Kind, string DefaultValue = "", string[]? Choices = null, string? EnumType = null)
 {
     public string Canonicalise(string value)
     {

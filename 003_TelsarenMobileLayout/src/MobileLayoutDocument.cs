@@ -174,7 +174,7 @@ public sealed partial class MobileLayoutDocument
     /// column over expander.
     /// </summary>
     public object? ContainerOf(Guid controlId) =>
-        (object?)RowOf(controlId) ?? ColumnOf(controlId) ?? ExpanderOf(controlId);
+        (object?)RowOf(controlId) ?? (object?)ColumnOf(controlId) ?? ExpanderOf(controlId);
 
     /// <summary>
     /// Climbs through rows and columns to the owning group. An expander is looked up one level
@@ -660,6 +660,35 @@ public sealed partial class MobileLayoutDocument
         // Section with FillHeight true, or with either text missing, is reported.
         if (column.Section is { } text && (!(!column.Sizing.FillHeight && text.Header is not null) || text.Footer is null))
             errors.Add(new("mob.layout.invalid-document", $"Invalid settings for Section '{column.Name}'", column.Id));
+        return errors;
+    }
+
+    private static IReadOnlyList<MobileLayoutValidationError> ValidateControl(MobileLayoutControl control)
+    {
+        var errors = new List<MobileLayoutValidationError>();
+        var sizing = control.Sizing;
+        if (!Enum.IsDefined(sizing.WidthMode) || !Enum.IsDefined(sizing.HorizontalAlignment))
+            errors.Add(new("mob.layout.invalid-document", $"Control '{control.Name}' has an unknown width mode or alignment", control.Id));
+        ValidateBounded(errors, $"control '{control.Name}' minimum width", sizing.MinimumWidth,
+            MobileControlSizing.WidthMinimum, MobileControlSizing.WidthMaximum, control.Id);
+        ValidateBounded(errors, $"control '{control.Name}' maximum width", sizing.MaximumWidth,
+            MobileControlSizing.WidthMinimum, MobileControlSizing.WidthMaximum, control.Id);
+        if (sizing.MaximumWidth < sizing.MinimumWidth)
+            errors.Add(new("mob.layout.invalid-document",
+                $"Control '{control.Name}' maximum width {Format(sizing.MaximumWidth)} is below its minimum width {Format(sizing.MinimumWidth)}", control.Id));
+        if (sizing.WidthMode == MobileWidthMode.Preferred)
+        {
+            if (sizing.PreferredWidth is { } preferred)
+                ValidateBounded(errors, $"control '{control.Name}' preferred width", preferred,
+                    MobileControlSizing.WidthMinimum, MobileControlSizing.WidthMaximum, control.Id);
+            else
+                errors.Add(new("mob.layout.invalid-document", $"Control '{control.Name}' has no preferred width", control.Id));
+        }
+        if (sizing.ImageMaximumHeight is { } imageHeight && (!double.IsFinite(imageHeight) || imageHeight < 0))
+            errors.Add(new("mob.layout.invalid-document", $"Control '{control.Name}' image maximum height must be finite and non-negative", control.Id));
+        if (control.IsExpander)
+            ValidateBounded(errors, $"expander '{control.Name}' child spacing", control.ExpanderSizing.ChildSpacing,
+                MobileExpanderSizing.SpacingMinimum, MobileExpanderSizing.SpacingMaximum, control.Id);
         return errors;
     }
 

@@ -67,7 +67,9 @@ public enum MobileLayoutControlType
     Canvas,
     Expander,
     TreeView,
-    PopupMenu
+    PopupMenu,
+    MarkdownViewer,
+    Timer
 }
 
 /// <summary>

@@ -37,7 +37,7 @@ public sealed record MobileControlSizing
     /// </summary>
     public static MobileControlSizing ForType(MobileLayoutControlType type) => type switch
     {
-        MobileLayoutControlType.TextBox or MobileLayoutControlType.MultilineTextBox => new(),
+        MobileLayoutControlType.TextField or MobileLayoutControlType.TextArea => new(),
         MobileLayoutControlType.ColourPicker or MobileLayoutControlType.Timer => new(),
         _ => new() { WidthMode = MobileWidthMode.Fill, HorizontalAlignment = MobileHorizontalAlignment.Fill },
     };

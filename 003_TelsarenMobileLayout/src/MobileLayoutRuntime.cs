@@ -80,6 +80,7 @@ public sealed class MobileLayoutControl
     public Dictionary<string, string> InitialProperties { get; init; } =
         new(StringComparer.Ordinal);
     public bool IsExpander => Type == MobileLayoutControlType.Expander;
+    public bool IsNonVisual => Type == MobileLayoutControlType.Timer;
     public List<Guid> ExpanderChildIds { get; } = [];
     public MobileExpanderSizing ExpanderSizing { get; set; } = new();
 

@@ -48,8 +48,8 @@ public static class MobileManifestJson
                 && (manifest.Version < 6 || MobileToolbarAction.Validate(page.ToolbarActions) is not null))
                 throw new InvalidDataException("Invalid Mobile toolbar actions.");
             if (!Enum.IsDefined(page.ToolbarPlacement)
-                || (manifest.Version < 7 && page.ToolbarPlacement != MobileToolbarPlacement.Compact)) throw new InvalidDataException("Invalid Mobile toolbar placement.");
-            if (!Enum.IsDefined(page.DefaultTitleStyle) || (manifest.Version < 8 && page.DefaultTitleStyle != MobilePageTitleStyle.Automatic))
+                || (manifest.Version < 7 && page.ToolbarPlacement != MobileToolbarPlacement.Top)) throw new InvalidDataException("Invalid Mobile toolbar placement.");
+            if (!Enum.IsDefined(page.DefaultTitleStyle) || (manifest.Version < 8 && page.DefaultTitleStyle != MobilePageTitleStyle.Compact))
                 throw new InvalidDataException("Invalid Mobile page title style.");
             var controlIds = page.Controls.Select(static control => control.Id).ToArray();
             // The page's controls must match the layout's leaf IDs exactly. Sorting both sides

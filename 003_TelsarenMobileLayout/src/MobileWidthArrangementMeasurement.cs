@@ -22,7 +22,8 @@ public sealed record MobileArrangementWidthPlan(
     MobileLayoutContinuityState Previous,
     MobileLayoutEnvironment Environment,
     MobileLayoutSpacing Spacing,
-    IReadOnlyList<MobileLayoutNotice> Diagnostics);
+    IReadOnlyList<MobileLayoutNotice> Diagnostics,
+    Guid? FooterRowId);
 
 /// <summary>
 /// Equality here likewise compares Rows by reference, not by its items.

@@ -15,7 +15,8 @@ public sealed record MobilePlannedRow(
     MobileRowSizing? RowSizing = null,
     IReadOnlyList<MobilePlannedCell>? Cells = null,
     double? ReservedHeight = null,
-    MobilePlannedExpander? Expander = null)
+    MobilePlannedExpander? Expander = null,
+    MobilePlannedColumn? Section = null)
 {
     /// <summary>
     /// True when this planned item materializes as a row, that is when it

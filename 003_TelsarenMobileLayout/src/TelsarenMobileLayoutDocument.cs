@@ -4,21 +4,6 @@ using System.Collections.Generic;
 
 namespace Telsaren.Mobile.Layout;
 
-public enum MobileControlScope { Public, Protected, Private }
-public enum MobileInitialPropertyKind
-{
-    String, Boolean, Integer, Double, Enum, ImageAsset, Colour,
-    Symbol, Date, Rows, Tree, Time
-}
-public enum MobileLayoutArrangement { Empty, Compact, Columns }
-public enum MobileLayoutGroupSlot { Primary, Secondary }
-public enum MobileLayoutControlType
-{
-    Button, Label, TextField, TextArea, SearchField, ToggleSwitch,
-    Slider, ProgressBar, TimePicker, DatePicker, ColourPicker,
-    ListBox, ImageViewer, Canvas, Expander, TreeView, PopupMenu,
-    MarkdownViewer, Timer
-}
 public sealed record MobileToolbarAction(
     string Name, string Title, string Symbol)
 {
