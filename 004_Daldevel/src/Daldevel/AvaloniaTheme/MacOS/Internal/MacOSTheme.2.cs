@@ -12,7 +12,6 @@ using Avalonia.Input.GestureRecognizers;
 using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Styling;
-using Svg.Controls.Avalonia.Internal;
 #pragma warning restore 0105
 #nullable disable
 
@@ -24,23 +23,8 @@ internal partial class MacOsTheme : Styles
     /// Each builder makes a new SolidColorBrush on every call. Builders that share a colour key
     /// still return separate instances, so changing one brush never affects another.
     /// </summary>
-    private class XamlResourceBuilders
+    private partial class XamlResourceBuilders
     {
-        /// <summary>
-        /// The colour is read once when the brush is built, so later changes to the resource (such
-        /// as a theme variant switch) never reach this brush. If the key resolves to anything other
-        /// than a Color, the brush keeps its default colour rather than failing.
-        /// </summary>
-        private static SolidColorBrush CreateStaticBrush(IServiceProvider serviceProvider, string colorKey)
-        {
-            var brush = new SolidColorBrush();
-            var value = new StaticResourceExtension(colorKey).ProvideValue(serviceProvider);
-            if (value is Color color)
-            {
-                brush.Color = color;
-            }
-            return brush;
-        }
 
         /// <summary>
         /// Use this for colours that must update while the interface is running. Each call returns

@@ -12,7 +12,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
         /// Each public builder takes the XAML service provider so that resource lookups resolve
         /// against the scope where the resource is requested.
         /// </summary>
-        private class XamlResourceBuilders
+        private partial class XamlResourceBuilders
         {
             private static SolidColorBrush FromStaticColor(IServiceProvider serviceProvider, string key)
             {

@@ -14,7 +14,7 @@ internal partial class MacOsTheme : Styles
     /// StaticResource ones return the shared resource instance. The brush-building ones return a
     /// new instance each time.
     /// </summary>
-    private static class XamlResourceBuilders
+    private static partial class XamlResourceBuilders
     {
         /// <summary>
         /// The service provider must come from a XAML load context, because the markup extension

@@ -12,51 +12,8 @@ internal partial class MacOsTheme : Styles
     /// <summary>
     /// Builders for the theme's deferred brush and color resources.
     /// </summary>
-    private class XamlResourceBuilders
+    private partial class XamlResourceBuilders
     {
-        /// <summary>
-        /// Resolves a resource once, when the builder runs, so the result does not follow later
-        /// theme or resource changes. The resolved value is returned as is, so callers get whatever
-        /// type is stored under the key.
-        /// </summary>
-        private static object StaticResource(IServiceProvider serviceProvider, string key)
-        {
-            return new StaticResourceExtension { ResourceKey = key }.ProvideValue(serviceProvider);
-        }
-
-        /// <summary>
-        /// Builds a fresh brush from a color resource read once. If the key does not resolve to a
-        /// Color, the brush keeps its default color instead of failing, so a missing or mistyped
-        /// key shows up only as a wrong color at runtime.
-        /// </summary>
-        private static SolidColorBrush StaticColorBrush(IServiceProvider serviceProvider, string colorKey)
-        {
-            var brush = new SolidColorBrush();
-            var value = new StaticResourceExtension(colorKey).ProvideValue(serviceProvider);
-            // The pattern check keeps a brush or other non-Color value stored under the key from
-            // being assigned as a color.
-            if (value is Color color)
-            {
-                brush.Color = color;
-            }
-
-            return brush;
-        }
-
-        /// <summary>
-        /// Binds the brush color to a dynamic resource, so the brush follows runtime changes such
-        /// as a new accent color. Each call returns a new brush with its own binding, so separate
-        /// resources never share one brush instance.
-        /// </summary>
-        private static SolidColorBrush DynamicColorBrush(IServiceProvider serviceProvider, string colorKey)
-        {
-            var brush = new SolidColorBrush();
-            var binding = new DynamicResourceExtension(colorKey).ProvideValue(serviceProvider);
-            // The binding is attached to the brush itself rather than to a control, so it depends
-            // on the service provider's context to find the resource.
-            brush.Bind(SolidColorBrush.ColorProperty, binding);
-            return brush;
-        }
 
         public static object TransparentRevealBorderBrushResource(IServiceProvider serviceProvider)
         {

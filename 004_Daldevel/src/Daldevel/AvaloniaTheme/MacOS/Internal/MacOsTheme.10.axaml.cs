@@ -24,33 +24,8 @@ internal partial class MacOsTheme : Styles
     /// from the calling markup's scope. Each call builds a new brush, so no instance is shared
     /// between consumers.
     /// </summary>
-    private class XamlResourceBuilders
+    private partial class XamlResourceBuilders
     {
-        private static SolidColorBrush CreateDynamicBrush(IServiceProvider serviceProvider, string key)
-        {
-            var brush = new SolidColorBrush();
-            // A dynamic resource keeps the colour bound, so the brush follows later changes to the
-            // accent colour. The static helpers below take a single snapshot instead.
-            var binding = new DynamicResourceExtension(key).ProvideValue(serviceProvider);
-            brush.Bind(SolidColorBrush.ColorProperty, binding);
-            return brush;
-        }
-
-        private static SolidColorBrush CreateStaticBrush(IServiceProvider serviceProvider, string key)
-        {
-            var brush = new SolidColorBrush();
-            // A static resource is resolved once, when the brush is built. A later theme change to
-            // this colour does not reach brushes that were already created.
-            var value = new StaticResourceExtension(key).ProvideValue(serviceProvider);
-            // If the key resolves to something other than a Color, or to nothing, the brush is
-            // still returned with its default colour and no error is raised.
-            if (value is Color color)
-            {
-                brush.Color = color;
-            }
-
-            return brush;
-        }
 
         private static SolidColorBrush CreateTransparentWhiteBrush()
         {
@@ -161,15 +136,6 @@ internal partial class MacOsTheme : Styles
         public static object CreateWhiteBrushVariant(IServiceProvider serviceProvider)
         {
             return CreateTransparentWhiteBrush();
-        }
-
-        /// <summary>
-        /// This is the only factory for a full-opacity accent brush, and it stays bound to the
-        /// accent colour.
-        /// </summary>
-        public static object CreateAccentBrush(IServiceProvider serviceProvider)
-        {
-            return CreateDynamicBrush(serviceProvider, "SystemAccentColor");
         }
 
         public static object CreateBaseHighBrushVariant(IServiceProvider serviceProvider)

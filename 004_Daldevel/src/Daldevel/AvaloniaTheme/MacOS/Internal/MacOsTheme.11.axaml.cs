@@ -11,7 +11,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
         /// resource loading. The Build methods create a fresh SolidColorBrush on every call. The
         /// Get methods hand back an existing brush resolved by key.
         /// </summary>
-        private class XamlResourceBuilders
+        private partial class XamlResourceBuilders
         {
             /// <summary>
             /// The key must be resolvable from the provider's scope when this runs. A static lookup

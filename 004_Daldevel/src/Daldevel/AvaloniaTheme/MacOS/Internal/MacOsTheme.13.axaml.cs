@@ -19,7 +19,7 @@ partial class MacOsTheme : Styles
     /// name and return the same lookup, so merging, renaming or removing one matters only to
     /// whatever calls it by that exact name.
     /// </summary>
-    private static class XamlResourceBuilders
+    private static partial class XamlResourceBuilders
     {
         /// <summary>
         /// Keys must match the resource dictionary entries exactly, character for character, or the
@@ -37,14 +37,6 @@ partial class MacOsTheme : Styles
         /// </summary>
         private const string AccentDark1Key = "SystemAccentColorDark1";
         private const string AccentLight1Key = "SystemAccentColorLight1";
-
-        /// <summary>
-        /// Resolves the key once, when the value is provided. The returned object does not follow
-        /// later changes to that resource, such as a light or dark theme switch. Use
-        /// AccentColorBrush for values that need to stay live.
-        /// </summary>
-        private static object StaticResource(IServiceProvider serviceProvider, string key) =>
-            new StaticResourceExtension { ResourceKey = key }.ProvideValue(serviceProvider);
 
         /// <summary>
         /// Builds a brush whose colour keeps tracking the named colour resource, so it updates when

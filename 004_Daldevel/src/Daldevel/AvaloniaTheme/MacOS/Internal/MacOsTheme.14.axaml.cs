@@ -36,7 +36,7 @@ partial class MacOsTheme : global::Avalonia.Styling.Styles
     /// provider of the point being loaded and either looks a key up or builds a new brush on every
     /// call. Nothing is cached here, so two calls never share one instance through this class.
     /// </summary>
-    private class XamlResourceBuilders
+    private partial class XamlResourceBuilders
     {
         /// <summary>
         /// The key is resolved once, when this method runs, against the scope reachable from the
@@ -486,7 +486,7 @@ partial class MacOsTheme : global::Avalonia.Styling.Styles
             closure.ProvideTargetProperty = null;
             // Assigns the looked-up value to the brush. This must run before the return so the
             // brush leaves here with its colour set.
-            global::CompiledAvaloniaXaml.XamlDynamicSetters.oj(reference_, provideValueResult);
+            SetBrushColor(reference_, provideValueResult);
             // Pops the parent pushed above, which keeps pushes and pops paired on this context.
             closure.PopParent();
             // Returns the brush itself, not the looked-up colour.

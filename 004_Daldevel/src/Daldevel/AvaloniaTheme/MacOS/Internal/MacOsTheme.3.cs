@@ -11,23 +11,8 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
         /// Factory methods for the theme's brush resources. Methods that share a colour key still
         /// return separate brushes, so mutating one result leaves the others unchanged.
         /// </summary>
-        private class XamlResourceBuilders
+        private partial class XamlResourceBuilders
         {
-            /// <summary>
-            /// Resolves colorKey against the resources visible through provider. The returned brush
-            /// is always a new instance.
-            /// </summary>
-            private static SolidColorBrush CreateStaticBrush(IServiceProvider provider, string colorKey)
-            {
-                var brush = new SolidColorBrush();
-                var value = new StaticResourceExtension(colorKey).ProvideValue(provider);
-                // A non-Color resource leaves the brush at its default colour rather than
-                // throwing. The lookup happens once, so a later change to the colour resource does
-                // not reach this brush.
-                if (value is Color color)
-                    brush.Color = color;
-                return brush;
-            }
 
             private static SolidColorBrush CreateAccentBrush(IServiceProvider provider)
             {

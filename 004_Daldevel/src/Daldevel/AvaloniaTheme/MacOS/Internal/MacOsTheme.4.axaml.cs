@@ -13,7 +13,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
         /// place where the resource is used, so a key is looked up from that point in the resource
         /// tree and not from a global table.
         /// </summary>
-        private static class XamlResourceBuilders
+        private static partial class XamlResourceBuilders
         {
             /// <summary>
             /// The value is in ARGB order: alpha byte 0x00 and red, green and blue at 0xFF. The
@@ -21,45 +21,6 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             /// colour is animated or interpolated.
             /// </summary>
             private const uint TransparentWhite = 0x00FFFFFF;
-
-            /// <summary>
-            /// Returns whatever the lookup yields, which may be a brush, a colour or another
-            /// object. Callers that need a specific type must check it themselves.
-            /// </summary>
-            private static object StaticResource(IServiceProvider provider, string key)
-            {
-                return new StaticResourceExtension(key).ProvideValue(provider);
-            }
-
-            /// <summary>
-            /// The colour is read once, when the brush is built. A later change to the resource,
-            /// such as a switch between light and dark variants, does not reach this brush. If the
-            /// key resolves to something other than a Color, for example a brush, the brush keeps
-            /// its default colour.
-            /// </summary>
-            private static SolidColorBrush StaticColorBrush(IServiceProvider provider, string key)
-            {
-                // A new brush is created on every call. Setting Opacity on the result therefore
-                // never affects brushes returned by other calls.
-                var brush = new SolidColorBrush();
-                if (StaticResource(provider, key) is Color color)
-                    brush.Color = color;
-                return brush;
-            }
-
-            /// <summary>
-            /// Unlike StaticColorBrush, the colour is bound and not copied. It follows the resource
-            /// whenever the resource changes, for example when the system accent colour or theme
-            /// variant changes.
-            /// </summary>
-            private static SolidColorBrush DynamicColorBrush(IServiceProvider provider, string key)
-            {
-                var brush = new SolidColorBrush();
-                // The binding targets ColorProperty alone. Opacity and other brush properties stay
-                // free for callers to set afterwards.
-                brush.Bind(SolidColorBrush.ColorProperty, new DynamicResourceExtension(key).ProvideValue(provider));
-                return brush;
-            }
 
             /// <summary>
             /// A fresh instance is returned on each call, so the callers below never share one

@@ -15,7 +15,7 @@ internal partial class MacOsTheme : Styles
     /// lookups start from that point in the resource tree. Methods with the same key resolve
     /// identically and differ only in which use site calls them.
     /// </summary>
-    private static class XamlResourceBuilders
+    private static partial class XamlResourceBuilders
     {
         /// <summary>
         /// Looks the key up once, at load time, and returns whatever the lookup yields, brush or

@@ -27,7 +27,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
         /// differ only in name, so renaming or merging them means changing every place that refers
         /// to each name.
         /// </summary>
-        private class XamlResourceBuilders
+        private partial class XamlResourceBuilders
         {
             /// <summary>
             /// Each Resolve method looks up a shared system brush by key once, at the moment it is

@@ -11,7 +11,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal {
         /// ProvideStaticResource, and return what it finds. The members differ only in the key
         /// string, and several members share a key.
         /// </summary>
-        private class XamlResourceBuilders
+        private partial class XamlResourceBuilders
         {
             /// <summary>
             /// The lookup runs against the context built from the caller's provider, not against

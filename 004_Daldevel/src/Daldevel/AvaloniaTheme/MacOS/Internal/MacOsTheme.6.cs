@@ -11,7 +11,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
         /// named Create make a new brush that follows an accent colour. Methods named Resolve
         /// return an existing control brush by key.
         /// </summary>
-        class XamlResourceBuilders
+        partial class XamlResourceBuilders
         {
             /// <summary>
             /// Returns a new brush whose Color tracks the "SystemAccentColorLight1" resource.

@@ -11,7 +11,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
         /// whatever their resource lookup returns, unchanged. The Create methods build a new brush
         /// on every call, so no two users of one of those resources share a brush instance.
         /// </summary>
-        private class XamlResourceBuilders
+        private partial class XamlResourceBuilders
         {
             /// <summary>
             /// Static lookup: the key is resolved once, from the context built here, when the

@@ -17,7 +17,7 @@ internal partial class MacOsTheme : Styles
     /// Factory methods, one per brush resource; each receives the XAML service provider so resource
     /// lookups resolve from the point where the resource is requested.
     /// </summary>
-    private class XamlResourceBuilders
+    private partial class XamlResourceBuilders
     {
         public static object BindAccentColorBrush(IServiceProvider serviceProvider)
         {
@@ -189,38 +189,5 @@ internal partial class MacOsTheme : Styles
             return brush;
         }
 
-        /// <summary>
-        /// Every accent brush is a new instance bound to the dynamic resource "SystemAccentColor",
-        /// so it repaints when the user's accent color changes; a static lookup here would freeze
-        /// the color found at load time.
-        /// </summary>
-        private static SolidColorBrush CreateAccentBrush(IServiceProvider serviceProvider)
-        {
-            var brush = new SolidColorBrush();
-            var binding = new DynamicResourceExtension("SystemAccentColor").ProvideValue(serviceProvider);
-            brush.Bind(SolidColorBrush.ColorProperty, binding);
-            return brush;
-        }
-
-        /// <summary>
-        /// Resolves the key once through StaticResourceExtension, so later changes to the resource
-        /// do not reach this brush.
-        /// </summary>
-        private static SolidColorBrush CreateStaticBrush(IServiceProvider serviceProvider, string resourceKey)
-        {
-            var brush = new SolidColorBrush();
-            var value = new StaticResourceExtension(resourceKey).ProvideValue(serviceProvider);
-            // The lookup can yield either a plain Color or a binding, depending on how the key is
-            // defined; both cases are handled so the brush gets a color either way.
-            if (value is Color color)
-            {
-                brush.Color = color;
-            }
-            else if (value is BindingBase binding)
-            {
-                brush.Bind(SolidColorBrush.ColorProperty, binding);
-            }
-            return brush;
-        }
     }
 }

@@ -18,7 +18,7 @@ internal partial class MacOsTheme : Styles
     /// Several methods resolve the same key because each backs a separate entry; removing one as a
     /// duplicate would leave its entry with nothing to resolve.
     /// </summary>
-    private class XamlResourceBuilders
+    private partial class XamlResourceBuilders
     {
         /// <summary>
         /// Each call builds a new StaticResourceExtension and resolves the key against the given

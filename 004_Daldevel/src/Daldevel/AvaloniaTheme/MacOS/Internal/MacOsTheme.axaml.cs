@@ -26,7 +26,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
         /// it; the key strings must match resources defined in the theme or its merged
         /// dictionaries.
         /// </summary>
-        private static class XamlResourceBuilders
+        private static partial class XamlResourceBuilders
         {
             public static object BuildChromeMediumLowColorBrush3(IServiceProvider serviceProvider)
             {
@@ -200,18 +200,6 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                 return theme;
             }
 
-            /// <summary>
-            /// Each call makes a new brush, so builders sharing a key still hand out separate
-            /// instances whose opacity can be set without touching the others.
-            /// </summary>
-            private static SolidColorBrush CreateDynamicColorBrush(IServiceProvider serviceProvider, string colorKey)
-            {
-                var brush = new SolidColorBrush();
-                // Binding the colour, not copying it, keeps the brush tracking the resource, so a
-                // theme or palette switch recolours existing brushes without rebuilding them.
-                brush.Bind(SolidColorBrush.ColorProperty, new DynamicResourceExtension(colorKey).ProvideValue(serviceProvider));
-                return brush;
-            }
         }
     }
 }

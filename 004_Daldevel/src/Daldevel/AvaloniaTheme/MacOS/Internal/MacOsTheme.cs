@@ -11,7 +11,7 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
 {
     internal partial class MacOsTheme : Styles
     {
-        private class XamlResourceBuilders
+        private partial class XamlResourceBuilders
         {
             /// <summary>
             /// Builds the tree for a template whose content scales down to fit but is never

@@ -11,18 +11,11 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal;
 internal partial class MacOsTheme : Styles
 {
     
-    public MacOsTheme()
-    {
-        // Loading the XAML here wires in the resources that call these builders, so it must run
-        // before the styles are used.
-        AvaloniaXamlLoader.Load(this);
-    }
-
     /// <summary>
     /// Each Build method gives a new brush instance per call, so brushes built from the same key
     /// are separate objects and changing one leaves the others alone.
     /// </summary>
-    private class XamlResourceBuilders
+    private partial class XamlResourceBuilders
     {
         private static SolidColorBrush CreateStaticBrush(IServiceProvider serviceProvider, string colorKey)
         {
@@ -43,16 +36,6 @@ internal partial class MacOsTheme : Styles
                 // even though the lookup itself was static.
                 brush.Bind(SolidColorBrush.ColorProperty, binding);
             }
-            return brush;
-        }
-
-        private static SolidColorBrush CreateDynamicBrush(IServiceProvider serviceProvider, string colorKey)
-        {
-            var brush = new SolidColorBrush();
-            // Unlike the static path, this result is always bound rather than type-checked, so the
-            // brush follows later changes to the resource under colorKey.
-            var binding = new DynamicResourceExtension(colorKey).ProvideValue(serviceProvider);
-            brush.Bind(SolidColorBrush.ColorProperty, binding);
             return brush;
         }
 

@@ -1,0 +1,18 @@
+// The context type and factory the builders of CheckBoxStyles (CheckBoxStyles.3.cs and
+// Daldevel.AvaloniaTheme.MacOS.Assets.buildtransient.GeneratedMSBuildEditorConfig.cs) call; in the first
+// commit they came from the XAML compiler's output, which is not part of it.
+using System;
+using Avalonia.Controls;
+
+namespace CompiledAvaloniaXaml
+{
+    public partial class CheckBoxStyles
+    {
+        private abstract class XamlIlContext : Daldevel.AvaloniaTheme.MacOS.XamlIlContext
+        {
+        }
+
+        private static XamlIlContext.Context<ResourceDictionary> CreateContext(IServiceProvider serviceProvider) =>
+            new XamlIlContext.Context<ResourceDictionary>(serviceProvider);
+    }
+}
