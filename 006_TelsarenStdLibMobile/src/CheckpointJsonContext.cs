@@ -1,5 +1,4 @@
 using Telsaren.Compiler;
-using Telsaren.StdLib.Collections;
 using System.Text.Json.Serialization;
 
 namespace Telsaren.StdLib.Mobile;

@@ -30,18 +30,18 @@ public sealed class MobileInputRouter
 
     public MobileInputRouter(
         MobileInteractionMetrics metrics,
-        Func<long>? clock = null,
+        Func<long>? now = null,
         Func<Action, double, IDisposable>? schedule = null,
-        Func<Action, IDisposable>? scheduleFrame = null,
-        Func<double>? animationClock = null)
+        Func<Action, IDisposable>? scheduleScrollFrame = null,
+        Func<double>? monotonicMilliseconds = null)
     {
         _metrics = metrics;
-        _clock = clock ?? (() => Environment.TickCount64);
+        _clock = now ?? (() => Environment.TickCount64);
         _schedule = schedule ?? ScheduleOnDispatcher;
         // The default frame step is a 16 ms timer through the main scheduler.
-        _scheduleFrame = scheduleFrame ?? (action => _schedule(action, 16));
+        _scheduleFrame = scheduleScrollFrame ?? (action => _schedule(action, 16));
         // The animation clock defaults to the same clock as timestamps.
-        _animationClock = animationClock ?? (() => _clock());
+        _animationClock = monotonicMilliseconds ?? (() => _clock());
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ public sealed class MobileInputRouter
         bool isInside,
         bool gestureEligible = true,
         long? timestampMs = null,
-        double? scrollY = null)
+        double? sourceLocalY = null)
     {
         if (_contacts.TryGetValue(pointerId, out var previous))
         {
@@ -104,10 +104,10 @@ public sealed class MobileInputRouter
         // A new press on a page stops that page's glide. It then cancels any other contact on the
         // same page, so each page holds at most one contact.
         StopScrollMomentum(target.PageId);
-        foreach (var contact in _contacts.Values.Where(c => c.Target.PageId == target.PageId).ToArray())
+        foreach (var other in _contacts.Values.Where(c => c.Target.PageId == target.PageId).ToArray())
         {
-            CancelContact(contact, MobileInputCancellationReason.SecondContact);
-            _contacts.Remove(contact.Sequence.Begin.PointerId);
+            CancelContact(other, MobileInputCancellationReason.SecondContact);
+            _contacts.Remove(other.Sequence.Begin.PointerId);
         }
         var sequence = new MobileInputSequence(
             _metrics,
@@ -117,7 +117,7 @@ public sealed class MobileInputRouter
             pointerId,
             target.Source,
             inputKind,
-            MobileInputPhase.Pressed,
+            MobileInputPhase.Began,
             position,
             timestampMs ?? _clock(),
             token,
@@ -131,7 +131,7 @@ public sealed class MobileInputRouter
             ++_nextSequence,
             gestureEligible && target.GestureEligible,
             sequence.ClaimsAllDrags,
-            scrollY ?? position.Y);
+            sourceLocalY ?? position.Y);
         // The press seeds the velocity window, so a quick flick has two samples.
         contact.ScrollSamples.Add((snapshot.TimestampMilliseconds, contact.LastY));
         _contacts.Add(pointerId, contact);
@@ -157,7 +157,7 @@ public sealed class MobileInputRouter
         MobileInputPoint position,
         bool isInside,
         long? timestampMs = null,
-        double? scrollY = null) =>
+        double? sourceLocalY = null) =>
         Feed(
             pointerId,
             position,
@@ -166,14 +166,14 @@ public sealed class MobileInputRouter
             (contact, token, timestamp) => contact.Sequence.MoveContact(
                 Sample(contact, pointerId, MobileInputPhase.Moved, position, timestamp, token, isInside)),
             timestampMs,
-            scrollY);
+            sourceLocalY);
 
     public MobileInputDecision? Release(
         long pointerId,
         MobileInputPoint position,
         bool isInside,
         long? timestampMs = null,
-        double? scrollY = null)
+        double? sourceLocalY = null)
     {
         var decision = Feed(
             pointerId,
@@ -189,7 +189,7 @@ public sealed class MobileInputRouter
                 token,
                 isInside)),
             timestampMs,
-            scrollY);
+            sourceLocalY);
         // Feed already removed cancelled contacts; removing again has no effect.
         if (decision is not null) _contacts.Remove(pointerId);
         return decision;
@@ -231,7 +231,7 @@ public sealed class MobileInputRouter
         MobileInputPhase phase,
         Func<Contact, MobileBindingToken, long, MobileInputDecision> step,
         long? timestampMs,
-        double? scrollY)
+        double? sourceLocalY)
     {
         if (!_contacts.TryGetValue(pointerId, out var contact)) return null;
         // A target that lost its token belongs to a replaced page, so the contact is cancelled
@@ -243,7 +243,7 @@ public sealed class MobileInputRouter
             return null;
         }
         var decision = step(contact, token, timestampMs ?? _clock());
-        Apply(contact, decision, scrollY ?? position.Y);
+        Apply(contact, decision, sourceLocalY ?? position.Y);
         if (decision.Cancelled) _contacts.Remove(pointerId);
         return decision;
     }
@@ -281,10 +281,10 @@ public sealed class MobileInputRouter
         EmitGesture(contact, MobileGestureKind.LongPressed, decision.Snapshot);
     }
 
-    private void Apply(Contact contact, MobileInputDecision decision, double scrollY)
+    private void Apply(Contact contact, MobileInputDecision decision, double sourceLocalY)
     {
         var timestamp = decision.Snapshot.TimestampMilliseconds;
-        contact.ScrollSamples.Add((timestamp, scrollY));
+        contact.ScrollSamples.Add((timestamp, sourceLocalY));
         // This keeps samples no older than 100 ms, plus the newest. After a pause longer than 100
         // ms only one sample is left, so BeginMomentum gives no glide.
         while (contact.ScrollSamples.Count > 1 && timestamp - contact.ScrollSamples[0].Timestamp > MomentumSampleMilliseconds)
@@ -326,8 +326,8 @@ public sealed class MobileInputRouter
         {
             // Positive when the scroll coordinate decreases, which is the same sign convention as
             // the momentum velocity.
-            var delta = contact.LastY - scrollY;
-            contact.LastY = scrollY;
+            var delta = contact.LastY - sourceLocalY;
+            contact.LastY = sourceLocalY;
             var momentum = ended ? BeginMomentum(contact, decision.Snapshot.Binding!, timestamp) : null;
             // Momentum carries the glide; the final release must stop there.
             MobileScrollPull? pull = null;
@@ -336,7 +336,7 @@ public sealed class MobileInputRouter
                 // Offset is the total scroll movement since the press. The second flag is true
                 // when it is larger than the horizontal finger travel. The third flag is true only
                 // on the first scroll update of the contact.
-                var offset = scrollY - contact.StartY;
+                var offset = sourceLocalY - contact.StartY;
                 var travel = decision.Snapshot.SourceLocalPosition.X -
                     contact.Sequence.Begin.SourceLocalPosition.X;
                 pull = new MobileScrollPull(offset, Math.Abs(offset) > Math.Abs(travel),

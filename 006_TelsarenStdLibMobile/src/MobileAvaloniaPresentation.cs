@@ -940,7 +940,7 @@ public sealed class MobileAvaloniaPresentation : IMobileExecutionPresentation
             // system pop with no live drag leaves BackGesture untouched.
             if (BackGesture.LiveToken == _backToken &&
                 BackGesture.Phase == MobileBackPhase.CommitPending)
-                BackGesture.Resolve(_backToken, committed ? MobileBackOutcome.Committed : MobileBackOutcome.Canceled);
+                BackGesture.Resolve(_backToken, committed ? MobileBackOutcome.Committed : MobileBackOutcome.Vetoed);
         }
         catch (Exception error)
         {

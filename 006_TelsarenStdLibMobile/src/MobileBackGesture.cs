@@ -62,7 +62,7 @@ public sealed class MobileBackGesture
     {
         // Cancelled is reserved for the provisional path, so it is rejected here even for a stale
         // token.
-        if (outcome is not (MobileBackOutcome.Completed or MobileBackOutcome.Empty or MobileBackOutcome.Superseded))
+        if (outcome is not (MobileBackOutcome.Committed or MobileBackOutcome.Vetoed or MobileBackOutcome.Superseded))
             throw new ArgumentOutOfRangeException(nameof(outcome));
         if (_live != token || _phase != MobileBackPhase.CommitPending)
             return;

@@ -94,7 +94,7 @@ public sealed class MobileBootApplication : Application
         var surface = CreateBootSurface(out var report);
         _surface = surface;
         _formPresentation = _execution is null ? null : CreateFormPresentation();
-        var token = _session.Attach(_formPresentation ?? new BootPresentation(surface));
+        var token = _session.Attach((IMobilePresentation?)_formPresentation ?? new BootPresentation(surface));
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
             // The desktop window defaults to 390 by 760 and hosts the same surface used in
@@ -161,7 +161,7 @@ public sealed class MobileBootApplication : Application
             if (PrepareExecutionBeforeStart is not null) await PrepareExecutionBeforeStart(_execution!);
             _execution!.Start(image);
             await _execution.Ready;
-            BootCompleted?.Invoke(new MobileBootResult(hash, true, 0));
+            BootCompleted?.Invoke(new MobileBootResult(hash, true, 0, null));
             // Terminate-and-recreate only happens after the first start has reached Ready and
             // success has already been reported.
             if (TerminateRecreateRequested) await TerminateAndRecreateAsync(host);

@@ -20,4 +20,5 @@ internal sealed record MobileCheckpointPageDto(
     string Instance,
     string Source,
     string Header,
-    string State);
+    string State,
+    Telsaren.Mobile.Layout.MobilePageTitleStyle TitleStyle = default);

@@ -91,7 +91,7 @@ public sealed class MobileCheckpointService
                 stack => new MobileRestoredStack(
                     Guid.Parse(stack.Id),
                     stack.Pages.Select(page => new MobileRestoredPage(
-                        Guid.Parse(page.Source), page.Header, page.State))
+                        Guid.Parse(page.Source), page.Header, page.State, page.TitleStyle))
                         .ToArray())).ToArray();
             return new MobileReconstruction(
                 Guid.Parse(record.SelectedTab), stacks);
@@ -232,7 +232,8 @@ public sealed class MobileCheckpointService
                     page.InstanceId.ToString(),
                     page.SourceId.ToString(),
                     page.Header,
-                    page.State)).ToArray())).ToArray());
+                    page.State,
+                    page.TitleStyle)).ToArray())).ToArray());
         byte[] json = JsonSerializer.SerializeToUtf8Bytes(
             dto,
             CheckpointJsonContext.Default.MobileCheckpointRecordDto);

@@ -5,8 +5,6 @@ using Avalonia.Interactivity;
 using Avalonia.Media;
 using Cupertino;
 using Cupertino.Controls;
-using Cupertino.Designer;
-using Telsaren.Compiler.GUI;
 using Telsaren.Runtime.UI;
 
 namespace Telsaren.StdLib.Mobile;

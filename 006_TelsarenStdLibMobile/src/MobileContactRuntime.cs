@@ -1,10 +1,4 @@
 using Telsaren.Mobile.Layout;
-using Telsaren.Mobile.Auditions;
-using Telsaren.Mobile.Composition;
-using Telsaren.Mobile.Diagnostics;
-using Telsaren.Mobile.Observation;
-using Telsaren.Mobile.Runtime;
-using Telsaren.Mobile.VmWork;
 using Telsaren.Mobile;
 using Avalonia;
 
@@ -27,7 +21,8 @@ public enum MobileInputOwner
     Tap,
     LongPress,
     Scroll,
-    Drag
+    Drag,
+    Compatibility
 }
 
 public enum MobileInputPhase
@@ -54,7 +49,9 @@ public enum MobileInputSourceKind
     Canvas,
     Expander,
     TreeView,
-    PopupMenu
+    PopupMenu,
+    Link,
+    ListRow
 }
 
 public enum MobileGestureKind

@@ -15,6 +15,8 @@ namespace Telsaren.StdLib.Mobile;
 /// </summary>
 public sealed class MobileControlState
 {
+    /// <summary>The deepest nesting a TreeView accepts (a root is level 0).</summary>
+    public const int TreeViewMaximumDepth = 32;
     /// <summary>Platform-independent process identity.</summary>
     public Guid InstanceId { get; } = Guid.NewGuid();
     /// <summary>

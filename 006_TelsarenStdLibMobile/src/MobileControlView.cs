@@ -33,7 +33,7 @@ public static class MobileTypography
         (28, 22), (33, 26), (40, 32), (47, 37), (53, 43)
     };
 
-    public static double Size(int textStyle, string textScaleToken)
+    public static double Size(int textStyle, string? textScaleToken = null)
     {
         // An unrecognised or empty token falls back to index 3, the default category, so body text
         // is 17 and caption 12; any token ending up outside this table therefore never throws.

@@ -76,4 +76,10 @@ public sealed record MobileControlVisualState(
     bool TracksTouch = false,
     bool HasClearButton = true,
     IReadOnlyList<MobileListRowSnapshot>? ListRowDetails = null,
-    bool ClearOnReturn = false);
+    bool ClearOnReturn = false)
+{
+    /// <summary>A button drawn without its border.</summary>
+    public bool Borderless { get; init; }
+    /// <summary>The content of a MarkdownViewer; null for other controls.</summary>
+    internal MobileMarkdownContent? Markdown { get; init; }
+}

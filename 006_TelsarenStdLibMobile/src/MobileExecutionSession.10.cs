@@ -14,7 +14,7 @@ namespace Telsaren.StdLib.Mobile
         {
             var task = new TelsarenTask();
             _pendingTasks.Add(task);
-            var root = new NativeRoot(_vm);
+            var root = Retain(Value.Task(task));
             try
             {
                 var result = await operation();
@@ -260,7 +260,7 @@ namespace Telsaren.StdLib.Mobile
             }
 
             internal Value Create(Telsaren.VM.VM vm, ReadOnlySpan<Value> args) =>
-                _construct(MobileLayoutControlType.Picker, args[0]);
+                _construct(MobileLayoutControlType.PopupMenu, args[0]);
 
             internal Value Count(Telsaren.VM.VM vm, ReadOnlySpan<Value> args) =>
                 Value.Int(_session.State(args[0]).ListRows.Count);
@@ -271,11 +271,11 @@ namespace Telsaren.StdLib.Mobile
             internal Value SetSelectedIndex(Telsaren.VM.VM vm, ReadOnlySpan<Value> args)
             {
                 var state = _session.State(args[0]);
-                var index = ListRowIndex(state, args[1]);
+                var index = Index(state, args[1]);
                 // A negative index is applied as is. A non-negative index is applied only to a
                 // selectable row. The returned value is the selection after the attempt, which may
                 // be unchanged.
-                if (index < 0 || IsSelectableListRow(state, index)) _applySelection(state, index);
+                if (index < 0 || Enabled(state, index)) _applySelection(state, index);
                 return Value.Int(_currentSelection(state));
             }
 
@@ -297,7 +297,7 @@ namespace Telsaren.StdLib.Mobile
             internal Value RemoveAt(Telsaren.VM.VM vm, ReadOnlySpan<Value> args)
             {
                 var state = _session.State(args[0]);
-                var index = ListRowIndex(state, args[1]);
+                var index = Index(state, args[1]);
                 if (index < 0) return Value.NothingValue;
                 var selected = _currentSelection(state);
                 // The tag is released before its slot is removed, while the index still points at
@@ -327,22 +327,22 @@ namespace Telsaren.StdLib.Mobile
             internal Value TextAt(Telsaren.VM.VM vm, ReadOnlySpan<Value> args)
             {
                 var state = _session.State(args[0]);
-                var index = ListRowIndex(state, args[1]);
+                var index = Index(state, args[1]);
                 return Value.Str(index >= 0 ? state.ListRows[index] : "");
             }
 
             internal Value TagAt(Telsaren.VM.VM vm, ReadOnlySpan<Value> args)
             {
                 var state = _session.State(args[0]);
-                var index = ListRowIndex(state, args[1]);
+                var index = Index(state, args[1]);
                 return index >= 0 ? state.ListRowTags[index] : Value.NothingValue;
             }
 
             internal Value IsSelectable(Telsaren.VM.VM vm, ReadOnlySpan<Value> args)
             {
                 var state = _session.State(args[0]);
-                var index = ListRowIndex(state, args[1]);
-                return Value.Bool(index >= 0 && IsSelectableListRow(state, index));
+                var index = Index(state, args[1]);
+                return Value.Bool(index >= 0 && Enabled(state, index));
             }
 
             internal Value SelectTag(Telsaren.VM.VM vm, ReadOnlySpan<Value> args)
@@ -360,7 +360,7 @@ namespace Telsaren.StdLib.Mobile
                 // Separators and other unselectable rows are skipped. Only the first match is
                 // selected, and no match leaves the selection unchanged.
                 for (var i = 0; i < state.ListRows.Count; i++)
-                    if (IsSelectableListRow(state, i) && matches(i))
+                    if (Enabled(state, i) && matches(i))
                     {
                         _applySelection(state, i);
                         return;

@@ -25,7 +25,7 @@ public sealed partial class MobileExecutionSession
         _vm.RegisterNativeSharedPropertySetter("Clipboard", "Text",
             (_, args) =>
             {
-                var text = args[0].AsString();
+                var text = args[0].AsString;
                 WriteClipboard(clipboard => clipboard.SetTextAsync(text));
                 return Value.NothingValue;
             });
@@ -44,7 +44,7 @@ public sealed partial class MobileExecutionSession
                 var picture = AsPicture(args[0], "Clipboard.Picture");
                 // Encoding happens before posting, so its errors are not reported as clipboard
                 // access failures.
-                var png = MobilePictureCodec.Encode(picture, "Clipboard.Picture");
+                var png = MobilePictureCodec.Encode(picture, null, "Clipboard.Picture");
                 WriteClipboard(clipboard => WriteClipboardPictureAsync(clipboard, png));
                 return Value.NothingValue;
             });
@@ -104,9 +104,7 @@ public sealed partial class MobileExecutionSession
                     Task<T> pending;
                     try
                     {
-                        var topLevel = TopLevel.GetTopLevel(
-                            sessionPresentation.Application.Presentation.View);
-                        var clipboard = topLevel?.Clipboard
+                        var clipboard = (sessionPresentation as IMobileExecutionPresentation)?.Clipboard
                                         ?? throw new InvalidOperationException(
                                             "The clipboard is not available.");
                         pending = action(clipboard);

@@ -145,7 +145,7 @@ public sealed partial class MobileExecutionSession
                 (_,_) => Value.Int(value));
         }
         _vm.RegisterBuiltInClass(new TelsarenClass("KeyboardType") { IsAbstract = true, IsModule = true });
-        // The names come from KeyboardTypeName for every value 0 to 7. The TextField KeyboardType
+        // The names come from KeyboardName for every value 0 to 7. The TextField KeyboardType
         // setter accepts the same range.
         for (var value = 0; value <= 7; value++)
         {
@@ -153,18 +153,18 @@ public sealed partial class MobileExecutionSession
             // must capture its own copy. Capturing value directly would make every KeyboardType
             // constant read back as the counter's final value.
             var shared = value;
-            _vm.RegisterNativeSharedProperty("KeyboardType",KeyboardTypeName(shared),
+            _vm.RegisterNativeSharedProperty("KeyboardType",KeyboardName(shared),
                 (_,_) => Value.Int(shared));
         }
         _vm.RegisterBuiltInClass(new TelsarenClass("ReturnKeyType") { IsAbstract = true, IsModule = true });
-        // The names come from ReturnKeyTypeName for every value 0 to 5, which is the range the
+        // The names come from ReturnName for every value 0 to 5, which is the range the
         // ReturnKey setter accepts.
         for (var value = 0; value <= 5; value++)
         {
             // The copy gives each ReturnKeyType lambda its own captured number instead of the
             // shared loop counter.
             var shared = value;
-            _vm.RegisterNativeSharedProperty("ReturnKeyType",ReturnKeyTypeName(shared),
+            _vm.RegisterNativeSharedProperty("ReturnKeyType",ReturnName(shared),
                 (_,_) => Value.Int(shared));
         }
         _vm.RegisterBuiltInClass(new TelsarenClass("SystemSymbol") { IsAbstract = true, IsModule = true });
@@ -219,9 +219,9 @@ public sealed partial class MobileExecutionSession
             (_, args) => NewControl(MobileLayoutControlType.MarkdownViewer, args[0]));
         _vm.RegisterNativeMethod("SearchField", "Constructor", 0,
             (_, args) => NewControl(MobileLayoutControlType.SearchField, args[0]));
-        // The script class ToggleSwitch maps to the Switch layout type.
+        // The script class ToggleSwitch is the ToggleSwitch layout type.
         _vm.RegisterNativeMethod("ToggleSwitch", "Constructor", 0,
-            (_, args) => NewControl(MobileLayoutControlType.Switch, args[0]));
+            (_, args) => NewControl(MobileLayoutControlType.ToggleSwitch, args[0]));
         _vm.RegisterNativeMethod("Slider", "Constructor", 0,
             (_, args) => NewControl(MobileLayoutControlType.Slider, args[0]));
         _vm.RegisterNativeMethod("ProgressBar", "Constructor", 0,
@@ -599,7 +599,7 @@ public sealed partial class MobileExecutionSession
             // The value is clamped into the slider's range before it is stored. Unlike the text
             // setters, the clamped value is returned, so an out-of-range assignment reads back as
             // the bound it hit.
-            var value = state.ClampSliderValue(ToSliderNumber(args[1]));
+            var value = state.ClampSliderValue(ParseFinite(args[1]));
             if (state.ValueBinding is { } binding)
                 binding.Set(value);
             else
@@ -613,31 +613,31 @@ public sealed partial class MobileExecutionSession
             Value.Dbl(State(args[0]).SliderMinimum));
         // The flag picks which end of the range is being set: true for Minimum, false for Maximum.
         RegisterPropertySetter("Slider", "Minimum", (state, value) =>
-            SetSliderRange(state, ToSliderNumber(value), true));
+            SetSliderBound(state, ParseFinite(value), true));
         _vm.RegisterNativeProperty("Slider", "Maximum", (_, args) =>
             Value.Dbl(State(args[0]).SliderMaximum));
         RegisterPropertySetter("Slider", "Maximum", (state, value) =>
-            SetSliderRange(state, ToSliderNumber(value), false));
+            SetSliderBound(state, ParseFinite(value), false));
         _vm.RegisterNativeProperty("ProgressBar", "Value", (_, args) =>
             Value.Dbl(State(args[0]).ProgressValue));
         // The progress value is clamped against the current Minimum and Maximum before it is
         // stored.
         RegisterPropertySetter("ProgressBar", "Value", (state, value) =>
-            state.ProgressValue = state.ClampProgressValue(ToProgressNumber(value)));
+            state.ProgressValue = state.ClampProgressValue(ParseProgressFinite(value)));
         _vm.RegisterNativeProperty("ProgressBar", "Minimum", (_, args) =>
             Value.Dbl(State(args[0]).ProgressMinimum));
         RegisterPropertySetter("ProgressBar", "Minimum",
-            (state, value) => SetProgressRange(state, ToProgressNumber(value), true));
+            (state, value) => SetProgressBound(state, ParseProgressFinite(value), true));
         _vm.RegisterNativeProperty("ProgressBar", "Maximum", (_, args) =>
             Value.Dbl(State(args[0]).ProgressMaximum));
         RegisterPropertySetter("ProgressBar", "Maximum",
-            (state, value) => SetProgressRange(state, ToProgressNumber(value), false));
+            (state, value) => SetProgressBound(state, ParseProgressFinite(value), false));
         _vm.RegisterNativeProperty("ProgressBar", "Indeterminate", (_, args) =>
             Value.Bool(State(args[0]).ProgressIndeterminate));
         RegisterPropertySetter("ProgressBar", "Indeterminate",
             (state, value) => state.ProgressIndeterminate = value.AsBool);
         _vm.RegisterNativeProperty("TimePicker", "SelectedTime", (_, args) =>
-            NewTime(State(args[0])));
+            TimeValue(State(args[0])));
         _vm.RegisterNativePropertySetter("TimePicker", "SelectedTime", (_, args) =>
         {
             var state = State(args[0]);
@@ -650,7 +650,7 @@ public sealed partial class MobileExecutionSession
                     binding.Set(time);
                 else
                 {
-                    state.SelectedTime = time;
+                    state.TimeValue = time;
                     PostControlState(state);
                 }
             }
@@ -661,20 +661,20 @@ public sealed partial class MobileExecutionSession
         });
 
         _vm.RegisterNativeProperty("TimePicker", "Hour", (_, args) =>
-            Value.Int(SelectedTimeOf(State(args[0])).Hours));
+            Value.Int(Time(State(args[0])).Hours));
         _vm.RegisterNativePropertySetter("TimePicker", "Hour", (_, args) =>
         {
             var state = State(args[0]);
             // Only the hour is replaced; the current minutes and seconds are kept.
-            var current = SelectedTimeOf(state);
-            var time = new TelsarenTime((int)args[1].AsInt,current.Minutes,current.Seconds);
+            var current = Time(state);
+            var time = new TimeSpan((int)args[1].AsInt,current.Minutes,current.Seconds);
             if (TimeChanged(state, time))
             {
                 if (state.TimeBinding is { } binding)
                     binding.Set(time);
                 else
                 {
-                    state.SelectedTime = time;
+                    state.TimeValue = time;
                     PostControlState(state);
                 }
             }
@@ -682,20 +682,20 @@ public sealed partial class MobileExecutionSession
             return Value.TimeValue(time.Hours,time.Minutes,time.Seconds);
         });
         _vm.RegisterNativeProperty("TimePicker", "Minute", (_, args) =>
-            Value.Int(SelectedTimeOf(State(args[0])).Minutes));
+            Value.Int(Time(State(args[0])).Minutes));
         _vm.RegisterNativePropertySetter("TimePicker", "Minute", (_, args) =>
         {
             var state = State(args[0]);
             // Only the minute is replaced; the current hour and seconds are kept.
-            var current = SelectedTimeOf(state);
-            var time = new TelsarenTime(current.Hours,(int)args[1].AsInt,current.Seconds);
+            var current = Time(state);
+            var time = new TimeSpan(current.Hours,(int)args[1].AsInt,current.Seconds);
             if (TimeChanged(state, time))
             {
                 if (state.TimeBinding is { } binding)
                     binding.Set(time);
                 else
                 {
-                    state.SelectedTime = time;
+                    state.TimeValue = time;
                     PostControlState(state);
                 }
             }
@@ -720,7 +720,7 @@ public sealed partial class MobileExecutionSession
         });
 
         _vm.RegisterNativeProperty("DatePicker", "SelectedDate", (_, args) =>
-            NewDate(State(args[0])));
+            DateValue(State(args[0])));
         _vm.RegisterNativePropertySetter("DatePicker", "SelectedDate", (_, args) =>
         {
             var state = State(args[0]);
@@ -733,7 +733,7 @@ public sealed partial class MobileExecutionSession
                     binding.Set(date);
                 else
                 {
-                    state.SelectedDate = date;
+                    state.DateValue = date;
                     PostControlState(state);
                 }
             }
@@ -743,19 +743,19 @@ public sealed partial class MobileExecutionSession
         });
 
         _vm.RegisterNativeProperty("ColourPicker", "SelectedColour", (_, args) =>
-            Value.Colour(SelectedColourPickerColour(State(args[0]))));
+            Value.Colour(Colour(State(args[0]))));
         _vm.RegisterNativePropertySetter("ColourPicker", "SelectedColour", (_, args) =>
         {
             var state = State(args[0]);
             var colour = args[1].AsColour;
             // Assigning the colour already selected does nothing to the binding or the state.
-            if (SelectedColourPickerColour(state) != colour)
+            if (Colour(state) != colour)
             {
                 if (state.ColourBinding is { } binding)
                     binding.Set(colour);
                 else
                 {
-                    state.SelectedColour = colour;
+                    state.ColourValue = colour;
                     PostControlState(state);
                 }
             }
@@ -788,7 +788,7 @@ public sealed partial class MobileExecutionSession
         });
 
         _vm.RegisterNativeProperty("ListBox", "SelectedRowIndex", (_, args) =>
-            Value.Int(ListSelectedRow(State(args[0]))));
+            Value.Int(Selection(State(args[0]))));
         _vm.RegisterNativePropertySetter("ListBox", "SelectedRowIndex", (_, args) =>
         {
             var state = State(args[0]);
@@ -797,13 +797,13 @@ public sealed partial class MobileExecutionSession
             // result is read back from the state, so it reports the selection that actually
             // applies.
             var selectedRow = index < 0 || index >= state.ListRows.Count ? -1 : index;
-            SetListSelectedRow(state, selectedRow);
-            return Value.Int(ListSelectedRow(state));
+            SetListSelection(state, selectedRow);
+            return Value.Int(Selection(state));
         });
         _vm.RegisterNativeProperty("ListBox", "SelectedRowText", (_, args) =>
         {
             var state = State(args[0]);
-            var selectedRow = ListSelectedRow(state);
+            var selectedRow = Selection(state);
             // With no selection, or a selection past the last row, the text is empty rather than
             // an error.
             return Value.Str(
@@ -858,7 +858,7 @@ public sealed partial class MobileExecutionSession
             // still points at it.
             if (index < state.ListRowTags.Count)
             {
-                ReleaseRowTag(state,index);
+                ReleaseOwnedRowValues(state,index);
                 state.ListRowTags.RemoveAt(index);
             }
             if (index < state.ListRowIcons.Count)
@@ -875,7 +875,7 @@ public sealed partial class MobileExecutionSession
             // Every tag and icon is released before its list is cleared. Clearing first would drop
             // their native references without a matching release.
             for(var index=0;index<state.ListRowTags.Count;index++)
-                ReleaseRowTag(state,index);
+                ReleaseOwnedRowValues(state,index);
             state.ListRowTags.Clear();
             for(var index=0;index<state.ListRowIcons.Count;index++)
                 ReleaseRowIcon(state,index);
@@ -883,7 +883,7 @@ public sealed partial class MobileExecutionSession
             // Clearing rows also drops the row details and the selection, so no stale index
             // outlives the rows.
             state.ListRowDetails = Array.Empty<MobileListRowSnapshot>();
-            SetListSelectedRow(state, -1);
+            SetListSelection(state, -1);
             return Value.NothingValue;
         });
         _vm.RegisterNativeMethod("ListBox", "RowTextAt", 1, (_, args) =>
@@ -923,7 +923,7 @@ public sealed partial class MobileExecutionSession
             var state = State(args[0]);
             // The previous tag is released before the new one is retained and stored, the same
             // pairing used for Control.Tag.
-            ReleaseRowTag(state,(int)args[1].AsInt);
+            ReleaseOwnedRowValues(state,(int)args[1].AsInt);
             RetainValueForNativeStorage(args[2]);
             SetRowTagForVm(state,(int)args[1].AsInt,args[2]);
             return Value.NothingValue;
@@ -931,7 +931,7 @@ public sealed partial class MobileExecutionSession
         // The popup menu runtime reuses the list selection helpers, so list and menu selection
         // follow the same rules.
         RegisterPopupMenuRuntime(control,NewControl,
-            ListSelectedRow,SelectListRow,SetListSelectedRow);
+            Selection,SetSelection,SetListSelection);
 
         _vm.RegisterNativeProperty("ImageViewer", "Image", (_, args) => State(args[0]).Image);
         _vm.RegisterNativePropertySetter("ImageViewer", "Image", (_, args) =>

@@ -36,6 +36,8 @@ public sealed partial class MobileExecutionSession
         // PageId stays empty until the control is associated with a page, and until then there is
         // no view to update.
         if(state.PageId==Guid.Empty)return;
+        // Rows added without details get theirs here, so every posted row has a stable id.
+        if(state.ListRowDetails.Count!=state.ListRows.Count)state.ListRowDetails=RowDetails(state);
         var value=state.Snapshot();
         // For lists and popup menus, the binding's current selection replaces the index in the
         // snapshot.
@@ -124,13 +126,13 @@ public sealed partial class MobileExecutionSession
 
     private void PresentControlViews(Guid pageId,MobileLayoutRuntimeProjection? layout,Dictionary<Guid,MobileControlState> associated,long presentationGeneration)
     {
-        // Each view binding retains its own root, separate from the per-page roots in
-        // _controlRoots.
-        var bindings=associated.Values.Select(control=>new MobileControlViewBinding(control,Retain(Value.Obj(control.Instance)))).ToArray();
+        // Each view binding carries the control's snapshot; the per-page roots in _controlRoots
+        // keep the control instances alive.
+        var bindings=associated.Values.Select(control=>new MobileControlViewBinding(control.InstanceId,control.LayoutId!.Value,control.Type.ToString(),control.Snapshot(),layout!.Sizing.TryGetValue(control.LayoutId.Value,out var sizing)&&sizing.ImageMaximumHeight is{} height?height:240){MarkdownResources=_manifest.Resources}).ToArray();
         // Recorded before posting, so a later EnsureControlBindings in the same generation does
         // not present the page again.
         _controlBindingPresents[pageId]=presentationGeneration;
-        _presentation.Post(_presentation.Token,surface=>{if(surface is IMobileExecutionPresentation native)native.BindPageControls(pageId,layout,bindings);});
+        _presentation.Post(_presentation.Token,surface=>{if(surface is IMobileExecutionPresentation native)native.BindControlViews(pageId,layout,bindings);});
     }
 
     /// <summary>
@@ -236,8 +238,9 @@ public sealed partial class MobileExecutionSession
             CreateControlValueBinding(page,control);
     }
     /// <summary>
-    /// Types without a case, such as Button and Label, get no value binding. Each bridge variable
-    /// starts as null so the callback can refer to it, and the disposal callback clears it.
+    /// Types without a case, such as Button and Label, get no value binding. An owner write goes to
+    /// the native view as a write snapshot carrying the write's revision; a changed value fires the
+    /// control's change event.
     /// </summary>
     private void CreateControlValueBinding(PageState page,MobileControlState control)
     {
@@ -245,18 +248,18 @@ public sealed partial class MobileExecutionSession
         {
             // CommittedText starts at the current text, so the initial value never fires
             // TextCommitted.
-            case MobileLayoutControlType.TextField:control.CommittedText=control.Text;MobileValueBinding<string>? bridge=null;bridge=CreateValueBindingOnOwner<string>(page.Id,control.Text,(token,value,echo)=>bridge!.ObserveSource(token,value,null,()=>CommitTextField(control)),()=>bridge=null);control.TextBinding=bridge;break;
-            case MobileLayoutControlType.TextArea:control.CommittedText=control.Text;MobileValueBinding<string>? areaBridge=null;areaBridge=CreateValueBindingOnOwner<string>(page.Id,control.Text,(token,value,echo)=>areaBridge!.Observe(token,value,false,false,echo,()=>CommitTextField(control),null,null,null,null),()=>areaBridge=null);control.TextBinding=areaBridge;break;
-            case MobileLayoutControlType.SearchField:MobileValueBinding<string>? searchBridge=null;searchBridge=CreateValueBindingOnOwner<string>(page.Id,control.Text,(token,value,echo)=>searchBridge!.ObserveSource(token,value,null,null),()=>searchBridge=null);control.TextBinding=searchBridge;break;
-            case MobileLayoutControlType.ToggleSwitch:MobileValueBinding<bool>? checkBridge=null;checkBridge=CreateValueBindingOnOwner<bool>(page.Id,control.Checked,(token,value,echo)=>checkBridge!.Observe(token,value,false,false,echo,null,null,null,null,null),()=>checkBridge=null);control.CheckedBinding=checkBridge;break;
-            case MobileLayoutControlType.Expander:MobileValueBinding<bool>? expanderBridge=null;expanderBridge=CreateValueBindingOnOwner<bool>(page.Id,control.IsExpanded,(token,value,echo)=>expanderBridge!.Observe(token,value,false,false,echo,null,null,null,null,null),()=>expanderBridge=null);control.ExpandedBinding=expanderBridge;break;
-            // The slider passes no echo revision, unlike the other bindings.
-            case MobileLayoutControlType.Slider:MobileValueBinding<double>? sliderBridge=null;sliderBridge=CreateValueBindingOnOwner<double>(page.Id,control.SliderValue,(token,value,echo)=>sliderBridge!.Observe(token,value,false,false,null,null,null,null,null,null),()=>sliderBridge=null);control.ValueBinding=sliderBridge;break;
-            case MobileLayoutControlType.TimePicker:MobileValueBinding<TimeSpan>? timeBridge=null;timeBridge=CreateValueBindingOnOwner<TimeSpan>(page.Id,control.TimeValue,(token,value,echo)=>timeBridge!.Observe(token,value,false,false,echo,null,null,null,null,null),()=>timeBridge=null);control.TimeBinding=timeBridge;break;
-            case MobileLayoutControlType.DatePicker:MobileValueBinding<DateTime>? dateBridge=null;dateBridge=CreateValueBindingOnOwner<DateTime>(page.Id,control.DateValue,(token,value,echo)=>dateBridge!.Observe(token,value,false,false,echo,null,null,null,null,null),()=>dateBridge=null);control.DateBinding=dateBridge;break;
-            case MobileLayoutControlType.ColourPicker:MobileValueBinding<long>? colourBridge=null;colourBridge=CreateValueBindingOnOwner<long>(page.Id,control.ColourValue,(token,value,echo)=>colourBridge!.Observe(token,value,false,false,echo,null,null,null,null,null),()=>colourBridge=null);control.ColourBinding=colourBridge;break;
-            case MobileLayoutControlType.ListBox or MobileLayoutControlType.PopupMenu:MobileValueBinding<int>? selectionBridge=null;selectionBridge=CreateValueBindingOnOwner<int>(page.Id,control.ListSelectedIndex,(token,value,echo)=>selectionBridge!.Observe(token,value,false,false,echo,null,null,null,null,null),()=>selectionBridge=null);control.SelectionBinding=selectionBridge;break;
-            case MobileLayoutControlType.TreeView:MobileValueBinding<Guid?>? treeBridge=null;treeBridge=CreateValueBindingOnOwner<Guid?>(page.Id,control.TreeSelectedNodeId,(token,value,echo)=>treeBridge!.Observe(token,value,false,false,echo,null,null,null,null,null),()=>treeBridge=null);control.TreeSelectionBinding=treeBridge;break;
+            case MobileLayoutControlType.TextField:control.CommittedText=control.Text;MobileValueBinding<string>? bridge=null;bridge=CreateValueBindingOnOwner<string>(page.Id,control.Text,(token,value,echo)=>PostControlWrite(control.SnapshotTextWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"TextField","TextChanged")));control.TextBinding=bridge;break;
+            case MobileLayoutControlType.TextArea:control.CommittedText=control.Text;MobileValueBinding<string>? areaBridge=null;areaBridge=CreateValueBindingOnOwner<string>(page.Id,control.Text,(token,value,echo)=>PostControlWrite(control.SnapshotTextWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"TextArea","TextChanged")));control.TextBinding=areaBridge;break;
+            case MobileLayoutControlType.SearchField:MobileValueBinding<string>? searchBridge=null;searchBridge=CreateValueBindingOnOwner<string>(page.Id,control.Text,(token,value,echo)=>PostControlWrite(control.SnapshotTextWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"SearchField","TextChanged")));control.TextBinding=searchBridge;break;
+            case MobileLayoutControlType.ToggleSwitch:MobileValueBinding<bool>? checkBridge=null;checkBridge=CreateValueBindingOnOwner<bool>(page.Id,control.Checked,(token,value,echo)=>PostControlWrite(control.SnapshotCheckedWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"ToggleSwitch","CheckedChanged")));control.CheckedBinding=checkBridge;break;
+            case MobileLayoutControlType.Expander:MobileValueBinding<bool>? expanderBridge=null;expanderBridge=CreateValueBindingOnOwner<bool>(page.Id,control.IsExpanded,(token,value,echo)=>PostControlWrite(control.SnapshotExpandedWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"Expander","ExpandedChanged")));control.ExpandedBinding=expanderBridge;break;
+            // The slider reports its values without an echo revision, unlike the other bindings.
+            case MobileLayoutControlType.Slider:MobileValueBinding<double>? sliderBridge=null;sliderBridge=CreateValueBindingOnOwner<double>(page.Id,control.SliderValue,(token,value,echo)=>PostControlWrite(control.SnapshotValueWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"Slider","ValueChanged")));control.ValueBinding=sliderBridge;break;
+            case MobileLayoutControlType.TimePicker:MobileValueBinding<TimeSpan>? timeBridge=null;timeBridge=CreateValueBindingOnOwner<TimeSpan>(page.Id,control.TimeValue,(token,value,echo)=>PostControlWrite(control.SnapshotTimeWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"TimePicker","ValueChanged")));control.TimeBinding=timeBridge;break;
+            case MobileLayoutControlType.DatePicker:MobileValueBinding<DateTime>? dateBridge=null;dateBridge=CreateValueBindingOnOwner<DateTime>(page.Id,control.DateValue,(token,value,echo)=>PostControlWrite(control.SnapshotDateWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"DatePicker","ValueChanged")));control.DateBinding=dateBridge;break;
+            case MobileLayoutControlType.ColourPicker:MobileValueBinding<long>? colourBridge=null;colourBridge=CreateValueBindingOnOwner<long>(page.Id,control.ColourValue,(token,value,echo)=>PostControlWrite(control.SnapshotColourWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"ColourPicker","ColourChanged")));control.ColourBinding=colourBridge;break;
+            case MobileLayoutControlType.ListBox or MobileLayoutControlType.PopupMenu:MobileValueBinding<int>? selectionBridge=null;selectionBridge=CreateValueBindingOnOwner<int>(page.Id,control.ListSelectedIndex,(token,value,echo)=>PostControlWrite(control.SnapshotSelectionWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),control.Type.ToString(),"SelectionChanged")));control.SelectionBinding=selectionBridge;break;
+            case MobileLayoutControlType.TreeView:MobileValueBinding<Guid?>? treeBridge=null;treeBridge=CreateValueBindingOnOwner<Guid?>(page.Id,control.TreeSelectedNodeId,(token,value,echo)=>PostControlWrite(control.SnapshotTreeSelectionWrite(value,echo)),()=>Begin(Fire(Value.Obj(control.Instance),"TreeView","SelectionChanged")));control.TreeSelectionBinding=treeBridge;break;
         }
     }
     public MobileEnqueueStatus ObserveControlChecked(Guid pageId,Guid controlId,bool isChecked,long? echoRevision)

@@ -158,15 +158,12 @@ namespace Telsaren.StdLib.Mobile
                     // The user may cancel while the picker is open, so check again before copying
                     // anything.
                     token.ThrowIfCancellationRequested();
-                    // An empty selection skips copying. On Android, files are copied into the
-                    // mobile import root; elsewhere, each import gets its own GUID-named temporary
-                    // folder. The progress callback stores the running total rather than adding to
-                    // it.
+                    // An empty selection skips copying. Each import is copied into its own
+                    // GUID-named folder under the app data's Imports folder. The progress callback
+                    // adds each copied count to the running total.
                     paths = sources.Count == 0 ? [] : await Task.Run(() =>
-                        MobileImportCopier.CopyAll(sources, this is AndroidMobileExecutionSession
-                            ? FileSystemItemMethods.MobileImportRoot()
-                            : Path.Combine(Path.GetTempPath(), $"telsaren-import-{Guid.NewGuid():N}"),
-                            token, count => Interlocked.Exchange(ref _importBytesCopied, count))).ConfigureAwait(false);
+                        MobileDocumentImport.Copy(_host.Paths.ApplicationData, request, sources,
+                            count => Interlocked.Add(ref _importBytesCopied, count), token)).ConfigureAwait(false);
                 }
                 finally { DisposeImportSources(sources); }
                 operation.PostResult(
@@ -270,10 +267,10 @@ namespace Telsaren.StdLib.Mobile
             if (_ending || _closing || !_inputAllowed || _debuggerSuppressingInput
                 || !_presentation.IsCurrent(presentation) || !PageInputTokenIsCurrent(pageId, binding)
                 || !_pageStates.TryGetValue(pageId, out PageState? page) || !page.Active || page.RefreshInProgress
-                || page.Definition.Appearance.RefreshControl != MobilePageRefreshControl.Native)
+                || !page.PullToRefreshEnabled)
                 return MobileEnqueueStatus.RejectedStale;
             return Queue.Admit([new MobileVmWork(binding, MobileVmWorkCategory.Activation,
-                "page-refresh", () => AdmitHostedPageRefresh(presentation, pageId, binding))]);
+                "page-refresh", PageRefreshRequest(pageId, binding))]);
         }
 
         /// <summary>
@@ -341,10 +338,10 @@ namespace Telsaren.StdLib.Mobile
                         Begin(Fire(Value.Obj(control.Instance), "Canvas", eventName,
                             new[] { Value.Dbl(recognition.X), Value.Dbl(recognition.Y) }));
                     }
-                    else if (control.Type is MobileLayoutControlType.Label or MobileLayoutControlType.Image)
+                    else if (control.Type is MobileLayoutControlType.Label or MobileLayoutControlType.ImageViewer)
                     {
                         string eventName = recognition.Gesture == MobileGestureKind.Tapped ? "Tapped" : "LongPressed";
-                        // The event's class name comes from the enum name, so Label and Image must
+                        // The event's class name comes from the enum name, so Label and ImageViewer must
                         // match the script class names.
                         Begin(Fire(Value.Obj(control.Instance), control.Type.ToString(), eventName,
                             new[] { Value.Dbl(recognition.X), Value.Dbl(recognition.Y) }));
@@ -485,40 +482,35 @@ namespace Telsaren.StdLib.Mobile
             RegisterActionMethod("AddRowTrailingAction", leading: false);
             _vm.RegisterNativeMethod("ListBox", "RemoveAllRowActions", 1, (execution, inputs) =>
             {
-                MobileControlState state = MobileExecutionOwner.Require(MobileExecutionOwner.State.Control(
-                    MobileExecutionOwner.State.Composite(inputs[0])));
-                bool cleared = false;
-                // Keys are copied with ToArray first, because removing from the dictionary while
-                // enumerating it would throw. Only row-targeted actions are removed.
-                foreach (MobileListAction action in state.ListActions.Keys.Where(key => key.TargetKind == "Row").ToArray())
-                { state.ListActions.Remove(action); cleared = true; }
+                MobileControlState state = State(inputs[0]);
+                int index = ListRowIndex(state, inputs[1].AsInt);
+                MobileListRowSnapshot[] rows = RowDetails(state);
+                bool cleared = rows[index].LeadingActions is { Count: > 0 } || rows[index].TrailingActions is { Count: > 0 };
                 // The control is refreshed only when something was actually removed.
                 if (cleared)
                 {
-                    state.UpdateApplicationState();
-                    MobilePage.ApplyControl(state);
+                    rows[index] = rows[index] with { LeadingActions = null, TrailingActions = null };
+                    state.ListRowDetails = rows;
+                    PostControlState(state);
                 }
                 return Value.NothingValue;
             });
             _vm.RegisterNativeMethod("ListBox", "RowIconAt", 1, (execution, inputs) =>
             {
-                MobileControlState state = MobileExecutionOwner.Require(MobileExecutionOwner.State.Control(
-                    MobileExecutionOwner.State.Composite(inputs[0])));
+                MobileControlState state = State(inputs[0]);
                 int index = ListRowIndex(state, inputs[1].AsInt);
                 return state.ListRowIcons[index];
             });
             _vm.RegisterNativeMethod("ListBox", "SetRowIcon", 2, (execution, inputs) =>
             {
-                MobileControlState state = MobileExecutionOwner.Require(MobileExecutionOwner.State.Control(
-                    MobileExecutionOwner.State.Composite(inputs[0])));
+                MobileControlState state = State(inputs[0]);
                 int index = ListRowIndex(state, inputs[1].AsInt);
                 // Own the incoming icon before releasing the old one, so that setting the icon a
                 // row already has does not release it before it is owned again.
-                Value incoming = MobileControlState.Own(_vm, inputs[2]);
+                Value incoming = RetainValueForNativeStorage(inputs[2]);
                 ReleaseRowIcon(state, index);
                 state.ListRowIcons[index] = incoming;
-                state.UpdateApplicationState();
-                MobilePage.ApplyControl(state);
+                PostControlState(state);
                 return Value.NothingValue;
             });
         }

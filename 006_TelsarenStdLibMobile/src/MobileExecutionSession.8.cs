@@ -60,21 +60,13 @@ public sealed partial class MobileExecutionSession
     /// </summary>
     internal MobileEnqueueStatus ObserveMarkdownLink(MobileMarkdownLinkPress press)
     {
-        OwnerToken? token = PageInputToken(press.PageId);
+        MobileBindingToken? token = PageInputToken(press.PageId);
         return token is not { } value || !_inputAllowed || _debuggerSuppressingInput
             ? MobileEnqueueStatus.RejectedStale
-            : Queue.Admit([new MobileVmWork(value, MobileVmWorkCategory.Activation, "markdownlink", () =>
-            {
-                // The page is re-resolved when the work runs, because it may have been released
-                // after admission. If it no longer resolves, the press is dropped.
-                PageState page = token is { } owned ? ResolvePageInput(press.PageId, owned) : null;
-                if (page is not null)
-                    _ = Fire(
-                        Value.Obj(page.Instance),
-                        "MarkdownViewer",
-                        "LinkPressed",
-                        [Value.Str(press.Target)]);
-            })]);
+            : Queue.Admit([new MobileVmWork(value, MobileVmWorkCategory.Activation, "markdownlink",
+                // The page and control are re-resolved when the work runs, because they may have
+                // been released after admission. If they no longer resolve, the press is dropped.
+                MarkdownLinkPressed(press, token))]);
     }
 
     /// <summary>
@@ -135,11 +127,10 @@ public sealed partial class MobileExecutionSession
                 return Task.FromResult(false);
 
         // Continuations run asynchronously, so awaiters never resume inline inside the VM work
-        // that completes the task. Stopping the session cancels the task through the registration.
-        var completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-        CancellationTokenRegistration cancellation = _stop.Token.Register(() => completion.TrySetCanceled());
-        Post(() => CompleteNavigation(completion, cancellation, Navigate(intent)), MobileVmWorkCategory.Activation);
-        return completion.Task;
+        // that completes the task. Stopping the session resolves the task as false.
+        var (completion, navigate) = NavigationRequest(intent, _stop.Token);
+        Post(navigate, MobileVmWorkCategory.Activation);
+        return completion;
     }
 
     /// <summary>
@@ -149,12 +140,12 @@ public sealed partial class MobileExecutionSession
     /// </summary>
     private void BuildStacks()
     {
-        IReadOnlyList<MobileNavigationProjection> projections = _manifest.Root.Kind == MobileNavigationNodeKind.TabbedRoot
+        IReadOnlyList<MobileNavigationProjection> projections = _manifest.Root.Kind == MobileNavigationNodeKind.Tabs
             ? _manifest.Root.Children
             : [_manifest.Root];
         foreach (MobileNavigationProjection projection in projections)
         {
-            Value navigator = projection.Kind == MobileNavigationNodeKind.PageRoot ? Value.NothingValue : NewHostObject(nameof(MobileNavigation));
+            Value navigator = projection.Kind == MobileNavigationNodeKind.Content ? Value.NothingValue : NewHostObject("MobileNavigation");
             var state = new StackState(projection, navigator);
             _stacks.Add(state);
             if (!navigator.IsNothing)
@@ -163,9 +154,9 @@ public sealed partial class MobileExecutionSession
                 Retain(navigator);
             }
         }
-        if (_manifest.Root.Kind == MobileNavigationNodeKind.TabbedRoot)
+        if (_manifest.Root.Kind == MobileNavigationNodeKind.Tabs)
         {
-            _tabs = NewHostObject(nameof(MobileTabs));
+            _tabs = NewHostObject("MobileTabs");
             Retain(_tabs);
             // FindIndex gives -1 when InitialTabId matches no child.
             _selected = _stacks.FindIndex(stack => stack.Definition.Id == _manifest.Root.InitialTabId);
@@ -176,7 +167,7 @@ public sealed partial class MobileExecutionSession
     {
         // Idempotent. A stack that already has pages keeps them.
         if (stack.Pages.Count > 0) return;
-        MobileNavigationProjection content = stack.Definition.Kind == MobileNavigationNodeKind.PageRoot
+        MobileNavigationProjection content = stack.Definition.Kind == MobileNavigationNodeKind.Content
             ? stack.Definition
             : stack.Definition.Children[0];
         PageState page = CreatePage(content.FactoryMethod);
@@ -207,6 +198,8 @@ public sealed partial class MobileExecutionSession
         if (page.Stack is not null) throw Error("This page is already owned by a navigation stack.");
         page.Stack = stack;
         stack.Pages.Add(page);
+        _pageStates[page.Id] = page;
+        AllocatePageInputLifetime(page);
         EnsureControlValueBindings(page);
         foreach (BindingLease lease in page.Bindings)
         {
@@ -248,23 +241,22 @@ public sealed partial class MobileExecutionSession
 
     private async Task<bool> NavigationEvent(PageState receiver, string name, MobileNavigationKind kind, PageState source, PageState destination)
     {
-        Value args = NewHostObject(nameof(MobileNavigationEventArgs));
-        Instance("$source", source);
-        Instance("$destination", destination);
+        Value args = NewHostObject("MobileNavigationEventArgs");
+        args.AsObject.SetField("$source", source == null ? Value.NothingValue : Value.Obj(source.Instance));
+        args.AsObject.SetField("$destination", destination == null ? Value.NothingValue : Value.Obj(destination.Instance));
         // Only Navigating arguments are writable. Writable is cleared in finally, so a script
         // holding the arguments afterwards cannot change Cancel.
         var state = new NavigationArgs(kind) { Writable = name == "Navigating" };
         _navigationArgs.Add(args.AsObject, state);
-        try { await Fire(Value.Obj(receiver.Instance), nameof(MobilePage), name, [args], () => state.Cancel); }
+        try { await Fire(Value.Obj(receiver.Instance), "MobilePage", name, [args], () => state.Cancel); }
         finally { state.Writable = false; }
         return state.Cancel;
     }
 
     /// <summary>
     /// Builds the projection sent to the display. It can also preview a pending change: for
-    /// TabSwitch the target tab is reported as selected. For Commit with a destination, the
-    /// selected stack drops its first page and appends the destination. For example, Pages [A, B]
-    /// with destination D project as modals, then B, then D.
+    /// TabSwitch the target tab is reported as selected, and the destination of a push, replace
+    /// or pop shows on the selected stack (see StackSnapshot).
     /// </summary>
     private MobileNavigationSnapshot Snapshot(
         MobileNavigationKind? kind = null,
@@ -272,33 +264,11 @@ public sealed partial class MobileExecutionSession
         int index = 0)
     {
         int selected = kind == MobileNavigationKind.TabSwitch ? index : _selected;
-        MobileStackSnapshot[] stacks = _stacks.Select((state, stackIndex) =>
-        {
-            bool page = state.Definition.Kind == MobileNavigationNodeKind.PageRoot;
-            static MobilePageSnapshot Page(PageState page) =>
-                new(page.Instance, page.Id, page.Generation, page.Header, page.TitleStyle, page.LargestUndockedWidth, page.OwnTabIcon);
-            bool selectedStack = stackIndex == selected;
-            bool replacement = kind == MobileNavigationKind.Commit && stackIndex == _selected && destination is not null;
-            // Modal pages appear only on the selected stack, ahead of its regular pages. A
-            // page-root stack shows just Current while selected. The count passed below is always
-            // the regular page count, excluding modals and any destination.
-            var entries = page
-                ? (IEnumerable<PageState>)(selectedStack ? [Current] : state.Pages)
-                : selectedStack && replacement
-                    ? state.ModalPages.Concat(state.Pages.Skip(1)).Concat([destination])
-                    : selectedStack ? state.ModalPages.Concat(state.Pages) : state.Pages;
-            return new MobileStackSnapshot(
-                page,
-                state.Definition.PresentationStyle,
-                entries.Select(Page).ToArray(),
-                state.Pages.Count,
-                state.TransitionAnimated);
-        }).ToArray();
         return new MobileNavigationSnapshot(
-            stacks,
+            _stacks.Select(StackSnapshot(selected, destination, kind)).ToArray(),
             selected,
             !_tabs.IsNothing,
-            _manifest.Root.Kind != MobileNavigationNodeKind.PageRoot);
+            _manifest.Root.Kind != MobileNavigationNodeKind.Content);
     }
 
     /// <summary>
@@ -403,11 +373,12 @@ public sealed partial class MobileExecutionSession
         _vm.RegisterBuiltInClass(new TelsarenClass("Picture"));
         // The single-argument constructor always throws; a picture needs both dimensions.
         _vm.RegisterNativeMethod("Picture", "Constructor", 1, (_, args) => throw new RuntimeError("Picture(Width:, Height:) must be called with named or positional arguments.", Telsaren.Compiler.SourceLocation.None));
-        _vm.RegisterNativeMethod("Picture", "Constructor", 2, (_, args) => CreatePictureValue(MobilePictureCodec.CreateBlank(MobileImagePayload.RequireSize(args[1].AsDouble, "Height"), MobileImagePayload.RequireSize(args[0].AsDouble, "Width"))));
-        _vm.RegisterNativeMethod("Picture", "Constructor", 3, (_, args) => CreatePictureValue(MobilePictureCodec.CreateBlank(
-            MobileImagePayload.RequireSize(args[1].AsDouble, "Height"),
-            MobileImagePayload.RequireSize(args[0].AsDouble, "Width"),
-            args[2].AsDouble, false)));
+        _vm.RegisterNativeMethod("Picture", "Constructor", 2, (_, args) => { ValidateImageSize(args[0].AsDouble, args[1].AsDouble, 1); return CreatePictureValue(MobilePictureCodec.Blank(args[0].AsDouble, args[1].AsDouble, 1)); });
+        _vm.RegisterNativeMethod("Picture", "Constructor", 3, (_, args) =>
+        {
+            ValidateImageSize(args[0].AsDouble, args[1].AsDouble, args[2].AsDouble);
+            return CreatePictureValue(MobilePictureCodec.Blank(args[0].AsDouble, args[1].AsDouble, args[2].AsDouble));
+        });
         _vm.RegisterNativeSharedMethod("Picture", "FromAsset", 1, (_, args) => CreatePictureFromAsset(args[0].AsString, 0));
         _vm.RegisterNativeSharedMethod("Picture", "FromAsset", 2, (_, args) => CreatePictureFromAsset(args[0].AsString, args[1].AsDouble));
         _vm.RegisterNativeSharedMethod("Picture", "FromBytes", 1, (_, args) =>
@@ -457,13 +428,13 @@ public sealed partial class MobileExecutionSession
         {
             MobilePictureState state = PictureState(args[0]);
             if (state is null) throw new RuntimeError("Picture has not been initialised.", Telsaren.Compiler.SourceLocation.None);
-            return Value.Int(MobilePictureCodec.Pixel(state, (int)args[1].AsInt, (int)args[2].AsInt).ToArgbInt());
+            return Value.Int((long)(uint)PicturePixel(state, (int)args[1].AsInt, (int)args[2].AsInt));
         });
         _vm.RegisterNativeMethod("Picture", "SetPixel", 3, (_, args) =>
         {
             MobilePictureState state = PictureState(args[0]);
             if (state is null) throw new RuntimeError("Picture has not been initialised.", Telsaren.Compiler.SourceLocation.None);
-            MobilePictureCodec.SetPixel(state, (int)args[1].AsInt, (int)args[2].AsInt, SKColor.FromArgbInt(args[3].AsInt));
+            SetPicturePixel(state, (int)args[1].AsInt, (int)args[2].AsInt, new SKColor((uint)(args[3].AsInt & 0xFFFFFFFFL)));
             return Value.NothingValue;
         });
     }

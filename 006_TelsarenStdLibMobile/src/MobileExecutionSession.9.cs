@@ -7,41 +7,44 @@ using Telsaren.VM;
 
 namespace Telsaren.StdLib.Mobile;
 
+using VM = Telsaren.VM.VM;
+
 /// <summary>The single-owner lifecycle, navigation, checkpointing, and native-future boundary for a
 /// running Mobile Telsaren program.</summary>
 public sealed partial class MobileExecutionSession
 {
     /// <summary>
-    /// Without a setter the property is read-only. The setter posts the whole state and returns the
-    /// assigned value.
+    /// Without a setter the property is read-only. The setter changes the state of the Graphics it
+    /// is called on and returns the assigned value.
     /// </summary>
-    private void RegisterGraphicsState(string name,Func<MobileGraphicsState,Value> get,Action<MobileGraphicsState,Value>? set=null)
-    {_vm.RegisterNativeProperty("Graphics",name,(_,_)=>get(State(Graphics())));
-    if(set!=null)_vm.RegisterNativePropertySetter("Graphics",name,(_,a)=>{var s=State(Graphics());set(s,a[1]);PostGraphicsState(s);return a[1];});}
-    private void RegisterGraphicsMethod(string name,int arity,Action<MobileGraphicsState,Value[]> draw)
-    {_vm.RegisterNativeMethod("Graphics",name,arity,(_,a)=>{draw(State(a[0]),a[1..].ToArray());return Value.NothingValue;});}
-    internal static SkiaSharp.SKRect SkRect(Value x,Value y,Value w,Value h)=>SkiaSharp.SKRect.Create((float)x.AsDouble,(float)y.AsDouble,(float)w.AsDouble,(float)h.AsDouble);
+    private void GraphicsProp(string name,Func<MobileGraphicsState,Value> get,Action<MobileGraphicsState,Value>? set=null)
+    {_vm.RegisterNativeProperty("Graphics",name,(_,a)=>get(Graphics(a[0])));
+    if(set!=null)_vm.RegisterNativePropertySetter("Graphics",name,(_,a)=>{var s=Graphics(a[0]);set(s,a[1]);return a[1];});}
+    private void GraphicsMethod(string name,int arity,Action<MobileGraphicsState,Value[]> draw)
+    {_vm.RegisterNativeMethod("Graphics",name,arity,(_,a)=>{draw(Graphics(a[0]),a);return Value.NothingValue;});}
+    internal static SkiaSharp.SKRect GraphRect(Value x,Value y,Value w,Value h)=>SkiaSharp.SKRect.Create((float)x.AsDouble,(float)y.AsDouble,(float)w.AsDouble,(float)h.AsDouble);
     /// <summary>
-    /// An out-of-range row leaves the handlers untouched and returns nothing. Otherwise the
-    /// receiver is returned for chaining.
+    /// Adds a swipe action (row, title, tag, destructive) on the row's leading or trailing edge. An
+    /// out-of-range row leaves the actions untouched and returns nothing. Otherwise the receiver is
+    /// returned for chaining.
     /// </summary>
-    private void RegisterList(string name,bool leading)
-    {_vm.RegisterNativeMethod("ListBox",name,4,(_,a)=>{var s=State(a[0]);var index=Index(s,a[1]);if(index<0)return Value.NothingValue;var handler=PublicHandler(a[2],a[3]);if(leading)s.LeadingAction=handler;else s.TrailingAction=handler;PostControlState(s);return a[0];});}
-    private void RegisterListRow(string getter,string setter,Func<MobileListRowSnapshot,Value> read,Func<MobileListRowSnapshot,Value,MobileListRowSnapshot> write)
-    {_vm.RegisterNativeMethod("ListBox",getter,1,(_,a)=>read(State(a[0]).ListRowDetails[(int)a[1].AsInt]));
-    _vm.RegisterNativeMethod("ListBox",setter,2,(_,a)=>{var s=State(a[0]);s.ListRowDetails[(int)a[1].AsInt]=write(s.ListRowDetails[(int)a[1].AsInt],a[2]);PostControlState(s);return Value.NothingValue;});}
+    private void RegisterActionMethod(string name,bool leading)
+    {_vm.RegisterNativeMethod("ListBox",name,4,(_,a)=>{var s=State(a[0]);var index=Index(s,a[1]);if(index<0)return Value.NothingValue;var action=new MobileListRowActionSnapshot(Guid.NewGuid(),a[2].AsString,a[3].IsNothing?null:a[3].ToString(),a[4].IsTruthy);var rows=RowDetails(s);rows[index]=leading?rows[index] with{LeadingActions=[..rows[index].LeadingActions??[],action]}:rows[index] with{TrailingActions=[..rows[index].TrailingActions??[],action]};s.ListRowDetails=rows;PostControlState(s);return a[0];});}
+    private void RegisterAccessor(string getter,string setter,Func<MobileListRowSnapshot,Value> read,Func<MobileListRowSnapshot,Value,MobileListRowSnapshot> write)
+    {_vm.RegisterNativeMethod("ListBox",getter,1,(_,a)=>read(RowDetails(State(a[0]))[ListRowIndex(State(a[0]),a[1].AsInt)]));
+    _vm.RegisterNativeMethod("ListBox",setter,2,(_,a)=>{var s=State(a[0]);var index=ListRowIndex(s,a[1].AsInt);var rows=RowDetails(s);rows[index]=write(rows[index],a[2]);s.ListRowDetails=rows;PostControlState(s);return Value.NothingValue;});}
     /// <summary>
     /// Each request bumps ScrollRevision, so a repeat request with the same direction still yields
     /// unequal content. Revision 3 becomes 4.
     /// </summary>
-    internal static MobileMarkdownContent RequestScroll(MobileMarkdownContent content,bool toEnd)=>content with { ScrollRevision=content.ScrollRevision+1, ScrollToEnd=toEnd };
-    private void RegisterMarkdownState(string name,Func<MobileMarkdownContent,Value> get,Func<MobileMarkdownContent,Value,MobileMarkdownContent> set)
+    internal static MobileMarkdownContent Reset(MobileMarkdownContent content,bool toEnd=false)=>content with { ScrollRevision=content.ScrollRevision+1, ScrollToEnd=toEnd };
+    private void Property(string name,Func<MobileMarkdownContent,Value> get,Func<MobileMarkdownContent,Value,MobileMarkdownContent> set)
     {_vm.RegisterNativeProperty(MarkdownViewerType,name,(_,args)=>get(State(args[0]).Markdown));
     _vm.RegisterNativePropertySetter(MarkdownViewerType,name,(_,args)=>{var s=State(args[0]);s.Markdown=set(s.Markdown,args[1]);PostControlState(s);return args[1];});}
-    private void RegisterMarkdownText(string property,string method,Func<string,string> convert)
+    private void NullaryFunction(string property,string method,Func<string,string> convert)
     {_vm.RegisterNativeProperty(MarkdownViewerType,property,(_,args)=>Value.Str(convert(State(args[0]).Markdown.Text)));
     _vm.RegisterNativeMethod(MarkdownViewerType,method,0,(_,args)=>Value.Str(convert(State(args[0]).Markdown.Text)));}
-    private void RegisterMarkdownAction(string method,Func<MobileMarkdownContent,MobileMarkdownContent> update)=>_vm.RegisterNativeMethod(MarkdownViewerType,method,0,(_,args)=>{var s=State(args[0]);s.Markdown=update(s.Markdown);PostControlState(s);return Value.NothingValue;});
+    private void Method(string method,Func<MobileMarkdownContent,MobileMarkdownContent> update)=>_vm.RegisterNativeMethod(MarkdownViewerType,method,0,(_,args)=>{var s=State(args[0]);s.Markdown=update(s.Markdown);PostControlState(s);return Value.NothingValue;});
     /// <summary>
     /// Size is checked after scaling, so 2048 at scale 2 gives 4096 and passes, while 2049 gives
     /// 4098 and fails. NaN, infinite, zero and negative sizes are rejected before that.
@@ -73,7 +76,7 @@ public sealed partial class MobileExecutionSession
     private static void AssignTreeExpansion(List<MobileTreeViewNodeState> nodes,ref(bool expanded,List<MobileTreeViewNodeState> changed) c)
     {foreach(var node in nodes){if(node.IsExpanded!=c.expanded){node.IsExpanded=c.expanded;if(node.Children.Count>0)c.changed.Add(node);}AssignTreeExpansion(node.Children,ref c);}}
 
-    private sealed class PageState(TelsarenInstance instance, Guid? sourceId)
+    private sealed partial class PageState(TelsarenInstance instance, Guid? sourceId)
     {
         public readonly TelsarenInstance Instance=instance; public readonly Guid Id=Guid.NewGuid(); public readonly Guid? SourceId=sourceId;
         public string Header=""; public string RestorationState="{}"; public bool RestorationEnabled; public bool Opened; public bool Active;

@@ -18,7 +18,7 @@ namespace Telsaren.StdLib.Mobile;
 
 public sealed partial class MobileExecutionSession
 {
-    readonly MobileDuplexAudioRuntime _duplexAudio = new(CreateGraphicsForPicture);
+    readonly MobileDuplexAudioRuntime _duplexAudio;
     const int MessageWatchdogMilliseconds = 500;
     MobileCheckpointService? _checkpoints;
     long _nextBinding;
@@ -62,7 +62,7 @@ public sealed partial class MobileExecutionSession
         foreach (var kind in Enum.GetValues<MobileNavigationKind>()) vm.RegisterNativeSharedProperty("MobileNavigationKind", kind.ToString(), (_, _) => Value.Int((long)kind));
         vm.RegisterBuiltInClass(new TelsarenClass("MobilePageTitleStyle") { IsAbstract = true, IsModule = true });
         foreach (var style in Enum.GetValues<MobilePageTitleStyle>()) vm.RegisterNativeSharedProperty("MobilePageTitleStyle", style.ToString(), (_, _) => Value.Int((long)style));
-        vm.RegisterNativeMethod("MobilePage", "Constructor", 0, (_, _) => Value.NothingValue);
+        vm.RegisterNativeMethod("MobilePage", "Constructor", 0, (_, a) => RegisterPage(a[0]));
         vm.RegisterNativeProperty("MobileApplication", "Tabs", (_, _) => _tabs);
         vm.RegisterNativeProperty("MobilePage", "Application", (_, _) => _app);
         vm.RegisterNativeProperty("MobilePage", "Navigation", (_, a) => Page(a[0]).Stack?.Navigator ?? Value.NothingValue);
@@ -93,8 +93,8 @@ public sealed partial class MobileExecutionSession
         vm.RegisterNativeProperty("MobileTabs", "IsNavigating", (_, _) => Value.Bool(_busy));
         vm.RegisterNativeMethod("MobileTabs", "Select", 1, (_, a) => NativeTask(() => Select(a[0].AsInt)));
         vm.RegisterNativeProperty("MobileNavigationEventArgs", "Kind", (_, a) => Value.Int((long)Args(a[0]).Kind));
-        vm.RegisterNativeProperty("MobileNavigationEventArgs", "SourcePage", (_, a) => Args(a[0]).Source);
-        vm.RegisterNativeProperty("MobileNavigationEventArgs", "DestinationPage", (_, a) => Args(a[0]).Destination);
+        vm.RegisterNativeProperty("MobileNavigationEventArgs", "SourcePage", (_, a) => { Args(a[0]); return a[0].AsObject.GetField("$source"); });
+        vm.RegisterNativeProperty("MobileNavigationEventArgs", "DestinationPage", (_, a) => { Args(a[0]); return a[0].AsObject.GetField("$destination"); });
         vm.RegisterNativeProperty("MobileNavigationEventArgs", "Cancel", (_, a) => Value.Bool(Args(a[0]).Cancel));
         vm.RegisterNativePropertySetter("MobileNavigationEventArgs", "Cancel", (_, a) => { Args(a[0]).Cancel = a[1].AsBool; return a[1]; });
         vm.RegisterNativeMethod("MobilePage", "OwnTimer", 1, (_, a) =>
@@ -125,14 +125,14 @@ public sealed partial class MobileExecutionSession
                 // Watchdog for the message: the task ends once the presentation acknowledges the
                 // message, or faults with a TimeoutException after MessageWatchdogMilliseconds
                 // (500 ms).
-                Begin(() => Task.Run(async () => { await ((Task)completion.Task).WaitAsync(TimeSpan.FromMilliseconds(MessageWatchdogMilliseconds)); }));
+                Begin(() => Task.Run(async () => { await ((Task)completion.Task).WaitAsync(TimeSpan.FromMilliseconds(MessageWatchdogMilliseconds)); return true; }));
                 surface = _presentation.Token;
                 // Falls back to the host message box when the presentation cannot show the
                 // message: the token is stale, a navigation is running, the session is disposed or
                 // closing, the host is detached, startup has not completed successfully, or the VM
                 // is not executing.
                 if (!_presentation.IsCurrent(surface) || _busy || _disposed || _closing || _host.Detached || !Ready.IsCompletedSuccessfully || !_vm.IsExecuting) { _host.MessageBox(request); return Value.NothingValue; }
-                PostMessageToPresentation(surface, request.Message, completion);
+                PostMessageToPresentation(surface.Value, request.Message, completion);
             }
             catch (ObjectDisposedException) { throw; }
             catch (InvalidOperationException) { completion.TrySetCanceled(); if (surface == null || !_presentation.IsCurrent(surface)) _host.MessageBox(request); return Value.NothingValue; }
@@ -174,7 +174,7 @@ public sealed partial class MobileExecutionSession
         _pendingTasks.Add(task);
         // A false result leaves the script task to be settled through HostCompletion. Any
         // exception rejects it, and the root is released however the operation ends.
-        Begin(async () => { try { if (await operation()) _vm.ResolveRuntimeTask(task, Value.NothingValue); else await ((Task)task.HostCompletion!).ConfigureAwait(false); } catch (Exception ex) { _vm.RejectRuntimeTask(task, ex); } finally { _pendingTasks.Remove(task); ownerRoot.Dispose(); } });
+        Begin(new Func<Task>(async () => { try { if (await operation()) _vm.ResolveRuntimeTask(task, Value.NothingValue); else await ((Task)task.HostCompletion!).ConfigureAwait(false); } catch (Exception ex) { _vm.RejectRuntimeTask(task, ex); } finally { _pendingTasks.Remove(task); ownerRoot.Dispose(); } })());
         return result;
     }
 
@@ -182,20 +182,20 @@ public sealed partial class MobileExecutionSession
     {
         _vm.RegisterNativeProperty("Canvas", "PreferredHeight", (_, a) => Value.Dbl(State(a[0]).CanvasPreferredHeight));
         // Resets the applied version and posts state only when the control is a Canvas.
-        _vm.RegisterNativePropertySetter("Canvas", "PreferredHeight", (_, a) => { var state = State(a[0]); state.CanvasPreferredHeight = a[1].AsDouble; state.VersionedControl.LastAppliedVersion = 0; if (state.Type == MobileLayoutControlType.Canvas) PostControlState(state); return a[1]; });
+        _vm.RegisterNativePropertySetter("Canvas", "PreferredHeight", (_, a) => { var state = State(a[0]); state.CanvasPreferredHeight = a[1].AsDouble; if (state.Type == MobileLayoutControlType.Canvas) PostControlState(state); return a[1]; });
         _vm.RegisterNativeProperty("Canvas", "Width", (_, a) => Value.Dbl(State(a[0]).CanvasWidth));
         _vm.RegisterNativeProperty("Canvas", "Height", (_, a) => Value.Dbl(State(a[0]).CanvasHeight));
         _vm.RegisterNativeProperty("Canvas", "ScaleFactor", (_, a) => Value.Dbl(State(a[0]).CanvasScale));
         _vm.RegisterNativeProperty("Canvas", "AllowFocus", (_, a) => Value.Bool(State(a[0]).CanvasAllowFocus));
-        _vm.RegisterNativePropertySetter("Canvas", "AllowFocus", (_, a) => { var state = State(a[0]); state.CanvasAllowFocus = a[1].AsBool; state.VersionedControl.LastAppliedVersion = 0; if (state.Type == MobileLayoutControlType.Canvas) PostControlState(state); return a[1]; });
+        _vm.RegisterNativePropertySetter("Canvas", "AllowFocus", (_, a) => { var state = State(a[0]); state.CanvasAllowFocus = a[1].AsBool; if (state.Type == MobileLayoutControlType.Canvas) PostControlState(state); return a[1]; });
         _vm.RegisterNativeProperty("Canvas", "AllowFocusRing", (_, a) => Value.Bool(State(a[0]).CanvasAllowFocusRing));
-        _vm.RegisterNativePropertySetter("Canvas", "AllowFocusRing", (_, a) => { var state = State(a[0]); state.CanvasAllowFocusRing = a[1].AsBool; state.VersionedControl.LastAppliedVersion = 0; if (state.Type == MobileLayoutControlType.Canvas) PostControlState(state); return a[1]; });
+        _vm.RegisterNativePropertySetter("Canvas", "AllowFocusRing", (_, a) => { var state = State(a[0]); state.CanvasAllowFocusRing = a[1].AsBool; if (state.Type == MobileLayoutControlType.Canvas) PostControlState(state); return a[1]; });
         _vm.RegisterNativeProperty("Canvas", "Backdrop", (_, a) => State(a[0]).CanvasBackdrop);
         // Only a Picture or Nothing is accepted. The new value is retained before the old one is
         // released, so assigning the same picture again never drops its native retain in between.
         _vm.RegisterNativePropertySetter("Canvas", "Backdrop", (_, a) => { if (!a[1].IsNothing && (!a[1].IsObject || !_vm.IsRuntimeTypeAssignableTo(a[1].AsObject.Class.Name, "Picture"))) throw new RuntimeError("Canvas.Backdrop requires a Picture or Nothing.", SourceLocation.None, ErrorCategory.Type); var state = State(a[0]); if (!a[1].IsNothing) _vm.RetainValueForNativeStorage(a[1]); if (!state.CanvasBackdrop.IsNothing) _vm.ReleaseValueFromNativeStorage(state.CanvasBackdrop); state.CanvasBackdrop = a[1]; ScheduleCanvasPaint(state); return a[1]; });
         _vm.RegisterNativeProperty("Canvas", "BackdropStretch", (_, a) => Value.Int((long)State(a[0]).CanvasBackdropStretch));
-        _vm.RegisterNativePropertySetter("Canvas", "BackdropStretch", (_, a) => { var state = State(a[0]); state.CanvasBackdropStretch = (MobileGraphicsStretch)a[1].AsInt; ScheduleCanvasPaint(state); return a[1]; });
+        _vm.RegisterNativePropertySetter("Canvas", "BackdropStretch", (_, a) => { var state = State(a[0]); state.CanvasBackdropStretch = (int)a[1].AsInt; ScheduleCanvasPaint(state); return a[1]; });
         _vm.RegisterNativeMethod("Canvas", "Refresh", 0, (_, a) => { RefreshCanvas(State(a[0])); return Value.NothingValue; });
         // The four-argument form repaints the whole canvas, the same as the plain Refresh.
         _vm.RegisterNativeMethod("Canvas", "Refresh", 4, (_, a) => { RefreshCanvas(State(a[0])); return Value.NothingValue; });
@@ -300,14 +300,14 @@ public sealed partial class MobileExecutionSession
         // is already scaled.
         var source = new SKRect(0, 0, backdrop.Raster.Bitmap.Width, backdrop.Raster.Bitmap.Height);
         SKRect destination;
-        if (state.CanvasBackdropStretch == MobileGraphicsStretch.Fill) destination = SKRect.Create(target.Width, target.Height);
-        else if (state.CanvasBackdropStretch == MobileGraphicsStretch.None) destination = SKRect.Create(0, 0, (float)backdrop.Width, (float)backdrop.Height);
+        if (state.CanvasBackdropStretch == (int)Stretch.Fill) destination = SKRect.Create(target.Width, target.Height);
+        else if (state.CanvasBackdropStretch == (int)Stretch.None) destination = SKRect.Create(0, 0, (float)backdrop.Width, (float)backdrop.Height);
         else
         {
             // Uniform example: a 300×200 canvas with a 600×600 picture gives Min(.5, .333) = .333,
             // so 200×200 at x = 50. UniformToFill takes .5, giving 300×300 at y = -50, cut by the
             // clip.
-            var factor = state.CanvasBackdropStretch == MobileGraphicsStretch.UniformToFill ? Math.Max(state.CanvasWidth / backdrop.Width, state.CanvasHeight / backdrop.Height) : Math.Min(state.CanvasWidth / backdrop.Width, state.CanvasHeight / backdrop.Height);
+            var factor = state.CanvasBackdropStretch == (int)Stretch.UniformToFill ? Math.Max(state.CanvasWidth / backdrop.Width, state.CanvasHeight / backdrop.Height) : Math.Min(state.CanvasWidth / backdrop.Width, state.CanvasHeight / backdrop.Height);
             var width = (float)(backdrop.Width * factor); var height = (float)(backdrop.Height * factor);
             destination = SKRect.Create((target.Width - width) / 2, (target.Height - height) / 2, width, height);
         }

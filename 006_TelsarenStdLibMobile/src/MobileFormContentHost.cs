@@ -12,7 +12,7 @@ using Telsaren.Mobile.Layout;
 namespace Telsaren.StdLib.Mobile;
 
 /// <summary>Native content bound to one exact rendered page setup.</summary>
-public sealed class MobileFormContentHost : ContentControl
+public sealed partial class MobileFormContentHost : ContentControl
 {
     private MobileAdaptiveContinuity? _continuity;
     private MobileLayoutRuntimeProjection? _projection;
@@ -186,6 +186,8 @@ public sealed class MobileFormContentHost : ContentControl
             // in these maps. DetachInput then unregisters only the survivors.
             _adapters[adapter.LayoutId] = adapter;
             _adaptersByControlId[adapter.ControlId] = adapter;
+            if (adapter is MobileMarkdownViewerView markdown)
+                markdown.LinkPressed += url => MarkdownLinkPressed?.Invoke(new(_inputPageId, adapter.ControlId, url));
             // These control types take touch themselves, so their router target is registered with
             // the third flag false. Slider and list box are additionally flagged for complex
             // touch.
@@ -995,16 +997,17 @@ public sealed class MobileFormContentHost : ContentControl
             return;
         // The current offset comes from the compact scroll in overflow mode, and otherwise from
         // the addressed group. A missing group counts as 0.
-        var current = arrangement.Arrangement == MobileLayoutArrangement.ScrollableOverflow
+        var current = arrangement.Arrangement == MobileLayoutArrangement.Compact
             ? arrangement.CompactActualScroll
             : update.Group == MobileLayoutGroupSlot.Primary
                 ? arrangement.Primary?.ActualScroll ?? 0
                 : arrangement.Secondary?.ActualScroll ?? 0;
         // Offsets are clamped at 0. The upper bound is left to continuity, and the offset read
         // back afterwards shows what was actually applied.
+        if (update.Pull is { } pull) ObservePull(pull, current);
         Scroll(update.Group, Math.Max(0, current + update.Delta));
         var applied = _continuity.LastResult;
-        var actual = applied?.Arrangement == MobileLayoutArrangement.ScrollableOverflow
+        var actual = applied?.Arrangement == MobileLayoutArrangement.Compact
             ? applied.CompactActualScroll
             : update.Group == MobileLayoutGroupSlot.Primary
                 ? applied?.Primary?.ActualScroll ?? 0
@@ -1048,7 +1051,7 @@ public sealed class MobileFormContentHost : ContentControl
     {
         var result = _continuity?.LastResult;
         return result is not null
-            && result.Arrangement == MobileLayoutArrangement.SideBySide
+            && result.Arrangement == MobileLayoutArrangement.Columns
             && result.Secondary?.Bounds is { } secondary
             && position.X >= secondary.X
             ? MobileLayoutGroupSlot.Secondary
@@ -1100,12 +1103,12 @@ public sealed class MobileFormContentHost : ContentControl
         var position = e.GetPosition(this).X;
         // Unlike GroupAt, the wheel checks both edges of the secondary group. Points past its
         // right edge scroll the primary group.
-        var group = result.Arrangement == MobileLayoutArrangement.SideBySide
+        var group = result.Arrangement == MobileLayoutArrangement.Columns
             && result.Secondary?.Bounds is { } secondary
             && position >= secondary.X && position < secondary.Right
                 ? MobileLayoutGroupSlot.Secondary
                 : MobileLayoutGroupSlot.Primary;
-        var current = result.Arrangement == MobileLayoutArrangement.ScrollableOverflow
+        var current = result.Arrangement == MobileLayoutArrangement.Compact
             ? result.CompactActualScroll
             : group == MobileLayoutGroupSlot.Primary
                 ? result.Primary?.ActualScroll ?? 0

@@ -1,10 +1,4 @@
 using Telsaren.Mobile.Layout;
-using Telsaren.Mobile.Auditions;
-using Telsaren.Mobile.Composition;
-using Telsaren.Mobile.Diagnostics;
-using Telsaren.Mobile.Observation;
-using Telsaren.Mobile.Runtime;
-using Telsaren.Mobile.VmWork;
 using Telsaren.Mobile;
 using Avalonia;
 using Avalonia.Media;
@@ -21,7 +15,6 @@ using System.Linq;
 using System.Text.Json;
 using Telsaren.Runtime;
 using Avalonia.Controls.Documents;
-using Telsaren.Runtime.Material;
 
 namespace Telsaren.StdLib.Mobile;
 
@@ -39,6 +32,8 @@ public sealed record MobileWindowGeometry(
     MobileInteractionMetrics Interaction)
 {
     public MobileLayoutRect? AvaloniaRootWindowFrame { get; init; }
+    /// <summary>Whether the top safe inset scrolls with the page content.</summary>
+    public bool TopFollowsScroll { get; init; }
 
     public MobileLayoutRect? TopNavigationBarFrame { get; init; }
 
@@ -141,6 +136,6 @@ public static class MobileWindowGeometryAdapter
         var attached = !reportedFloating && clipped.Length == 1 &&
             first.X <= visible.X + 2 && first.Right >= visible.Right - 2 &&
             first.Bottom >= visible.Bottom - 2;
-        return new MobileKeyboardState(attached ? MobileKeyboardClassification.Attached : MobileKeyboardClassification.Floating, clipped);
+        return new MobileKeyboardState(attached ? MobileKeyboardClassification.Docked : MobileKeyboardClassification.Local, clipped);
     }
 }

@@ -66,8 +66,8 @@ internal static class MobileSvgImages
 		// Built once. Each load receives its own clone.
 		SecureLoadOptions = new SvgDocumentLoadOptions
 		{
-			ProcessingMode = SvgProcessingMode.Secure,
-			ExternalResources = SvgExternalResourcePolicy.ResolveExternalUriRelativeToThisDocument,
+			ProcessingMode = SvgProcessingMode.SecureStatic,
+			ExternalResources = SvgExternalResourcePolicy.SameOrigin,
 			PreserveUnknownElements = false,
 			PreferSvg2Href = true // Do not let unprefixed SVG 1.1 href shadow SVG 2 href.
 		};

@@ -199,13 +199,13 @@ internal static class MobileGraphicsPrimitives
         // Vertical alignment reuses TextAlignment, so Left means top, Center means middle and
         // Right means bottom, within boundingHeight. With boundingHeight 100 and two lines of 20,
         // Center moves the top down by 30.
-        if (boundingHeight > 0 && state.VerticalTextAlignment != Avalonia.Media.TextAlignment.Left)
+        if (boundingHeight > 0 && state.VerticalTextAlignment != (int)Avalonia.Media.TextAlignment.Left)
         {
-            if (state.VerticalTextAlignment == Avalonia.Media.TextAlignment.Center)
+            if (state.VerticalTextAlignment == (int)Avalonia.Media.TextAlignment.Center)
             {
                 top += (boundingHeight - totalHeight) / 2d;
             }
-            else if (state.VerticalTextAlignment == Avalonia.Media.TextAlignment.Right)
+            else if (state.VerticalTextAlignment == (int)Avalonia.Media.TextAlignment.Right)
             {
                 top += boundingHeight - totalHeight;
             }
@@ -226,20 +226,20 @@ internal static class MobileGraphicsPrimitives
             var lineWidth = MeasureTextWidth(font, line, spacing, elementStarts.Length);
             if (wrapWidth > 0)
             {
-                if (state.TextAlignment == Avalonia.Media.TextAlignment.Center)
+                if (state.TextAlignment == (int)Avalonia.Media.TextAlignment.Center)
                 {
                     lineX += ((float)wrapWidth - lineWidth) / 2f;
                 }
-                else if (state.TextAlignment == Avalonia.Media.TextAlignment.Right)
+                else if (state.TextAlignment == (int)Avalonia.Media.TextAlignment.Right)
                 {
                     lineX += (float)wrapWidth - lineWidth;
                 }
             }
-            else if (state.TextAlignment == Avalonia.Media.TextAlignment.Center)
+            else if (state.TextAlignment == (int)Avalonia.Media.TextAlignment.Center)
             {
                 lineX -= lineWidth / 2f;
             }
-            else if (state.TextAlignment == Avalonia.Media.TextAlignment.Right)
+            else if (state.TextAlignment == (int)Avalonia.Media.TextAlignment.Right)
             {
                 lineX -= lineWidth;
             }

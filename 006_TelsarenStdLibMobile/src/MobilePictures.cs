@@ -1,11 +1,5 @@
 using Avalonia.Controls;
 using Telsaren.Mobile.Layout;
-using Telsaren.Mobile.Auditions;
-using Telsaren.Mobile.Composition;
-using Telsaren.Mobile.Diagnostics;
-using Telsaren.Mobile.Observation;
-using Telsaren.Mobile.Runtime;
-using Telsaren.Mobile.VmWork;
 using Telsaren.Mobile;
 
 namespace Telsaren.StdLib.Mobile;

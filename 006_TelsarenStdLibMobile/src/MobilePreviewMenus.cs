@@ -149,7 +149,7 @@ internal sealed class MobilePreviewMenus
         if (!_listedDevices.SequenceEqual(scenario.Devices ?? [])) RebuildDevices(scenario.Devices ?? []);
         foreach (var (id, item) in _nativeDevices) item.IsChecked = id == scenario.DevicePresetId;
         foreach (var (id, item) in _portableDevices) item.IsChecked = id == scenario.DevicePresetId;
-        var keyboardHeader = scenario.Environment.Keyboard.Classification == MobileKeyboardClassification.Hidden ? "Show Keyboard" : "Hide Keyboard";
+        var keyboardHeader = scenario.Environment.Keyboard.Classification == MobileKeyboardClassification.None ? "Show Keyboard" : "Hide Keyboard";
         _keyboard.Header = keyboardHeader;
         if (_portableKeyboard != null) _portableKeyboard.Header = keyboardHeader;
         _appearance.IsChecked = scenario.IsDarkMode;
@@ -228,9 +228,9 @@ internal sealed class MobilePreviewNavigationChrome : IMobileNavigationChrome, I
         // The bar column is fixed at 84 and the content takes the rest; placement only swaps which
         // side the bar is on.
         _layout.ColumnDefinitions = new ColumnDefinitions(
-            placement == MobileNavigationBarPlacement.Leading ? "84,*" : "*,84");
-        Grid.SetColumn(_content, placement == MobileNavigationBarPlacement.Leading ? 1 : 0);
-        Grid.SetColumn(_bar, placement == MobileNavigationBarPlacement.Leading ? 0 : 1);
+            placement == MobileNavigationBarPlacement.Left ? "84,*" : "*,84");
+        Grid.SetColumn(_content, placement == MobileNavigationBarPlacement.Left ? 1 : 0);
+        Grid.SetColumn(_bar, placement == MobileNavigationBarPlacement.Left ? 0 : 1);
         _outerDisplay = outerDisplay;
         _landscape = landscape;
         _bar.BackRequested = () => Send(MobileNavigationKind.Pop, 0, MobileNavigationRoute.AppBar);

@@ -6,7 +6,6 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Styling;
 using Avalonia.Threading;
-using Cupertino.Avalonia;
 using Cupertino.Controls;
 using Telsaren.Mobile.Layout;
 using Telsaren.VM.Hosting;
@@ -39,7 +38,7 @@ internal sealed class MobilePreviewScenarioPresentation
         var environment = scenario.Environment;
         // True for any placement other than Bottom, meaning a vertical side bar. The margin below
         // drops the inset on that side so the bar can fill it.
-        var barPlacement = scenario.NavigationBarPlacement != MobileNavigationBarPlacement.Bottom;
+        var barPlacement = scenario.NavigationBarPlacement != MobileNavigationBarPlacement.Horizontal;
         var rtl = environment.Direction == MobileLayoutDirection.RightToLeft;
         // Leading and trailing insets are converted to physical left and right. In right-to-left
         // mode, trailing is the left edge.
@@ -70,9 +69,9 @@ internal sealed class MobilePreviewScenarioPresentation
             _window.Height = Math.Max(160, Math.Min(environment.Viewport.Height, 800));
         }
         _content.Margin = new Thickness(
-            barPlacement && scenario.NavigationBarPlacement == MobileNavigationBarPlacement.Leading ? 0 : (rtl ? environment.SafeInsets.Trailing : environment.SafeInsets.Leading),
+            barPlacement && scenario.NavigationBarPlacement == MobileNavigationBarPlacement.Left ? 0 : (rtl ? environment.SafeInsets.Trailing : environment.SafeInsets.Leading),
             environment.SafeInsets.Top,
-            barPlacement && scenario.NavigationBarPlacement == MobileNavigationBarPlacement.Trailing ? 0 : (rtl ? environment.SafeInsets.Leading : environment.SafeInsets.Trailing),
+            barPlacement && scenario.NavigationBarPlacement == MobileNavigationBarPlacement.Right ? 0 : (rtl ? environment.SafeInsets.Leading : environment.SafeInsets.Trailing),
             environment.SafeInsets.Bottom);
         // The theme is set on both the application and the window so resources resolved from
         // either follow the scenario.
@@ -86,7 +85,7 @@ internal sealed class MobilePreviewScenarioPresentation
         _obstructions.Children.Clear();
         foreach (var exclusion in environment.SystemExclusions)
             AddObstruction(exclusion, false);
-        if (environment.Keyboard.Classification != MobileKeyboardClassification.Hidden)
+        if (environment.Keyboard.Classification != MobileKeyboardClassification.None)
         {
             foreach (var keyboard in environment.Keyboard.Rectangles)
                 AddObstruction(keyboard, true);

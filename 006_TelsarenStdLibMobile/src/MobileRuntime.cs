@@ -2,12 +2,6 @@ using SkiaSharp;
 using Svg.Model;
 using Svg.Skia;
 using Telsaren.Mobile.Layout;
-using Telsaren.Mobile.Auditions;
-using Telsaren.Mobile.Composition;
-using Telsaren.Mobile.Diagnostics;
-using Telsaren.Mobile.Observation;
-using Telsaren.Mobile.Runtime;
-using Telsaren.Mobile.VmWork;
 using Telsaren.Mobile;
 using Avalonia;
 using Avalonia.Controls;
@@ -15,8 +9,6 @@ using Avalonia.Media;
 using Avalonia.Threading;
 using System.Collections.Concurrent;
 using Telsaren.Runtime;
-using Telsaren.Runtime.Material;
-using Telsaren.Runtime.Cupertino;
 using AvaloniaApp = Avalonia.Application;
 
 namespace Telsaren.StdLib.Mobile;
@@ -29,11 +21,14 @@ public enum MobileVmWorkCategory
     ValueEvent,
     HighFrequencyValue,
     Activation,
-    Lifecycle
+    Lifecycle,
+    ContinuousGesture,
+    DiscreteGesture
 }
 
 /// <summary>
-/// Every result except Accepted and Coalesced means the work item was not queued.
+/// Every result except Accepted and Coalesced means the work item was not queued; AdmittedToFrontend
+/// means the presentation took the input itself, without the VM.
 /// </summary>
 public enum MobileEnqueueStatus
 {
@@ -41,5 +36,6 @@ public enum MobileEnqueueStatus
     Coalesced,
     RejectedStale,
     RejectedStopped,
-    Faulted
+    Faulted,
+    AdmittedToFrontend
 }

@@ -24,7 +24,11 @@ public sealed record MobileControlViewBinding(
     MobileControlVisualState State,
     double ImageMaximumHeight = 240,
     bool DesignerPlaceholder = false,
-    bool AuthoringSurface = false);
+    bool AuthoringSurface = false)
+{
+    /// <summary>The app's resources a MarkdownViewer loads its relative images from.</summary>
+    public IReadOnlyList<Telsaren.Mobile.Layout.MobileResource> MarkdownResources { get; init; } = [];
+}
 
 /// <summary>
 /// X and Y default to 0, so an activation made without a position reports the origin.

@@ -13,4 +13,8 @@ public sealed record MobileScrollUpdate(
     MobileLayoutGroupSlot Group,
     double Delta,
     bool Terminal,
-    MobileInputKind InputKind);
+    MobileInputKind InputKind)
+{
+    /// <summary>The touch pull of this step, for pull-to-refresh; null for other input.</summary>
+    public MobileScrollPull? Pull { get; init; }
+}

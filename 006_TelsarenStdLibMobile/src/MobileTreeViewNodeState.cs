@@ -18,6 +18,8 @@ public sealed class MobileTreeViewNodeState
     public MobileControlState? OwningTree;
 
     public bool NativeStorageReleased;
+    /// <summary>Set by the TreeViewNode constructor, which may run once.</summary>
+    public bool InitializedStorage;
     
     /// <summary>
     /// The roots are wrapped in a synthetic root with an empty Guid, empty text, collapsed state

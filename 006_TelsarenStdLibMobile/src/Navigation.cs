@@ -27,4 +27,5 @@ public sealed record MobileCheckpointPageData(
     Guid InstanceId,
     Guid SourceId,
     string Header,
-    string? State);
+    string? State,
+    Telsaren.Mobile.Layout.MobilePageTitleStyle TitleStyle = default);

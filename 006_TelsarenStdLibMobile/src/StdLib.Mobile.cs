@@ -13,6 +13,8 @@ using Telsaren.StdLib;
 
 namespace Telsaren.StdLib.Mobile;
 
+using VM = Telsaren.VM.VM;
+
 public sealed partial class MobileExecutionSession
 {
     private void RegisterPopupMenuRuntime(
@@ -35,7 +37,7 @@ public sealed partial class MobileExecutionSession
             {
                 var state = State(args[0]);
                 applySelection(state, Index(args[1], state.ListRowTags.Count));
-                PostControlState(state, measureMayChange: true);
+                PostControlState(state);
                 return args[1];
             });
             _vm.RegisterNativeProperty("PopupMenu", "SelectedRowText", (vm, args) =>
@@ -49,12 +51,12 @@ public sealed partial class MobileExecutionSession
             {
                 var state = State(args[0]);
                 var text = args[1].AsString;
-                state.ListRows.Add(text);
+                state.ListRows = [.. state.ListRows, text];
                 // Rows, tags and icons are parallel lists, so every add must push to all three to
                 // keep one index per row.
                 state.ListRowTags.Add(Value.NothingValue);
                 state.ListRowIcons.Add(Value.NothingValue);
-                PostControlState(state, measureMayChange: true);
+                PostControlState(state);
                 return args[0];
             });
             _vm.RegisterNativeMethod("PopupMenu", "AddSeparator", 0, (vm, args) =>
@@ -62,10 +64,10 @@ public sealed partial class MobileExecutionSession
                 var state = State(args[0]);
                 // A separator is stored as a row whose text is "-", and it gets tag and icon slots
                 // like any other row.
-                state.ListRows.Add("-");
+                state.ListRows = [.. state.ListRows, "-"];
                 state.ListRowTags.Add(Value.NothingValue);
                 state.ListRowIcons.Add(Value.NothingValue);
-                PostControlState(state, measureMayChange: true);
+                PostControlState(state);
                 return args[0];
             });
             _vm.RegisterNativeMethod("PopupMenu", "AddRowAt", 2, (vm, args) =>
@@ -74,13 +76,13 @@ public sealed partial class MobileExecutionSession
                 // The bound is one past the row count, so an index equal to the count appends at
                 // the end.
                 var index = Index(args[2], state.ListRowTags.Count + 1);
-                state.ListRows.Insert(index, args[1].AsString);
+                state.ListRows = [.. state.ListRows.Take(index), args[1].AsString, .. state.ListRows.Skip(index)];
                 state.ListRowTags.Insert(index, Value.NothingValue);
                 state.ListRowIcons.Insert(index, Value.NothingValue);
                 // The rows changed, so the current selection index is applied again together with
                 // the new rows.
                 applyRowsAndSelection(state, state.ListSelectedIndex);
-                PostControlState(state, measureMayChange: true);
+                PostControlState(state);
                 return args[0];
             });
             _vm.RegisterNativeMethod("PopupMenu", "RemoveRow", 1, (vm, args) =>
@@ -90,11 +92,11 @@ public sealed partial class MobileExecutionSession
                 // The tag is released before RemoveAt because ReleaseOwnedRowValues reads it by
                 // index. After removal the same index names the next row.
                 ReleaseOwnedRowValues(state, index);
-                state.ListRows.RemoveAt(index);
+                state.ListRows = state.ListRows.Where((_, i) => i != index).ToArray();
                 state.ListRowTags.RemoveAt(index);
                 state.ListRowIcons.RemoveAt(index);
                 applyRowsAndSelection(state, state.ListSelectedIndex);
-                PostControlState(state, measureMayChange: true);
+                PostControlState(state);
                 return args[0];
             });
             _vm.RegisterNativeMethod("PopupMenu", "RemoveAllRows", 0, (vm, args) =>
@@ -104,12 +106,12 @@ public sealed partial class MobileExecutionSession
                 // those values could never be released.
                 for (var index = 0; index < state.ListRows.Count; index++)
                     ReleaseOwnedRowValues(state, index);
-                state.ListRows.Clear();
+                state.ListRows = [];
                 state.ListRowTags.Clear();
                 state.ListRowIcons.Clear();
                 // -1 is the no-selection value once all rows are gone.
                 applyRowsAndSelection(state, -1);
-                PostControlState(state, measureMayChange: true);
+                PostControlState(state);
                 return args[0];
             });
             _vm.RegisterNativeMethod("PopupMenu", "RowTextAt", 1, (vm, args) =>
@@ -131,14 +133,16 @@ public sealed partial class MobileExecutionSession
                 return args[0];
             });
             _vm.RegisterNativeMethod("PopupMenu", "RowEnabled", 1, (vm, args) =>
-                Value.Bool(State(args[0]).ListRowEnabled[Index(args[1])]));
+                Value.Bool(RowDetails(State(args[0]))[Index(args[1])].Enabled));
             _vm.RegisterNativeMethod("PopupMenu", "SetRowEnabled", 2, (vm, args) =>
             {
                 var state = State(args[0]);
                 var index = Index(args[1]);
-                state.ListRowEnabled[index] = args[2].AsBool;
+                var rows = RowDetails(state);
+                rows[index] = rows[index] with { Enabled = args[2].AsBool };
+                state.ListRowDetails = rows;
                 applyRowsAndSelection(state, state.ListSelectedIndex);
-                PostControlState(state, measureMayChange: true);
+                PostControlState(state);
                 return args[0];
             });
             _vm.RegisterNativeMethod("PopupMenu", "SelectRowWithText", 1, (vm, args) =>
@@ -146,8 +150,8 @@ public sealed partial class MobileExecutionSession
                 var state = State(args[0]);
                 // IndexOf returns the first matching row. Text that is not found gives -1, which
                 // clears the selection.
-                applySelection(state, state.ListRows.IndexOf(args[1].AsString));
-                PostControlState(state, measureMayChange: true);
+                applySelection(state, state.ListRows.ToList().IndexOf(args[1].AsString));
+                PostControlState(state);
                 return args[0];
             });
             _vm.RegisterNativeMethod("PopupMenu", "SelectRowWithTag", 1, (vm, args) =>
@@ -163,7 +167,7 @@ public sealed partial class MobileExecutionSession
                         break;
                     }
                 applySelection(state, index);
-                PostControlState(state, measureMayChange: true);
+                PostControlState(state);
                 return args[0];
             });
         }
@@ -177,7 +181,7 @@ public sealed partial class MobileExecutionSession
             // at the maximum nesting rejects new children.
             void RequireNodeDepth(MobileTreeViewNodeState parent)
             {
-                if (MobileControlState.NodeDepth(parent.Depth) >= MobileControlState.TreeViewMaximumDepth)
+                if (NodeDepth(parent) >= MobileControlState.TreeViewMaximumDepth)
                     throw Error($"TreeView accepts at most {MobileControlState.TreeViewMaximumDepth} nested levels.");
             }
 
@@ -545,7 +549,7 @@ public sealed partial class MobileExecutionSession
             foreach (var root in tree.TreeRoots)
             {
                 if (root.NodeId == nodeId) return root;
-                if (FindNode(root, nodeId) is { } child) return child;
+                if (TreeFind(root, nodeId) is { } child) return child;
             }
             return null;
         }
@@ -705,7 +709,7 @@ public sealed partial class MobileExecutionSession
                 // A node that has since been removed is ignored instead of raising an error.
                 if (node == null) return;
                 ApplyNodeExpanded(node, expanded);
-            }, suppressNativeInputDispatch: false)]);
+            })]);
         }
 
         public MobileEnqueueStatus ObserveControlTreeNodePressed(Guid pageId, Guid controlId, Guid nodeId)
@@ -725,7 +729,7 @@ public sealed partial class MobileExecutionSession
                     nameof(MobileLayoutControlType.TreeView),
                     "NodePressed",
                     [Value.Obj(node.Owner)]));
-            }, suppressNativeInputDispatch: false)]);
+            })]);
         }
 
         /// <summary>
@@ -756,7 +760,7 @@ public sealed partial class MobileExecutionSession
             _ => "Default"
         };
 
-        private Value Create(MobileLayoutControlType type, Value instance)
+        private Value NewControl(MobileLayoutControlType type, Value instance)
         {
             if (!instance.IsObject) throw Error($"A {type} requires an instance.");
             var state = new MobileControlState
@@ -771,9 +775,9 @@ public sealed partial class MobileExecutionSession
                 var now = DateTime.Now;
                 state.TimeValue = new TimeSpan(now.Hour, now.Minute, 0);
             }
-            if (type == MobileLayoutControlType.SearchBar)
+            if (type == MobileLayoutControlType.SearchField)
                 state.PlaceholderText = "Search";
-            if (type == MobileLayoutControlType.DateTimePicker)
+            if (type == MobileLayoutControlType.DatePicker)
                 state.DateValue = DateTime.Today;
             if (type is MobileLayoutControlType.ListBox or MobileLayoutControlType.PopupMenu)
             {
@@ -928,17 +932,17 @@ public sealed partial class MobileExecutionSession
             else state.SliderValue = state.ClampSliderValue(state.SliderValue);
         }
 
-        private void RegisterMutableText(string typeName, string name,
+        private void RegisterProperty<T>(string typeName, string name,
             Func<MobileControlState, string> get,
             Action<MobileControlState, string> set)
         {
             // This getter is paired with the setter overload below, which converts the value to a
             // string before applying it.
             _vm.RegisterNativeProperty(typeName, name, (vm, args) => Value.Str(get(State(args[0]))));
-            RegisterMutableText(typeName, name, (state, value) => set(state, value.AsString));
+            RegisterPropertySetter(typeName, name, (state, value) => set(state, value.AsString));
         }
 
-        private void RegisterMutableText(string typeName, string name, Action<MobileControlState, Value> apply)
+        private void RegisterPropertySetter(string typeName, string name, Action<MobileControlState, Value> apply)
         {
             _vm.RegisterNativePropertySetter(typeName, name, (vm, args) =>
             {

@@ -71,12 +71,20 @@ public interface IMobileExecutionPresentation : IMobilePresentation, IDisposable
     /// Default of 1 means no display scaling for surfaces that do not override this.
     /// </summary>
     double LatestDisplayScale => 1d;
+
+    /// <summary>The clipboard of the window the presentation shows in; null when it has none.</summary>
+    Avalonia.Input.Platform.IClipboard? Clipboard => null;
+
+    void SetPageRefreshing(Guid pageId, MobileBindingToken binding, bool refreshing);
+
+    void OpenMarkdownLink(Guid pageId, Guid controlId, Uri uri);
 }
 
 public sealed record MobileRestoredPage(
     Guid SourceId,
     string? Header,
-    string? State
+    string? State,
+    Telsaren.Mobile.Layout.MobilePageTitleStyle? TitleStyle = null
 );
 
 public sealed record MobileRestoredStack(
