@@ -825,9 +825,9 @@ public sealed class MobileAvaloniaPresentation : IMobileExecutionPresentation
         // becomes a model request.
         if (_applying || _disposed) return;
         e.Cancel = true;
-        // Only pops are forwarded. Pushes and other native navigations stay cancelled, because
-        // only the model adds pages.
-        if (e.Kind != CupertinoNavigationKind.Pop) return;
+        // Only pops (a drag's or the back button's) are forwarded. Pushes and other native
+        // navigations stay cancelled, because only the model adds pages.
+        if (e.Kind is not (CupertinoNavigationKind.Pop or CupertinoNavigationKind.BackButton)) return;
         if (BackGesture.LiveToken == _backToken &&
             BackGesture.Phase == MobileBackPhase.Provisional)
             // Release transferred this surface transaction when it called

@@ -83,6 +83,8 @@ public sealed class MobileBootApplication : Application
                 _checkpoints = new MobileCheckpointService(host.Checkpoints, "session", _imageFingerprint);
                 _execution = new MobileExecutionSession(_session.Construction, host, _session, _checkpoints.Load());
                 _execution.EnableCheckpoints(_checkpoints!);
+                // A stored checkpoint that cannot be restored is reported; the app starts fresh.
+                if (_checkpoints.LastDiagnostic is { } note && note != "no checkpoint record") host.WriteOutput("mob.runtime.checkpoint: " + note + Environment.NewLine, true);
             }
             catch (Exception) { _session = new MobilePresentationSession(null); _execution = null; _checkpoints = null; }
             if (_execution is not null)
@@ -204,6 +206,9 @@ public sealed class MobileBootApplication : Application
         {
             EnvironmentRefreshRequested = RefreshFormEnvironments,
             NavigationRequested = execution.RequestNavigation,
+            ToolbarActionAdmitted = execution.AdmitToolbarAction,
+            PageRefreshAdmitted = execution.AdmitPageRefresh,
+            MarkdownLinkAdmitted = execution.ObserveMarkdownLink,
             GestureAdmitted = execution.AdmitGesture,
             PageToken = execution.PageInputToken,
             SystemBackRequested = execution.RequestSystemBack,

@@ -30,6 +30,7 @@ public static class MobileControlViewFactory
             "ImageViewer" => new MobileImageViewerView(binding),
             "Canvas" => new MobileCanvasView(binding),
             "Expander" => new MobileExpanderView(binding),
+            "MarkdownViewer" => new MobileMarkdownViewerView(binding),
             _ => throw new NotSupportedException(
                 $"The control type '{binding.TypeName}' has no production " +
                 "Mobile binding yet.")

@@ -34,5 +34,8 @@ partial class MobileDuplexAudioRuntime
         // frame's buffer.
         vm.RegisterNativeProperty(Capture, "PCM", (owner, args) =>
             owner.NativeExecution.CreateBytesCopy(_frames.GetValue(args[0].AsObject, MissingFrame).PCM)!.Value);
+        // The frame's bytes as TryQueuePlayback reads them.
+        vm.RegisterNativeProperty(Capture, "__audioFrame", (owner, args) =>
+            owner.NativeExecution.CreateBytesCopy(_frames.GetValue(args[0].AsObject, MissingFrame).PCM)!.Value);
     }
 }

@@ -405,6 +405,8 @@ public sealed partial class MobileExecutionSession
             // Lowering the limit also cuts the text already held in state, so Text never exceeds
             // the new maximum.
             state.Text = MobileTextFieldView.TruncateAtBoundary(state.Text, maximum);
+            // A bound text is what the app reads, so it is cut the same way.
+            if (state.TextBinding is { } binding) binding.Set(MobileTextFieldView.TruncateAtBoundary(binding.Value, maximum));
         });
         _vm.RegisterNativeProperty("TextField", "KeyboardType", (_, args) =>
             Value.Int((int)State(args[0]).KeyboardType));
@@ -488,6 +490,8 @@ public sealed partial class MobileExecutionSession
             state.MaximumCharactersAllowed = maximum;
             // As with TextField, the existing text is cut to the new limit.
             state.Text = MobileTextFieldView.TruncateAtBoundary(state.Text, maximum);
+            // A bound text is what the app reads, so it is cut the same way.
+            if (state.TextBinding is { } binding) binding.Set(MobileTextFieldView.TruncateAtBoundary(binding.Value, maximum));
         });
         _vm.RegisterNativeProperty("SearchField", "Text", (_, args) =>
             Value.Str(State(args[0]).TextBinding?.Value ?? State(args[0]).Text));
@@ -539,6 +543,8 @@ public sealed partial class MobileExecutionSession
             state.MaximumCharactersAllowed = maximum;
             // As with TextField, the existing text is cut to the new limit.
             state.Text = MobileTextFieldView.TruncateAtBoundary(state.Text, maximum);
+            // A bound text is what the app reads, so it is cut the same way.
+            if (state.TextBinding is { } binding) binding.Set(MobileTextFieldView.TruncateAtBoundary(binding.Value, maximum));
         });
         _vm.RegisterNativeMethod("SearchField", "Clear", 0, (_, args) =>
         {

@@ -549,6 +549,8 @@ namespace Telsaren.StdLib.Mobile
                 {
                     if (!PageInputTokenIsCurrent(pageId, token.Value) || !control.LiveForDelivery) return (false, -1);
                     if (rowId == null) return (true, -1);
+                    // Plain text rows (added without row details) are known to the view by index only.
+                    if (control.ListRowDetails.Count != control.ListRows.Count) return observedIndex >= 0 && observedIndex < control.ListRows.Count ? (true, observedIndex) : (false, -1);
                     for (int index = 0; index < control.ListRowDetails.Count; index++)
                     {
                         if (control.ListRowDetails[index].Id != rowId.Value) continue;

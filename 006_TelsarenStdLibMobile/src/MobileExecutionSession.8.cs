@@ -373,13 +373,13 @@ public sealed partial class MobileExecutionSession
         _vm.RegisterBuiltInClass(new TelsarenClass("Picture"));
         // The single-argument constructor always throws; a picture needs both dimensions.
         _vm.RegisterNativeMethod("Picture", "Constructor", 1, (_, args) => throw new RuntimeError("Picture(Width:, Height:) must be called with named or positional arguments.", Telsaren.Compiler.SourceLocation.None));
-        _vm.RegisterNativeMethod("Picture", "Constructor", 2, (_, args) => { ValidateImageSize(args[0].AsDouble, args[1].AsDouble, 1); return CreatePictureValue(MobilePictureCodec.Blank(args[0].AsDouble, args[1].AsDouble, 1)); });
+        _vm.RegisterNativeMethod("Picture", "Constructor", 2, (_, args) => { ValidateImageSize(args[1].AsDouble, args[2].AsDouble, 1); return CreatePictureValue(MobilePictureCodec.Blank(args[1].AsDouble, args[2].AsDouble, 1)); });
         _vm.RegisterNativeMethod("Picture", "Constructor", 3, (_, args) =>
         {
-            ValidateImageSize(args[0].AsDouble, args[1].AsDouble, args[2].AsDouble);
-            return CreatePictureValue(MobilePictureCodec.Blank(args[0].AsDouble, args[1].AsDouble, args[2].AsDouble));
+            ValidateImageSize(args[1].AsDouble, args[2].AsDouble, args[3].AsDouble);
+            return CreatePictureValue(MobilePictureCodec.Blank(args[1].AsDouble, args[2].AsDouble, args[3].AsDouble));
         });
-        _vm.RegisterNativeSharedMethod("Picture", "FromAsset", 1, (_, args) => CreatePictureFromAsset(args[0].AsString, 0));
+        _vm.RegisterNativeSharedMethod("Picture", "FromAsset", 1, (_, args) => CreatePictureFromAsset(args[0].AsString, 1));
         _vm.RegisterNativeSharedMethod("Picture", "FromAsset", 2, (_, args) => CreatePictureFromAsset(args[0].AsString, args[1].AsDouble));
         _vm.RegisterNativeSharedMethod("Picture", "FromBytes", 1, (_, args) =>
         {

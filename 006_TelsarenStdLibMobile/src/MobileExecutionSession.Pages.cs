@@ -134,12 +134,13 @@ public sealed partial class MobileExecutionSession
             await NavigationEvent(source, "NavigatedFrom", kind, source, destination);
             await NavigationEvent(destination, "NavigatedTo", kind, source, destination);
             if (kind == MobileNavigationKind.TabSwitch) await Fire(_tabs, "MobileTabs", "SelectionChanged");
-            CaptureOnOwner();
             return committed;
         }
         finally
         {
             _busy = false;
+            // Taken once the navigation is over: CaptureOnOwner skips a navigation in progress.
+            CaptureOnOwner();
             SetInteraction(_observed.Interactive);
             RequestReprojection();
         }
@@ -187,14 +188,14 @@ public sealed partial class MobileExecutionSession
     /// <summary>A time value (or a date-time, whose time of day counts) as a time of day.</summary>
     private static TimeSpan ExpectTime(Value value, string name) => value.Type switch
     {
-        TelsarenType.Time or TelsarenType.DateTime => new DateTime(value.AsInt).TimeOfDay,
+        TelsarenType.Time or TelsarenType.DateTime => value.AsDateTime.TimeOfDay,
         _ => throw new RuntimeError($"{name} requires a time.", SourceLocation.None, ErrorCategory.TypeMismatch)
     };
 
     /// <summary>A date value (or a date-time, whose date counts) as a date.</summary>
     private static DateTime ExpectDate(Value value, string name) => value.Type switch
     {
-        TelsarenType.Date or TelsarenType.DateTime => new DateTime(value.AsInt).Date,
+        TelsarenType.Date or TelsarenType.DateTime => value.AsDateTime.Date,
         _ => throw new RuntimeError($"{name} requires a date.", SourceLocation.None, ErrorCategory.TypeMismatch)
     };
 

@@ -91,7 +91,7 @@ public sealed partial class MobileExecutionSession
         vm.RegisterNativeProperty("MobileTabs", "Count", (_, _) => Value.Int(_stacks.Count));
         vm.RegisterNativeProperty("MobileTabs", "SelectedIndex", (_, _) => Value.Int(_selected));
         vm.RegisterNativeProperty("MobileTabs", "IsNavigating", (_, _) => Value.Bool(_busy));
-        vm.RegisterNativeMethod("MobileTabs", "Select", 1, (_, a) => NativeTask(() => Select(a[0].AsInt)));
+        vm.RegisterNativeMethod("MobileTabs", "Select", 1, (_, a) => NativeTask(() => Select(a[1].AsInt)));
         vm.RegisterNativeProperty("MobileNavigationEventArgs", "Kind", (_, a) => Value.Int((long)Args(a[0]).Kind));
         vm.RegisterNativeProperty("MobileNavigationEventArgs", "SourcePage", (_, a) => { Args(a[0]); return a[0].AsObject.GetField("$source"); });
         vm.RegisterNativeProperty("MobileNavigationEventArgs", "DestinationPage", (_, a) => { Args(a[0]); return a[0].AsObject.GetField("$destination"); });
@@ -106,6 +106,9 @@ public sealed partial class MobileExecutionSession
             if (a[1].AsObject.TryGetField("$ownerPage", out var existing) && !existing.IsNothing) throw new RuntimeError("This Timer is already owned by a page.", SourceLocation.None, ErrorCategory.Type);
             // Weak reference, so the owner table does not keep the page state alive.
             _timerOwners.Add(a[1].AsObject, new WeakReference<PageState>(Page(a[0])));
+            // The page's list of owned timers is what StopOwnedTimers stops when the page goes.
+            var owned = a[0].AsObject.GetField("$mobileOwnedTimers");
+            a[0].AsObject.Fields["$mobileOwnedTimers"] = _vm.CreateArray(owned.IsArray ? [.. owned.AsArray, a[1]] : [a[1]]);
             a[1].AsObject.Fields["$ownerPage"] = a[0]; return Value.NothingValue;
         });
         // Unowned timers, and timers whose page state is gone, start freely.

@@ -613,6 +613,7 @@ public sealed partial class MobileFormContentHost : ContentControl
                     continuity.ObserveFocus(null, null);
             };
         }
+        panel.SetSections(projection.Columns.Where(column => column.Section is not null).Select(column => (column.Id, column.Section!)));
         _panel = panel;
         // The panel goes in first and the dock second, so the Done bar draws above the form
         // content.
@@ -695,7 +696,7 @@ public sealed partial class MobileFormContentHost : ContentControl
             intrinsic,
             plan => reuseMeasurements
                 ? _lastHeights!
-                : (_lastHeights = MobileControlMeasurements.Heights(plan, _controls)),
+                : (_lastHeights = MobileControlMeasurements.Heights(plan, _controls, _panel)),
             focusWithinRow,
             propagate);
         // A result with the default arrangement is not applied to the panel.

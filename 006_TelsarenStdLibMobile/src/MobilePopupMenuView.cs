@@ -209,7 +209,7 @@ public sealed class MobilePopupMenuView : ComboBox, IMobileControlAdapter
                 _projectedDetails = state.ListRowDetails; _texts = state.ListRows;
                 // Plain text rows get fresh ids on each rebuild, so their ids are not stable
                 // across projections.
-                _rows = state.ListRowDetails ?? (state.ListRows ?? Array.Empty<string>()).Select(text => new MobileListRowSnapshot(Guid.NewGuid(), text, "", "", null, false, false, false, false, null, null, false, true, false)).ToArray();
+                _rows = (state.ListRowDetails is { Count: > 0 } details && details.Count == state.ListRows?.Count ? details : null) ?? (state.ListRows ?? Array.Empty<string>()).Select(text => new MobileListRowSnapshot(Guid.NewGuid(), text, "", "", null, false, false, false, false, null, null, false, true, false)).ToArray();
                 ItemsSource = _rows; SelectedIndex = ClampSelection(state.ListSelectedIndex);
                 _lastValidSelection = SelectedIndex;
             }

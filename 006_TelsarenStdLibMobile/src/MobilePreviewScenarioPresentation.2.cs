@@ -29,6 +29,21 @@ internal sealed class MobilePreviewScenarioPresentation
     internal Grid Screen { get; }
     internal MobileWindowGeometry Geometry { get; private set; }
 
+    /// <summary>
+    /// Moves the window's content into the screen grid, under the obstruction overlay, and
+    /// applies the initial scenario.
+    /// </summary>
+    internal MobilePreviewScenarioPresentation(Window window, MobilePreviewScenario scenario, Action refresh, Action<MobilePreviewScenario> navigationScenario)
+    {
+        _window = window; _refresh = refresh; _navigationScenario = navigationScenario;
+        _content = (Control)window.Content!;
+        window.Content = null;
+        _obstructions = new Canvas { IsHitTestVisible = false };
+        Screen = new Grid { Children = { _content, _obstructions } };
+        window.Content = Screen;
+        Apply(scenario);
+    }
+
     internal void Apply(MobilePreviewScenario scenario)
     {
         // Must run on the UI thread. Updates read from input are marshalled there by

@@ -10,7 +10,7 @@ namespace Telsaren.StdLib.Mobile;
 /// The marker of a grouped section: its header text above the rows and its footer text below,
 /// both in the small secondary style of grouped lists.
 /// </summary>
-public sealed class MobileSectionView : StackPanel
+public sealed class MobileSectionView : DockPanel
 {
     private readonly TextBlock _header;
     private readonly TextBlock _footer;
@@ -18,9 +18,13 @@ public sealed class MobileSectionView : StackPanel
     public MobileSectionView(MobileSectionText text)
     {
         Text = text;
-        Spacing = 6;
+        // The header sits at the top of the section's frame and the footer at its bottom, below the rows.
+        LastChildFill = false;
         _header = Caption(text.Header.ToUpperInvariant());
         _footer = Caption(text.Footer);
+        _footer.Margin = new Thickness(16, 6, 16, 0);
+        SetDock(_header, Dock.Top);
+        SetDock(_footer, Dock.Bottom);
         Children.Add(_header);
         Children.Add(_footer);
     }

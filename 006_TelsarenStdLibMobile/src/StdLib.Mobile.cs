@@ -187,7 +187,7 @@ public sealed partial class MobileExecutionSession
 
             _vm.RegisterNativeMethod("TreeViewNode", "Constructor", 1, (vm, args) =>
             {
-                var node = NodeState(args[0].AsObject);
+                var node = _treeViewNodes.GetValue(args[0].AsObject, owner => new MobileTreeViewNodeState { Owner = owner });
                 // Initialization is allowed once because each call retains the node's own
                 // instance. A repeated call would retain it again.
                 if (node.InitializedStorage) throw Error("TreeViewNode can be initialized once.");
@@ -198,7 +198,7 @@ public sealed partial class MobileExecutionSession
             });
             _vm.RegisterNativeMethod("TreeViewNode", "Constructor", 2, (vm, args) =>
             {
-                var node = NodeState(args[0].AsObject);
+                var node = _treeViewNodes.GetValue(args[0].AsObject, owner => new MobileTreeViewNodeState { Owner = owner });
                 if (node.InitializedStorage) throw Error("TreeViewNode can be initialized once.");
                 node.Text = args[1].AsString;
                 // The icon argument must be Nothing or an object whose runtime type is assignable

@@ -1,12 +1,17 @@
 // Stand-in for the Telsaren bytecode format. The stand-in's image app.objoc is UTF-8 JSON that
-// declares the app's metadata, classes with their fields, and modules of page factories; it holds
-// no statements. See the README for the format.
+// declares the app's metadata, classes with their fields (initial property values and method calls),
+// and modules of page factories; it holds no statements. See the README for the format.
+using System.Globalization;
 using System.Text.Json;
 using Telsaren.Compiler;
 
 namespace Telsaren.VM.Serialisation;
 
-internal sealed record ImageField(string Name, string Class, IReadOnlyList<(string Name, Value Value)> Properties);
+/// <summary>An initial value: a constant, or one made when the field is created (a shared method's result).</summary>
+internal delegate Value ImageValue(VM vm);
+/// <summary>A method called on a new field (or on what such a call returned), with its own nested calls.</summary>
+internal sealed record ImageCall(string Method, IReadOnlyList<ImageValue> Args, IReadOnlyList<ImageCall> Calls);
+internal sealed record ImageField(string Name, string Class, IReadOnlyList<(string Name, ImageValue Value)> Properties, IReadOnlyList<ImageCall> Calls);
 internal sealed record ImageClass(string Name, string Base, IReadOnlyList<ImageField> Fields);
 internal sealed record ImageMethod(string Name, string Constructs);
 internal sealed record ImageModule(string Name, IReadOnlyList<ImageMethod> Methods);
@@ -49,7 +54,26 @@ public static class BytecodeSerializer
     private static ImageField Field(JsonElement item) => new(
         Text(item, "name"),
         Text(item, "class"),
-        Members(item, "properties").Select(property => (property.Name, Scalar(property.Value, property.Name))).ToArray());
+        Members(item, "properties").Select(property => (property.Name, Initial(property.Value, property.Name))).ToArray(),
+        Calls(item));
+
+    private static ImageCall[] Calls(JsonElement item) => Items(item, "calls").Select(call => new ImageCall(
+        Text(call, "method"), Items(call, "args").Select(arg => Initial(arg, Text(call, "method"))).ToArray(), Calls(call))).ToArray();
+
+    /// <summary>A scalar, or an object: <c>{"date": "yyyy-mm-dd"}</c>, <c>{"time": "hh:mm:ss"}</c> or
+    /// <c>{"shared": "Class", "method": "Name", "args": [...]}</c>.</summary>
+    private static ImageValue Initial(JsonElement value, string name)
+    {
+        if (value.ValueKind != JsonValueKind.Object) { var scalar = Scalar(value, name); return _ => scalar; }
+        if (value.TryGetProperty("date", out _) && DateTime.TryParseExact(Text(value, "date"), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+        { var constant = Value.DateValue(date.Day, date.Month, date.Year); return _ => constant; }
+        if (value.TryGetProperty("time", out _) && TimeSpan.TryParseExact(Text(value, "time"), @"hh\:mm\:ss", CultureInfo.InvariantCulture, out var time))
+        { var constant = Value.TimeValue(time.Hours, time.Minutes, time.Seconds); return _ => constant; }
+        if (!value.TryGetProperty("shared", out _)) throw Refuse($"the initial value of '{name}' is not a date, a time or a shared call");
+        var (type, method) = (Text(value, "shared"), Text(value, "method"));
+        var args = Items(value, "args").Select(arg => Initial(arg, name)).ToArray();
+        return vm => vm.InvokeShared(type, method, args.Select(arg => arg(vm)).ToArray());
+    }
 
     private static Value Scalar(JsonElement value, string name) => value.ValueKind switch
     {

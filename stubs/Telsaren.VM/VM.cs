@@ -183,10 +183,23 @@ public sealed class VM : ITelsarenExecution
         {
             var setter = Find(_setters, type, property)
                 ?? throw new RuntimeError($"{type.Name} has no settable property '{property}' (field '{field.Name}').", SourceLocation.None, ErrorCategory.Type);
-            setter(this, [value, initial]);
+            setter(this, [value, initial(this)]);
         }
+        foreach (var call in field.Calls) Call(value, call);
         return value;
     }
+
+    private void Call(Value target, Serialisation.ImageCall call)
+    {
+        var result = InvokeByName(target, call.Method, call.Args.Select(arg => arg(this)).ToArray());
+        foreach (var nested in call.Calls) Call(result, nested);
+    }
+
+    /// <summary>Calls a shared method of a registered class, as <c>Picture.FromAsset("logo")</c> would.</summary>
+    internal Value InvokeShared(string className, string name, Value[] args) =>
+        RequireClass(className).TryGetSharedMethodByArityRange(name, args.Length, out var method)
+            ? InvokeMethod(method, Value.NothingValue, args)
+            : throw new RuntimeError($"{className} has no shared method '{name}' taking {args.Length} arguments.", SourceLocation.None, ErrorCategory.Type);
 
     public Value CreateArray(Value[] values) => Value.Array(new TelsarenArray(values));
 

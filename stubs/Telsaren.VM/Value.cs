@@ -64,6 +64,8 @@ public readonly struct Value : IEquatable<Value>
         _ => throw Mismatch("Double"),
     };
     public string AsString => Type == TelsarenType.String ? (string)_ref! : throw Mismatch("String");
+    /// <summary>A date, a time (on day one) or a date-time.</summary>
+    public DateTime AsDateTime => Type is TelsarenType.Date or TelsarenType.Time or TelsarenType.DateTime ? new DateTime(_bits) : throw Mismatch("Date");
     public long AsColour => Type is TelsarenType.Colour or TelsarenType.Int ? _bits : throw Mismatch("Colour");
     public TelsarenInstance AsObject => _ref as TelsarenInstance ?? throw Mismatch("object");
     public TelsarenArray AsArray => _ref as TelsarenArray ?? throw Mismatch("array");

@@ -130,6 +130,10 @@ public class CupertinoNavigationPage : TemplatedControl
             _content.PageTransition = animate && IsEffectivelyVisible ? _slide : null;
             _content.IsTransitionReversed = reversed;
             _content.Content = top;
+            // Out of the visual tree the transitioning control leaves its presenters as they are
+            // (it presents the new content once attached), so they let go of the old one here.
+            if (TopLevel.GetTopLevel(_content) is null)
+                foreach (var presenter in _content.GetTemplateChildren().OfType<ContentPresenter>()) presenter.Content = null;
         }
         _back!.IsVisible = CanGoBack;
         _back.Content = "\u2039 " + (_stack.Count > 1 ? _stack[^2].Title : _rootTitle);

@@ -1,0 +1,184 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Telsaren.VM;
+using Xunit;
+
+namespace Telsaren.StdLib.Mobile.Tests;
+
+// Every control type and page form of the gallery sample, booted from MobileBootApplication.
+public class GalleryTests
+{
+    [AvaloniaFact]
+    public void TextControlsShowTheImagesTextTakeTypingAndKeepTheLimit()
+    {
+        var gallery = GalleryBoot.Start();
+        Assert.Equal("Every text control", gallery.View<MobileLabelView>().Text);
+        var name = gallery.View<MobileTextFieldView>();
+        Assert.Equal(("Ada Lovelace", "Notes span\nseveral lines.", "engines"),
+            (name.Text, gallery.View<MobileTextAreaView>().Text, gallery.View<MobileSearchFieldView>().Text));
+
+        var notes = gallery.View<MobileTextAreaView>();
+        notes.Focus();
+        notes.CaretIndex = notes.Text!.Length;
+        gallery.Window.KeyTextInput(" More.");
+        name.Focus();
+        gallery.Window.KeyTextInput("!");
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal("Notes span\nseveral lines. More.", gallery.Property("Notes", "Text").AsString);
+        // MaximumCharactersAllowed is 12 and the field already holds 12.
+        Assert.Equal(("Ada Lovelace", "Ada Lovelace"), (name.Text, gallery.Property("Name", "Text").AsString));
+    }
+
+    [AvaloniaFact]
+    public void ValueControlsShowTheImagesValuesAndHandChangesToTheApp()
+    {
+        var gallery = GalleryBoot.Start();
+        gallery.Navigate("Select", _ => [Value.Int(1)], tabs: true);
+        var (wifi, volume, date, time, tint) = (gallery.View<MobileToggleSwitchView>(), gallery.View<MobileSliderView>(),
+            gallery.View<MobileDatePickerView>(), gallery.View<MobileTimePickerView>(), gallery.View<MobileColourPickerView>());
+        Assert.Equal((true, 30d, 65d, new DateTime(2026, 12, 13), new TimeSpan(7, 30, 0), 0xFF3366CCu),
+            (wifi.IsChecked, volume.Value, gallery.View<MobileProgressBarView>().Value, date.SelectedDate!.Value.Date, time.SelectedTime, tint.Color.ToUInt32()));
+
+        wifi.IsChecked = false;
+        volume.Value = 80;
+        date.SelectedDate = new DateTime(2027, 1, 2);
+        time.SelectedTime = new TimeSpan(21, 15, 0);
+        tint.Color = Avalonia.Media.Color.FromUInt32(0xFF00AA00);
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(("False", "80", new DateTime(2027, 1, 2), new TimeSpan(21, 15, 0), "&hFF00AA00"),
+            (gallery.Property("Wifi", "Checked").ToString(), gallery.Property("Volume", "Value").ToString(), gallery.Property("Day", "SelectedDate").AsDateTime.Date,
+             gallery.Property("Alarm", "SelectedTime").AsDateTime.TimeOfDay, gallery.Property("Tint", "SelectedColour").ToString()));
+    }
+
+    [AvaloniaFact]
+    public void CollectionsShowTheirItemsAndReportSelectionExpansionAndChoice()
+    {
+        var gallery = GalleryBoot.Start();
+        gallery.Navigate("Select", _ => [Value.Int(2)], tabs: true);
+        var (fruit, size, more) = (gallery.View<MobileListBoxView>(), gallery.View<MobilePopupMenuView>(), gallery.View<MobileExpanderView>());
+        string[] Texts(Visual view) => [.. Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(view).OfType<TextBlock>().Where(t => t.IsEffectivelyVisible).Select(t => t.Text ?? "")];
+        Assert.Equal(["Apple", "Banana", "Cherry"], Texts(fruit));
+        Assert.Equal(["Documents", "Pictures"], Texts(gallery.View<MobileTreeViewView>()));
+        Assert.Equal(["Small", "Medium", "Large"], size.Items.Cast<MobileListRowSnapshot>().Select(row => row.Text));
+
+        fruit.SelectedIndex = 1;
+        size.SelectedIndex = 2;
+        more.IsExpanded = true;
+        Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(gallery.View<MobileTreeViewView>()).OfType<TreeViewItem>().First().IsExpanded = true;
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(["Documents", "Letters", "Invoices", "Pictures"], Texts(gallery.View<MobileTreeViewView>()));
+        Assert.Equal(("1", "Banana", "2", "Large", "True"), (gallery.Property("Fruit", "SelectedRowIndex").ToString(), gallery.Property("Fruit", "SelectedRowText").ToString(),
+            gallery.Property("Size", "SelectedRowIndex").ToString(), gallery.Property("Size", "SelectedRowText").ToString(), gallery.Property("More", "Expanded").ToString()));
+        Assert.True(gallery.OnVm((vm, page) => vm.InvokeByName(page.GetField("Folders"), "RootNodeAt", [Value.Int(0)]).AsObject.GetProperty("IsExpanded").AsBool));
+
+        more.IsExpanded = false;
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal("False", gallery.Property("More", "Expanded").ToString());
+    }
+
+    [AvaloniaFact]
+    public void MediaShowsThePictureResourceSizesTheCanvasAndRendersMarkdownWhoseLinksReachTheApp()
+    {
+        var gallery = GalleryBoot.Start();
+        gallery.Navigate("Select", _ => [Value.Int(3)], tabs: true);
+        var links = gallery.Handle("Notes", "MarkdownViewer", "LinkPressed");
+        Assert.Equal(new Size(160, 96), gallery.View<MobileImageViewerView>().Source!.Size);
+        var canvas = gallery.View<MobileCanvasView>();
+        Assert.Equal((120d, canvas.Bounds.Width), (canvas.Bounds.Height, gallery.Property("Sketch", "Width").AsDouble));
+
+        var blocks = Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(gallery.View<MobileMarkdownViewerView>()).OfType<TextBlock>().ToDictionary(block => block, block => block.Inlines is { Count: > 0 } inlines ? inlines.Text : block.Text);
+        Assert.Contains(blocks, block => block.Value == "Gallery" && block.Key.FontSize > 20);
+        Assert.Contains(blocks, block => block.Value == "let code = 1");
+        Assert.Equal(2, blocks.Count(block => block.Value == "•"));
+        var link = blocks.Single(block => block.Value == "a link").Key;
+        gallery.Click(gallery.Centre(link, link.TextLayout.HitTestTextPosition(3).Center));
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(["https://example.com/gallery"], links);
+    }
+
+    [AvaloniaFact]
+    public void PageFormsShowLargeTitleToolbarSectionsFooterRowAndTwoColumns()
+    {
+        var gallery = GalleryBoot.Start();
+        Assert.Contains(gallery.Views<TextBlock>(), block => block.Text == "Text" && block.FontSize >= 30);
+        var pressed = gallery.Handle(null, "MobilePage", "ToolbarActionPressed");
+        var sync = gallery.Views<Button>().Single(button => Avalonia.Automation.AutomationProperties.GetName(button) == "Sync");
+        gallery.Click(gallery.Centre(sync));
+        Assert.Equal(["Sync"], pressed);
+
+        gallery.Navigate("Select", _ => [Value.Int(1)], tabs: true);
+        double Top(Visual view) => gallery.Centre(view, new Point(0, 0)).Y;
+        var sections = gallery.Views<MobileSectionView>().OrderBy(Top).ToList();
+        Assert.Equal(["Settings|Switch, slider and progress.", "Moments|A date, a time and a colour."], sections.Select(section => section.Text.Header + "|" + section.Text.Footer));
+        var footers = sections.Select(section => section.Children.OfType<TextBlock>().Last()).ToList();
+        Assert.True(Top(footers[0]) > Top(gallery.View<MobileProgressBarView>()) && Top(footers[1]) > Top(gallery.View<MobileColourPickerView>()));
+        // The footer row (Save) sits at the bottom of the form, below every section, whatever the content scrolls.
+        var save = gallery.Views<MobileButtonView>().Single(button => button.Content as string == "Save");
+        var form = gallery.View<MobileFormContentHost>();
+        Assert.InRange(Top(form) + form.Bounds.Height - (Top(save) + save.Bounds.Height), 0, 24);
+        Assert.True(Top(save) > Top(footers[1]) + footers[1].Bounds.Height);
+
+        var wide = GalleryBoot.Start(1000, 700);
+        wide.Navigate("Select", _ => [Value.Int(3)], tabs: true);
+        var (photo, notes) = (wide.View<MobileImageViewerView>(), wide.View<MobileMarkdownViewerView>());
+        Assert.True(wide.Centre(notes, new Point(0, 0)).X >= wide.Centre(photo, new Point(photo.Bounds.Width, 0)).X);
+    }
+
+    [AvaloniaFact]
+    public void BackButtonAndBackSwipeReturnFromAPushedPage()
+    {
+        var gallery = GalleryBoot.Start();
+        void Push() => gallery.Navigate("Push", vm =>
+        {
+            vm.TryGetGlobal("Pages", out var pages);
+            pages.AsClass.TryGetSharedMethodByArityRange("CreateDetailsPage", 0, out var create);
+            return [vm.InvokeMethod(create, pages, [])];
+        });
+        string Current() => gallery.OnVm((_, page) => page.Class.Name);
+
+        Push();
+        Assert.Equal("DetailsPage", Current());
+        Assert.Contains(gallery.Views<MobileLabelView>(), label => label.Text == "Pushed onto the stack");
+        gallery.Click(gallery.Centre(gallery.Views<Button>().Single(button => button.Content is string text && text.StartsWith('\u2039'))));
+        gallery.Presented();
+        Assert.Equal("TextPage", Current());
+
+        Push();
+        var y = gallery.Window.Bounds.Height / 2;
+        gallery.Window.MouseDown(new Point(2, y), MouseButton.Left);
+        for (var x = 10; x <= 300; x += 10) gallery.Window.MouseMove(new Point(x, y), RawInputModifiers.LeftMouseButton);
+        gallery.Window.MouseUp(new Point(300, y), MouseButton.Left);
+        gallery.Presented();
+        Assert.Equal("TextPage", Current());
+        Assert.DoesNotContain(gallery.Views<MobileLabelView>(), label => label.Text == "Pushed onto the stack");
+    }
+
+    [AvaloniaFact]
+    public void TextLimitCutsAtCharacterBoundariesKeepsTheTextAroundAnEditAndRefusesNegatives()
+    {
+        var gallery = GalleryBoot.Start();
+        var name = gallery.View<MobileTextFieldView>();
+        // The app's text is cut to 12 without splitting the emoji's surrogate pair.
+        gallery.Set("Name", "Text", Value.Str("Ada Lovelac\U0001F600!"));
+        Assert.Equal(("Ada Lovelac", "Ada Lovelac"), (gallery.Property("Name", "Text").AsString, name.Text));
+
+        // An edit past the limit keeps what was around it and shortens only what it inserted.
+        gallery.Set("Name", "Text", Value.Str("Ada"));
+        gallery.Wait(Task.CompletedTask);
+        name.Focus();
+        name.CaretIndex = 1;
+        gallery.Window.KeyTextInput("bcdefghijklmno");
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(("Abcdefghijda", "Abcdefghijda"), (name.Text, gallery.Property("Name", "Text").AsString));
+
+        // Lowering the limit cuts the held text; a negative limit is refused and changes nothing.
+        gallery.Set("Name", "MaximumCharactersAllowed", Value.Int(4));
+        Assert.Equal("Abcd", gallery.Property("Name", "Text").AsString);
+        var refused = Assert.Throws<RuntimeError>(() => gallery.Set("Name", "MaximumCharactersAllowed", Value.Int(-1)));
+        Assert.Contains("zero or a positive number", refused.Message);
+        Assert.Equal(4, gallery.Property("Name", "MaximumCharactersAllowed").AsInt);
+    }
+}
