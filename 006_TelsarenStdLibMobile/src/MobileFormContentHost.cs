@@ -699,6 +699,10 @@ public sealed partial class MobileFormContentHost : ContentControl
                 : (_lastHeights = MobileControlMeasurements.Heights(plan, _controls, _panel)),
             focusWithinRow,
             propagate);
+        // After a failed evaluation the content stays dirty, so the next environment retries the
+        // full measurement. It is set before the panel applies the result, so a control the apply
+        // shows or hides marks the content dirty again and is remeasured as it now stands.
+        _dirty = _continuity.LastFailure is not null;
         // A result with the default arrangement is not applied to the panel.
         if (result is not null
             && result.Arrangement != default(MobileLayoutArrangement))
@@ -708,9 +712,6 @@ public sealed partial class MobileFormContentHost : ContentControl
             _panel.Apply(result, _controls);
         }
         PositionAccessory(environment);
-        // After a failed evaluation the content stays dirty, so the next environment retries the
-        // full measurement.
-        _dirty = _continuity.LastFailure is not null;
         _appliedObservationRevision = _continuity.ObservationRevision;
         return result;
     }

@@ -73,6 +73,8 @@ public class GalleryTests
         Assert.Equal(("1", "Banana", "2", "Large", "True"), (gallery.Property("Fruit", "SelectedRowIndex").ToString(), gallery.Property("Fruit", "SelectedRowText").ToString(),
             gallery.Property("Size", "SelectedRowIndex").ToString(), gallery.Property("Size", "SelectedRowText").ToString(), gallery.Property("More", "Expanded").ToString()));
         Assert.True(gallery.OnVm((vm, page) => vm.InvokeByName(page.GetField("Folders"), "RootNodeAt", [Value.Int(0)]).AsObject.GetProperty("IsExpanded").AsBool));
+        var body = gallery.Views<MobileLabelView>().Single(label => label.Text == "Inside the expander");
+        Assert.True(body.Bounds.Height > 0 && body.Bounds.Top >= more.Bounds.Top + 44, $"the opened expander's body is {body.Bounds} under {more.Bounds}");
 
         more.IsExpanded = false;
         gallery.Wait(Task.CompletedTask);
