@@ -8,7 +8,7 @@ using Telsaren.Testing;
 
 namespace Telsaren.CompiledRuntime;
 
-public enum CompiledInstrumentation { Disabled, Coverage }
+public enum CompiledInstrumentation { Disabled }
 
 public sealed class CompiledOperationException(IReadOnlyList<CompilationError> errors)
 	: Exception(string.Join(Environment.NewLine, errors.Select(error => error.Message)))
@@ -112,7 +112,7 @@ public static class CompiledPublishCompiler
 	{
 		var sourceByFile = request.Sources.Where(File.Exists).ToDictionary(file => file, File.ReadAllText);
 		var result = MultiFileCompiler.Compile(request.Sources, sourceByFile, new Dictionary<string, List<NestedSourceSegment>>(),
-			request.BuiltInApiCatalog, CompilationOptions.ReleaseBuild with { Target = request.Target }, request.EventHandlerSources,
+			request.BuiltInApiCatalog, CompilationOptions.ReleaseBuild, request.EventHandlerSources,
 			request.WebLayoutDiagnostics);
 		if (result.Programme is null)
 		{

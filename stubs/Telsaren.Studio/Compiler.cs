@@ -10,7 +10,7 @@ public sealed record SourceMethod(string Name, int Line, int Column, IReadOnlyLi
 public sealed record SourceDeclaration(string Kind, string Name, string File, int Line, IReadOnlyList<SourceMethod> Methods);
 
 /// <summary>The declarations of a compilation that had no errors.</summary>
-public sealed record Programme(IReadOnlyList<SourceDeclaration> Declarations, CompilationOptions Options);
+public sealed record Programme(IReadOnlyList<SourceDeclaration> Declarations);
 
 public sealed record CompilationResult(IReadOnlyList<CompilationError> Errors, IReadOnlyList<CompilationError>? Warnings,
 	Programme? Programme);
@@ -119,6 +119,6 @@ public static class MultiFileCompiler
 		}
 
 		return new CompilationResult(errors, [.. webLayoutDiagnostics.Where(d => d.Severity == DiagnosticSeverity.Warning)],
-			errors.Count == 0 ? new Programme(declarations, compilationOptions) : null);
+			errors.Count == 0 ? new Programme(declarations) : null);
 	}
 }

@@ -11,7 +11,7 @@ public sealed record WebClientCompilation(bool Success, IReadOnlyList<Compilatio
 public sealed record WorkerGraph(bool Success, IReadOnlyList<CompilationError> Errors, IReadOnlyList<CompilationError> Warnings,
 	IReadOnlyList<DeploymentResource> Resources);
 
-public sealed record WebInstallationDeployment(string ProjectName, string EntryPage);
+public sealed record WebInstallationDeployment(string ProjectName);
 
 public sealed record WebInstallation(WebInstallationDeployment Deployment);
 
@@ -59,7 +59,7 @@ public static class WebInstallationDeploymentBuilder
 {
 	public static WebInstallation? TryBuild(TelsarenProject project) =>
 		project.Type == ProjectType.Web
-			? new WebInstallation(new WebInstallationDeployment(project.Name, project.BuildSettings.DefaultWebPage ?? "index"))
+			? new WebInstallation(new WebInstallationDeployment(project.Name))
 			: null;
 }
 

@@ -119,7 +119,7 @@ public static class SolutionReader
 
 		var solution = new TelsarenSolution
 		{
-			Name = entries[0].Fields[1], FilePath = Path.GetFullPath(path), ActiveProjectName = active, ApplicationProjectId = application
+			FilePath = Path.GetFullPath(path), ActiveProjectName = active, ApplicationProjectId = application
 		};
 		solution.Projects.AddRange(projects);
 		solution.SharedSources.AddRange(shared);

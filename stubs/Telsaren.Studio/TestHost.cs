@@ -21,7 +21,7 @@ public sealed class TestCompilationService
 	{
 		var sources = solution.GetCompilationSourcesWithMap(project, CompilationTarget.Tests);
 		var result = MultiFileCompiler.Compile(sources.Sources, sources.RawSourceByFile, sources.NestedSegments,
-			sources.BuiltInApiCatalog, CompilationOptions.ReleaseBuild with { Target = project.Type.ToCompilationTargetKind() },
+			sources.BuiltInApiCatalog, CompilationOptions.ReleaseBuild,
 			sources.EventHandlerSources, sources.WebLayoutDiagnostics);
 		var tests = new List<TestDescriptor>();
 		var bodies = new Dictionary<string, IReadOnlyList<string>>();
@@ -46,7 +46,7 @@ public sealed class TestCompilationService
 	}
 }
 
-public sealed record TestHostProcessSpec(string FileName, IReadOnlyList<string> Arguments);
+public sealed record TestHostProcessSpec(string FileName);
 
 public static class TestHostLocator
 {
@@ -54,7 +54,7 @@ public static class TestHostLocator
 	public static bool TryLocate(out TestHostProcessSpec spec, out string message)
 	{
 		var location = typeof(TestHostBroker).Assembly.Location;
-		spec = new TestHostProcessSpec(location, []);
+		spec = new TestHostProcessSpec(location);
 		var available = File.Exists(location);
 		message = available ? $"Telsaren Test Host: {location}" : "The Telsaren Test Host was not found.";
 		return available;

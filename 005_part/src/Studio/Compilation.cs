@@ -1,5 +1,3 @@
-using Telsaren.Studio.Services;
-
 namespace Telsaren.Compiler;
 
 public enum DiagnosticSeverity { Error, Warning }
@@ -10,12 +8,12 @@ public enum CompilationTargetKind { Cli, Desktop, Web, Worker, Mobile }
 
 public enum CompilationTargetOS { Windows, MacOS, Linux }
 
-public sealed record CompilationOptions(bool IsRelease)
+public sealed record CompilationOptions
 {
-	public CompilationTargetKind Target { get; init; } = CompilationTargetKind.Desktop;
-	public CompilationTargetOS TargetOS { get; init; } = BuildTargetInfo.GetLocalTargetOS();
+	public CompilationTargetKind Target { get; init; }
+	public CompilationTargetOS TargetOS { get; init; }
 
-	public static CompilationOptions ReleaseBuild => new(true);
+	public static CompilationOptions ReleaseBuild => new();
 }
 
 /// <summary>A diagnostic: the phase (or title) that reported it, the message and where it points.</summary>

@@ -1,6 +1,6 @@
 namespace Telsaren.Studio.Services.Licensing;
 
-public enum LicenseCondition { NotConfigured, NotActivated, Active, Expired, Disabled }
+public enum LicenseCondition { NotConfigured, Active }
 
 /// <summary>What the licence service last knew about this machine's licence.</summary>
 public sealed record LicenseState
@@ -42,10 +42,10 @@ public interface ILicenseService
 /// <summary>Proof, handed to the packaging engines, that licensed features may be used; only a usable state gives one.</summary>
 public sealed class LicensedFeatureAuthorisation
 {
-	private LicensedFeatureAuthorisation(LicenseState state) => State = state;
-
-	public LicenseState State { get; }
+	private LicensedFeatureAuthorisation()
+	{
+	}
 
 	public static LicensedFeatureAuthorisation? FromState(LicenseState state) =>
-		state.CanUseLicensedFeatures ? new LicensedFeatureAuthorisation(state) : null;
+		state.CanUseLicensedFeatures ? new LicensedFeatureAuthorisation() : null;
 }

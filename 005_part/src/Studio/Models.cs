@@ -56,7 +56,6 @@ public sealed class TelsarenProject
 
 public sealed class TelsarenSolution
 {
-	public required string Name { get; init; }
 	public required string FilePath { get; init; }
 	public string? ActiveProjectName { get; init; }
 	public string? ApplicationProjectId { get; init; }

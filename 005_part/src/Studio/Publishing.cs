@@ -117,7 +117,7 @@ public static class HostProjectLocator
 	}
 }
 
-public sealed record BundledHost(string Name, string Rid, string DirectoryPath);
+public sealed record BundledHost(string DirectoryPath);
 
 /// <summary>The runtime hosts installed with this tool, in hosts/&lt;host&gt;/&lt;rid&gt; beside it.</summary>
 public static class BundledHostLocator
@@ -129,6 +129,6 @@ public static class BundledHostLocator
 	private static BundledHost? Find(string name, string rid)
 	{
 		var folder = Path.Combine(AppContext.BaseDirectory, "hosts", name, rid);
-		return Directory.Exists(folder) ? new BundledHost(name, rid, folder) : null;
+		return Directory.Exists(folder) ? new BundledHost(folder) : null;
 	}
 }
