@@ -9,8 +9,9 @@ namespace Telsaren.Host.Mobile;
 /// <summary>
 /// Connects the Mobile Preview to the Studio's debugger over the local named pipe the Studio
 /// created (a Unix domain socket on Linux and macOS), carrying the debug protocol's frames: the
-/// preview sends output and its termination, the Studio sends configurationDone and stop. As host
-/// services it passes paths and checkpoints to the wrapped services and output to the Studio.
+/// preview sends output and its termination, the Studio sends configurationDone and stop. The
+/// session is 006's <see cref="MobileNativeDebugger"/> over the pipe: as host services it passes
+/// paths and checkpoints to the wrapped services and output to the Studio.
 /// </summary>
 internal sealed class MobilePreviewDebugger : IMobileHostServices, IDisposable
 {
@@ -18,24 +19,21 @@ internal sealed class MobilePreviewDebugger : IMobileHostServices, IDisposable
     private static readonly TimeSpan ConfigurationTimeout = TimeSpan.FromSeconds(15);
     private static readonly TimeSpan TerminationTimeout = TimeSpan.FromSeconds(5);
 
-    private readonly IMobileHostServices _host;
-    private readonly RemoteDebugger _debugger;
-    private readonly CancellationTokenSource _cancel = new();
-    private readonly TaskCompletionSource<MobileNativeTermination> _completion = new(TaskCreationOptions.RunContinuationsAsynchronously);
-    private MobileExecutionSession? _execution;
-    private int _stopped, _lost, _disposed;
+    private readonly NamedPipeClientStream _pipe;
+    private readonly MobileNativeDebugger _debugger;
+    private int _prepared;
 
     private MobilePreviewDebugger(IMobileHostServices host, NamedPipeClientStream pipe)
     {
-        _host = host;
-        _debugger = new RemoteDebugger(new PipeTransport(this, pipe));
+        _pipe = pipe;
+        _debugger = new MobileNativeDebugger(host, new PipeTransport(pipe), ConfigurationTimeout);
     }
 
     /// <summary>The end of the app's run; its exit code is 0 unless an error or a lost connection ended it.</summary>
-    public Task<MobileNativeTermination> Completion => _completion.Task;
-    public MobileStoragePaths Paths => _host.Paths;
-    public IMobileCheckpointStore Checkpoints => _host.Checkpoints;
-    public void WriteOutput(string text, bool isError) => _debugger.NotifyOutput(text, isError);
+    public Task<MobileNativeTermination> Completion => _debugger.Completion;
+    public MobileStoragePaths Paths => _debugger.Paths;
+    public IMobileCheckpointStore Checkpoints => _debugger.Checkpoints;
+    public void WriteOutput(string text, bool isError) => _debugger.WriteOutput(text, isError);
 
     public static MobilePreviewDebugger Connect(IMobileHostServices host, string pipeName)
     {
@@ -60,93 +58,33 @@ internal sealed class MobilePreviewDebugger : IMobileHostServices, IDisposable
         {
             int exitCode = runDesktopLifetime();
             // Closing the window ends the execution on its own thread, which then reports its end.
-            if (Volatile.Read(ref debugger._execution) is not null)
+            if (Volatile.Read(ref debugger._prepared) != 0)
                 await Task.WhenAny(debugger.Completion, Task.Delay(TerminationTimeout)).ConfigureAwait(false);
-            if (!debugger.Completion.IsCompleted) debugger._debugger.NotifyTerminated(exitCode, null);
+            // An app that never started (no manifest, or the window closed first) has no execution to report it.
+            if (!debugger.Completion.IsCompleted && debugger._pipe.IsConnected)
+                try { DebugProtocolSerializer.WriteMessage(debugger._pipe, new TerminatedEvent(exitCode, null)); } catch (IOException) { }
             return exitCode;
         }
     }
 
     /// <summary>Gives the execution the debugger, then waits for the Studio's initial configuration.</summary>
-    internal async Task PrepareAsync(MobileExecutionSession execution)
+    internal Task PrepareAsync(MobileExecutionSession execution)
     {
-        ObjectDisposedException.ThrowIf(Volatile.Read(ref _disposed) != 0, this);
-        if (Interlocked.CompareExchange(ref _execution, execution, null) is not null)
-            throw new InvalidOperationException("The Mobile Preview debugger owns exactly one execution.");
-        execution.SetDebuggerBeforeStart(_debugger);
-        _ = ObserveCompletionAsync(execution);
-        if (Volatile.Read(ref _stopped) != 0)
-        {
-            execution.Stop();
-            throw new IOException("mob.debug.session.lost: The Mobile Preview stopped before debugger configuration.");
-        }
-        bool configured = await Task.Run(() => _debugger.WaitForInitialConfiguration(ConfigurationTimeout, _cancel.Token));
-        if (!configured)
-        {
-            Volatile.Write(ref _lost, 1);
-            execution.Stop();
-            throw new IOException("mob.debug.start.failed: The Mobile Preview did not receive its initial breakpoint and watchpoint configuration.");
-        }
-    }
-
-    private async Task ObserveCompletionAsync(MobileExecutionSession execution)
-    {
-        string? error = null;
-        try { await execution.Completion; }
-        catch (Exception failure) { error = failure.Message; }
-        error ??= execution.TerminalDiagnostic ?? _debugger.CapturedError?.DiagnosticMessage;
-        if (Volatile.Read(ref _lost) != 0 && error is null) error = "mob.debug.session.lost: The Mobile Preview lost its debugger connection.";
-        var result = new MobileNativeTermination(error is null ? 0 : 1, error);
-        _debugger.NotifyTerminated(result.ExitCode, result.Error);
-        _completion.TrySetResult(result);
-    }
-
-    private void Stop(bool lost)
-    {
-        if (lost && Volatile.Read(ref _disposed) == 0) Volatile.Write(ref _lost, 1);
-        Volatile.Write(ref _stopped, 1);
-        Volatile.Read(ref _execution)?.Stop();
+        Volatile.Write(ref _prepared, 1);
+        return _debugger.PrepareAsync(execution);
     }
 
     public void Dispose()
     {
-        if (Interlocked.Exchange(ref _disposed, 1) != 0) return;
-        _cancel.Cancel();
-        Stop(lost: false);
         _debugger.Dispose();
-        _cancel.Dispose();
+        _pipe.Dispose();
     }
 
-    /// <summary>The pipe as the debugger's transport; a stop, an ended stream or a failure stops the execution.</summary>
-    private sealed class PipeTransport(MobilePreviewDebugger owner, NamedPipeClientStream pipe) : IDebugMessageTransport, IDisposable
+    /// <summary>The pipe as the stream 006's debugger reads the Studio's commands from and writes its events to.</summary>
+    private sealed class PipeTransport(NamedPipeClientStream pipe) : IDebugTransport
     {
         public bool IsConnected => pipe.IsConnected;
-
-        public DebugMessage? ReadMessage()
-        {
-            try
-            {
-                var message = DebugProtocolSerializer.ReadMessage(pipe);
-                if (message is null or StopCommand) owner.Stop(lost: message is null);
-                return message;
-            }
-            catch
-            {
-                owner.Stop(lost: true);
-                throw;
-            }
-        }
-
-        public void WriteMessage(DebugMessage message)
-        {
-            try { DebugProtocolSerializer.WriteMessage(pipe, message); }
-            catch
-            {
-                owner.Stop(lost: true);
-                throw;
-            }
-        }
-
+        public Stream Stream => pipe;
         public void Dispose() => pipe.Dispose();
     }
 }

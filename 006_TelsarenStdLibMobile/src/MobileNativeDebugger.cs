@@ -34,7 +34,7 @@ public sealed class MobileNativeDebugger : IMobileHostServices, IDisposable
     public MobileStoragePaths Paths => _host.Paths;
     public IMobileCheckpointStore Checkpoints => _host.Checkpoints;
 
-    private MobileNativeDebugger(IMobileHostServices host, AuthenticatedMobileDebugClientTransport transport, TimeSpan configurationTimeout)
+    internal MobileNativeDebugger(IMobileHostServices host, IDebugTransport transport, TimeSpan configurationTimeout)
     {
         _host = host;
         _configurationTimeout = configurationTimeout;
