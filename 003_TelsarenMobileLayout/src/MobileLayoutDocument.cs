@@ -667,8 +667,6 @@ public sealed partial class MobileLayoutDocument
     {
         var errors = new List<MobileLayoutValidationError>();
         var sizing = control.Sizing;
-        if (!Enum.IsDefined(sizing.WidthMode) || !Enum.IsDefined(sizing.HorizontalAlignment))
-            errors.Add(new("mob.layout.invalid-document", $"Control '{control.Name}' has an unknown width mode or alignment", control.Id));
         ValidateBounded(errors, $"control '{control.Name}' minimum width", sizing.MinimumWidth,
             MobileControlSizing.WidthMinimum, MobileControlSizing.WidthMaximum, control.Id);
         ValidateBounded(errors, $"control '{control.Name}' maximum width", sizing.MaximumWidth,
