@@ -170,7 +170,7 @@ public partial class CupertinoTheme
                 var presenter = new Avalonia.Controls.Presenters.ContentPresenter { Name = "PART_ContentPresenter" };
                 presenter.Bind(Avalonia.Controls.Presenters.ContentPresenter.ContentProperty, new TemplateBinding(ContentControl.ContentProperty));
                 presenter.Bind(Avalonia.Controls.Presenters.ContentPresenter.ContentTemplateProperty, new TemplateBinding(ContentControl.ContentTemplateProperty));
-                var ring = new Border { Name = "SelectionRing", BorderThickness = new Thickness(2), CornerRadius = new CornerRadius(8), Child = presenter };
+                var ring = new Border { BorderThickness = new Thickness(2), CornerRadius = new CornerRadius(8), Child = presenter };
                 ring.Bind(Border.PaddingProperty, new TemplateBinding(TemplatedControl.PaddingProperty));
                 ring.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty));
                 return ring.RegisterIn(scope, "SelectionRing");

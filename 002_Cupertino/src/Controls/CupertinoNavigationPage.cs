@@ -20,11 +20,9 @@ public enum CupertinoNavigationKind { Push, Pop, PopToRoot, BackButton }
 public enum CupertinoBackDragStage { Began, Changed, Ended }
 
 /// <summary>Raised before the stack changes; setting Cancel leaves the stack as it is.</summary>
-public sealed class CupertinoNavigatingEventArgs(CupertinoNavigationKind kind, string? route) : EventArgs
+public sealed class CupertinoNavigatingEventArgs(CupertinoNavigationKind kind) : EventArgs
 {
     public CupertinoNavigationKind Kind { get; } = kind;
-    /// <summary>The route of the entry being pushed or left.</summary>
-    public string? Route { get; } = route;
     public bool Cancel { get; set; }
 }
 
@@ -73,7 +71,7 @@ public class CupertinoNavigationPage : TemplatedControl
 
     public bool TryPush(string route, string title, Control content, bool animate = true)
     {
-        if (!Allowed(CupertinoNavigationKind.Push, route)) return false;
+        if (!Allowed(CupertinoNavigationKind.Push)) return false;
         _stack.Add(new CupertinoNavigationEntry(route, title ?? "", content));
         Show(animate, false);
         return true;
@@ -83,7 +81,7 @@ public class CupertinoNavigationPage : TemplatedControl
 
     public bool TryPopToRoot()
     {
-        if (!CanGoBack || !Allowed(CupertinoNavigationKind.PopToRoot, _stack[^1].Route)) return false;
+        if (!CanGoBack || !Allowed(CupertinoNavigationKind.PopToRoot)) return false;
         _stack.Clear();
         Show(false, true);
         return true;
@@ -106,15 +104,15 @@ public class CupertinoNavigationPage : TemplatedControl
 
     private bool Pop(CupertinoNavigationKind kind)
     {
-        if (!CanGoBack || !Allowed(kind, _stack[^1].Route)) return false;
+        if (!CanGoBack || !Allowed(kind)) return false;
         _stack.RemoveAt(_stack.Count - 1);
         Show(true, true);
         return true;
     }
 
-    private bool Allowed(CupertinoNavigationKind kind, string? route)
+    private bool Allowed(CupertinoNavigationKind kind)
     {
-        var args = new CupertinoNavigatingEventArgs(kind, route);
+        var args = new CupertinoNavigatingEventArgs(kind);
         Navigating?.Invoke(this, args);
         return !args.Cancel;
     }

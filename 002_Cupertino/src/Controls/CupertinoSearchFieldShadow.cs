@@ -28,9 +28,6 @@ public sealed class CupertinoSearchFieldShadow : Control
         IsHitTestVisible = false;
     }
 
-    public static bool GetIsAdornerEnabled(Control control) => control.GetValue(IsAdornerEnabledProperty);
-    public static void SetIsAdornerEnabled(Control control, bool value) => control.SetValue(IsAdornerEnabledProperty, value);
-
     public override void Render(DrawingContext context)
     {
         // Outer shadows are drawn outside the rectangle only, so the field itself stays uncovered.

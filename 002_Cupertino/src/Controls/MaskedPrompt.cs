@@ -22,9 +22,6 @@ public sealed class MaskedPrompt
         MaskedTextBox.MaskProperty.Changed.AddClassHandler<MaskedTextBox>((box, _) => Update(box));
     }
 
-    public static bool GetIsEnabled(TextBox box) => box.GetValue(IsEnabledProperty);
-    public static void SetIsEnabled(TextBox box, bool value) => box.SetValue(IsEnabledProperty, value);
-
     private static void Update(MaskedTextBox box) =>
-        box.Classes.Set("cupertino-prompt", GetIsEnabled(box) && box.MaskProvider is { AssignedEditPositionCount: 0 });
+        box.Classes.Set("cupertino-prompt", box.GetValue(IsEnabledProperty) && box.MaskProvider is { AssignedEditPositionCount: 0 });
 }
