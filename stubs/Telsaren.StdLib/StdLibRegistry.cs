@@ -1,5 +1,5 @@
-// Stand-in for the Telsaren core standard library: registers Application, Timer, FileSystemItem,
-// MemoryBlock and RuntimeException with the few members the mobile library relies on.
+// Stand-in for the Telsaren core standard library: registers Application, Timer, FileSystemItem
+// and MemoryBlock with the few members the mobile library relies on.
 using System.Runtime.CompilerServices;
 using System.Text;
 using Telsaren.Compiler;
@@ -18,13 +18,9 @@ public static class StdLibRegistry
         vm.RegisterBuiltInClass(application);
         vm.RegisterNativeSharedProperty("Application", "IsDarkMode", (v, _) => Value.Bool(v.IsDarkModeProvider?.Invoke() ?? false));
 
-        var exception = new TelsarenClass("RuntimeException");
-        exception.AddDeclaredField("Message", Value.Str(""));
-        vm.RegisterBuiltInClass(exception);
-
         TimerRuntime.Register(vm);
         FileSystemItemMethods.Register(vm);
-        MemoryBlockMethods.Register(vm);
+        vm.RegisterBuiltInClass(new TelsarenClass(HostClassNames.MemoryBlock));
     }
 }
 
@@ -39,7 +35,6 @@ internal static class TimerRuntime
         var timer = new TelsarenClass(HostClassNames.Timer);
         timer.DeclareEvent("Action");
         vm.RegisterBuiltInClass(timer);
-        vm.RegisterNativeProperty(HostClassNames.Timer, "Period", (_, a) => Value.Int(Of(a[0]).Period));
         vm.RegisterNativePropertySetter(HostClassNames.Timer, "Period", (_, a) =>
         {
             Of(a[0]).Period = a[1].AsInt > 0 ? a[1].AsInt : throw new RuntimeError("Timer.Period must be positive.", SourceLocation.None, ErrorCategory.Runtime);
@@ -87,9 +82,6 @@ public static class FileSystemItemMethods
         return item;
     }
 
-    /// <summary>The folder that imported documents are copied into.</summary>
-    public static string MobileImportRoot() => Path.Combine(Path.GetTempPath(), "telsaren-mobile-imports");
-
     internal static void Register(VM.VM vm)
     {
         var type = new TelsarenClass(Type);
@@ -97,9 +89,6 @@ public static class FileSystemItemMethods
         vm.RegisterBuiltInClass(type);
         vm.RegisterNativeMethod(Type, "Constructor", 1, (_, a) => { a[0].AsObject.SetField("$path", Value.Str(a[1].AsString)); return a[0]; });
         vm.RegisterNativeProperty(Type, "Path", (_, a) => Value.Str(PathOf(a[0])));
-        vm.RegisterNativeProperty(Type, "Name", (_, a) => Value.Str(Path.GetFileName(Path.TrimEndingDirectorySeparator(PathOf(a[0])))));
-        vm.RegisterNativeProperty(Type, "Exists", (_, a) => Value.Bool(File.Exists(PathOf(a[0])) || Directory.Exists(PathOf(a[0]))));
-        vm.RegisterNativeProperty(Type, "IsFolder", (_, a) => Value.Bool(Directory.Exists(PathOf(a[0]))));
         vm.RegisterNativeMethod(Type, "ReadAllText", 0, (_, a) =>
         {
             try { return Value.Str(File.ReadAllText(PathOf(a[0]), Encoding.UTF8)); }
@@ -118,8 +107,7 @@ public static class MemoryBlockMethods
     public static Value CreateInstance(VM.VM vm, byte[] bytes, bool adopt, bool littleEndian)
     {
         var block = vm.CreateBuiltInInstanceForHost(HostClassNames.MemoryBlock);
-        Store(block, adopt ? bytes : [.. bytes]);
-        block.AsObject.SetField("LittleEndian", Value.Bool(littleEndian));
+        block.AsObject.SetField(HostClassNames.BytesField, Value.Bytes(adopt ? bytes : [.. bytes]));
         return block;
     }
 
@@ -128,19 +116,4 @@ public static class MemoryBlockMethods
     public static byte[] GetBytes(Value value) => IsMemoryBlock(value)
         ? value.AsByteArray()
         : throw new RuntimeError("Expected a MemoryBlock.", SourceLocation.None, ErrorCategory.TypeMismatch);
-
-    private static void Store(Value block, byte[] bytes) => block.AsObject.SetField(HostClassNames.BytesField, Value.Bytes(bytes));
-
-    internal static void Register(VM.VM vm)
-    {
-        var type = new TelsarenClass(HostClassNames.MemoryBlock);
-        type.AddDeclaredField("LittleEndian", Value.Bool(true));
-        vm.RegisterBuiltInClass(type);
-        vm.RegisterNativeMethod(HostClassNames.MemoryBlock, "Constructor", 1, (_, a) =>
-        {
-            Store(a[0], new byte[a[1].AsInt >= 0 ? a[1].AsInt : throw new RuntimeError("MemoryBlock size must not be negative.", SourceLocation.None, ErrorCategory.Runtime)]);
-            return a[0];
-        });
-        vm.RegisterNativeProperty(HostClassNames.MemoryBlock, "Size", (_, a) => Value.Int(a[0].AsByteArray().Length));
-    }
 }

@@ -12,8 +12,6 @@ namespace Telsaren.DebugProtocol;
 [JsonDerivedType(typeof(StopCommand), "stop")]
 [JsonDerivedType(typeof(OutputEvent), "output")]
 [JsonDerivedType(typeof(TerminatedEvent), "terminated")]
-[JsonDerivedType(typeof(PausedEvent), "paused")]
-[JsonDerivedType(typeof(ResumedEvent), "resumed")]
 public abstract record DebugMessage;
 
 /// <summary>The app's first message: who it is, and proof that it holds the launch secret.</summary>
@@ -23,6 +21,7 @@ public sealed record ConfigurationDoneCommand : DebugMessage;
 public sealed record StopCommand : DebugMessage;
 public sealed record OutputEvent(string Text, bool IsError) : DebugMessage;
 public sealed record TerminatedEvent(int ExitCode, string? Error) : DebugMessage;
+/// <summary>Pause and resume events: the stand-in never pauses, so it never sends them.</summary>
 public sealed record PausedEvent : DebugMessage;
 public sealed record ResumedEvent : DebugMessage;
 

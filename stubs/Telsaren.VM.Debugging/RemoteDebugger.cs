@@ -22,7 +22,6 @@ public sealed class AuthenticatedMobileDebugClientTransport(string host, int por
     : IDebugTransport
 {
     private TcpClient? _client;
-    private bool _disposed;
 
     /// <summary>The pin the tooling's certificate should match; the plain-TCP stand-in does not check it.</summary>
     public string CertificatePin { get; } = certificatePin;
@@ -31,7 +30,6 @@ public sealed class AuthenticatedMobileDebugClientTransport(string host, int por
 
     public void Connect(int timeoutMilliseconds)
     {
-        ObjectDisposedException.ThrowIf(_disposed, this);
         _client = new TcpClient { NoDelay = true };
         if (!_client.ConnectAsync(host, port).Wait(timeoutMilliseconds))
             throw new TimeoutException($"The debugger at {host}:{port} did not answer within {timeoutMilliseconds} ms.");
@@ -39,27 +37,21 @@ public sealed class AuthenticatedMobileDebugClientTransport(string host, int por
         DebugProtocolSerializer.WriteMessage(Stream, new ClientHello(identity.SessionKey, identity.TelsarenVersion, identity.BundleIdentifier, identity.BytecodeSha256, proof));
     }
 
-    public void Dispose()
-    {
-        _disposed = true;
-        _client?.Dispose();
-    }
+    public void Dispose() => _client?.Dispose();
 }
 
 /// <summary>The VM's debugger: reads the tooling's commands on its own thread and reports the run.</summary>
 public sealed class RemoteDebugger : IDebugger, IDisposable
 {
     private readonly IDebugMessageTransport _transport;
-    private readonly bool _ownsTransport;
     private readonly ManualResetEventSlim _configured = new();
     private readonly object _writeGate = new();
     private volatile bool _disposed;
 
-    /// <param name="ownsTransport">Whether disposing the debugger disposes the transport.</param>
-    public RemoteDebugger(IDebugMessageTransport transport, bool ownsTransport = true)
+    /// <param name="ownsTransport">Ignored: the one caller keeps its transport (false), so the debugger never closes it.</param>
+    public RemoteDebugger(IDebugMessageTransport transport, bool ownsTransport)
     {
         _transport = transport;
-        _ownsTransport = ownsTransport;
         new Thread(ReadCommands) { IsBackground = true, Name = "Telsaren debugger" }.Start();
     }
 
@@ -96,10 +88,5 @@ public sealed class RemoteDebugger : IDebugger, IDisposable
         catch (Exception error) when (error is IOException or ObjectDisposedException or InvalidOperationException or InvalidDataException or System.Text.Json.JsonException) { }
     }
 
-    public void Dispose()
-    {
-        if (_disposed) return;
-        _disposed = true;
-        if (_ownsTransport) (_transport as IDisposable)?.Dispose();
-    }
+    public void Dispose() => _disposed = true;
 }

@@ -22,9 +22,9 @@ public sealed class NativeExecution
     private readonly VM _vm;
     internal NativeExecution(VM vm) => _vm = vm;
 
-    /// <summary>Starts an operation that keeps <paramref name="roots"/> alive until it settles.</summary>
+    /// <summary>Starts an operation; the stand-in has no collector, so <paramref name="roots"/> need no rooting.</summary>
     public IExecutionNativeOperation BeginNativeOperation(ReadOnlySpan<Value> roots = default, Action? completed = null) =>
-        new Operation(_vm, roots.ToArray(), completed);
+        new Operation(_vm, completed);
 
     public Value CreateCompletedTask(Value result = default)
     {
@@ -50,16 +50,13 @@ public sealed class NativeExecution
     private sealed class Operation : IExecutionNativeOperation
     {
         private readonly VM _vm;
-        private readonly Value[] _roots;
         private readonly Action? _completed;
         private readonly TelsarenTask _task = new();
         private int _settled;
 
-        public Operation(VM vm, Value[] roots, Action? completed)
+        public Operation(VM vm, Action? completed)
         {
-            (_vm, _roots, _completed) = (vm, roots, completed);
-            foreach (var root in roots) vm.RetainValueForNativeStorage(root);
-            vm.RegisterPendingAsyncOp();
+            (_vm, _completed) = (vm, completed);
             BorrowedTask = Value.Task(_task);
         }
 
@@ -79,17 +76,12 @@ public sealed class NativeExecution
 
         private void Post(Action settle) => _vm.EnqueueCallback(_ => Settle(settle));
 
-        /// <summary>Only the first outcome counts; the roots and the pending count go with it.</summary>
+        /// <summary>Only the first outcome counts.</summary>
         private void Settle(Action settle)
         {
             if (Interlocked.Exchange(ref _settled, 1) != 0) return;
             try { settle(); }
-            finally
-            {
-                foreach (var root in _roots) _vm.ReleaseValueFromNativeStorage(root);
-                _vm.CompletePendingAsyncOp();
-                _completed?.Invoke();
-            }
+            finally { _completed?.Invoke(); }
         }
     }
 }

@@ -17,13 +17,8 @@ public delegate Value NativeFn(VM vm, Value[] args);
 public class RuntimeError : Exception
 {
     public RuntimeError(string message) : this(message, SourceLocation.None) { }
-    public RuntimeError(string message, SourceLocation location, ErrorCategory category = ErrorCategory.Runtime) : base(message)
-    {
-        Location = location;
-        Category = category;
-    }
+    public RuntimeError(string message, SourceLocation location, ErrorCategory category = ErrorCategory.Runtime) : base(message) => Category = category;
 
-    public SourceLocation Location { get; }
     public ErrorCategory Category { get; }
     public string DiagnosticMessage => $"{Category} error: {Message}";
 }
@@ -46,14 +41,6 @@ public static class HostClassNames
     public const string Timer = "Timer";
     internal const string MemoryBlock = "MemoryBlock";
     internal const string BytesField = "$bytes";
-}
-
-public readonly struct TelsarenTime(int hours, int minutes, int seconds)
-{
-    public int Hours { get; } = hours;
-    public int Minutes { get; } = minutes;
-    public int Seconds { get; } = seconds;
-    public static implicit operator TimeSpan(TelsarenTime time) => new(time.Hours, time.Minutes, time.Seconds);
 }
 
 /// <summary>A method body. The stand-in's bodies are a native function, a construction of one
@@ -113,9 +100,9 @@ public sealed class TelsarenClass(string name, TelsarenClass? superclass = null)
 /// <summary>An object: its class and a field table holding the declared fields and event handlers.</summary>
 public sealed class TelsarenInstance : TelsarenObject
 {
-    private readonly VM? _vm;
+    private readonly VM _vm;
 
-    internal TelsarenInstance(TelsarenClass type, VM? vm) : base(type)
+    internal TelsarenInstance(TelsarenClass type, VM vm) : base(type)
     {
         _vm = vm;
         foreach (var owner in type.Chain().Reverse())
@@ -138,14 +125,14 @@ public sealed class TelsarenInstance : TelsarenObject
     {
         Fields[name] = value;
         if (name.StartsWith("$event:", StringComparison.Ordinal))
-            _vm?.OnEventHandlersChanged(this, name, value.IsArray ? value.AsArray.Count : 0);
+            _vm.OnEventHandlersChanged(this, name, value.IsArray ? value.AsArray.Count : 0);
     }
 
     /// <summary>A field, or else a native property of the class.</summary>
     public Value GetProperty(string name)
     {
         if (Fields.TryGetValue(name, out var value)) return value;
-        if (_vm?.FindGetter(Class, name) is { } getter) return getter(_vm, [Value.Obj(this)]);
+        if (_vm.FindGetter(Class, name) is { } getter) return getter(_vm, [Value.Obj(this)]);
         throw new RuntimeError($"{Class.Name} has no property '{name}'.", SourceLocation.None, ErrorCategory.Type);
     }
 }

@@ -30,11 +30,9 @@ public sealed class VM : ITelsarenExecution
     private readonly ConcurrentQueue<(Action<VM> Callback, bool Lifecycle)> _callbacks = new();
     private readonly List<(Action<VM> Callback, bool Lifecycle)> _deferred = [];
     private readonly AutoResetEvent _wake = new(false);
-    private readonly Dictionary<object, int> _retained = new(ReferenceEqualityComparer.Instance);
     private volatile Thread? _thread;
     private volatile bool _stopRequested;
     private bool _schedulerSuspended;
-    private int _pendingAsyncOps;
     private TelsarenInstance? _application;
 
     public VM() => NativeExecution = new NativeExecution(this);
@@ -59,7 +57,6 @@ public sealed class VM : ITelsarenExecution
     public bool IsStopRequested => _stopRequested;
     public bool IsOnVmThread => Thread.CurrentThread == _thread;
     internal bool ForegroundTimersSuspended { get; private set; }
-    internal int PendingAsyncOps => Volatile.Read(ref _pendingAsyncOps);
 
     public event Action<string>? OnOutput;
     public event Action<string>? OnErrorOutput;
@@ -207,7 +204,7 @@ public sealed class VM : ITelsarenExecution
 
     // ---- Invocation ----
 
-    public Value InvokeMethod(TelsarenClosure method, Value receiver, Value[] args, bool needsResult = true)
+    public Value InvokeMethod(TelsarenClosure method, Value receiver, Value[] args)
     {
         var function = method.Function;
         if (function.Constructs != null) return Construct(RequireClass(function.Constructs), args);
@@ -326,8 +323,9 @@ public sealed class VM : ITelsarenExecution
     public void EnqueueCallback(Action<VM> callback) { _callbacks.Enqueue((callback, false)); _wake.Set(); }
     public void EnqueueLifecycleCallback(Action<VM> callback) { _callbacks.Enqueue((callback, true)); _wake.Set(); }
     public void RequestApplicationStopForHost() { _stopRequested = true; _wake.Set(); }
-    public void RegisterPendingAsyncOp() => Interlocked.Increment(ref _pendingAsyncOps);
-    public void CompletePendingAsyncOp() => Interlocked.Decrement(ref _pendingAsyncOps);
+    /// <summary>The run loop ends on keepRunning alone, so pending work needs no count.</summary>
+    public void RegisterPendingAsyncOp() { }
+    public void CompletePendingAsyncOp() { }
     public void SuspendForegroundTimersForHost() => ForegroundTimersSuspended = true;
     public void ResumeForegroundTimersForHost() => ForegroundTimersSuspended = false;
     public void SuspendSchedulerForHost() => _schedulerSuspended = true;
@@ -356,40 +354,16 @@ public sealed class VM : ITelsarenExecution
 
     // ---- Native storage roots ----
 
-    public void RetainValueForNativeStorage(Value value)
-    {
-        if (Payload(value) is not { } payload) return;
-        lock (_retained) _retained[payload] = _retained.GetValueOrDefault(payload) + 1;
-    }
+    /// <summary>The stand-in has no garbage collector, so a native root keeps nothing alive and is not recorded.</summary>
+    public void RetainValueForNativeStorage(Value value) { }
+    public void ReleaseValueFromNativeStorage(Value value) { }
 
-    public void ReleaseValueFromNativeStorage(Value value)
-    {
-        if (Payload(value) is not { } payload) return;
-        lock (_retained)
-        {
-            if (!_retained.TryGetValue(payload, out var count)) return;
-            if (count == 1) _retained.Remove(payload);
-            else _retained[payload] = count - 1;
-        }
-    }
-
-    private static object? Payload(Value value) => value.Type switch
-    {
-        TelsarenType.Object => value.AsObject,
-        TelsarenType.Array => value.AsArray,
-        TelsarenType.Task => value.AsTask,
-        _ => null,
-    };
-
-    /// <summary>The exception object handed to Application.UnhandledException, retained for the host.</summary>
+    /// <summary>The exception object handed to Application.UnhandledException.</summary>
     public Value RetainUnhandledExceptionForHost(RuntimeError error)
     {
-        var type = _classes.GetValueOrDefault("RuntimeException") ?? new TelsarenClass("RuntimeException");
-        var instance = new TelsarenInstance(type, this);
+        var instance = new TelsarenInstance(new TelsarenClass("RuntimeException"), this);
         instance.Fields["Message"] = Value.Str(error.Message);
-        var value = Value.Obj(instance);
-        RetainValueForNativeStorage(value);
-        return value;
+        return Value.Obj(instance);
     }
 
     void ITelsarenExecution.RetainValue(Value value) => RetainValueForNativeStorage(value);
