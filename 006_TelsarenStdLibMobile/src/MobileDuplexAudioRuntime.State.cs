@@ -34,8 +34,5 @@ partial class MobileDuplexAudioRuntime
         // frame's buffer.
         vm.RegisterNativeProperty(Capture, "PCM", (owner, args) =>
             owner.NativeExecution.CreateBytesCopy(_frames.GetValue(args[0].AsObject, MissingFrame).PCM)!.Value);
-        // The frame's bytes as TryQueuePlayback reads them.
-        vm.RegisterNativeProperty(Capture, "__audioFrame", (owner, args) =>
-            owner.NativeExecution.CreateBytesCopy(_frames.GetValue(args[0].AsObject, MissingFrame).PCM)!.Value);
     }
 }

@@ -58,10 +58,10 @@ internal sealed partial class MobileDuplexAudioRuntime(Func<IMobileDuplexAudioDe
             _ = this.ReceiveAsync(operation, device);
             return operation.BorrowedTask;
         });
-        // Arity 2: args[1] is a frame whose "__audioFrame" holds the bytes and args[2] is a long;
+        // Arity 2: args[1] is a frame whose PCM holds the bytes and args[2] is a long;
         // no device gives false.
         vm.RegisterNativeMethod(Audio, "TryQueuePlayback", 2, (_, args) =>
-            Value.Bool(Device(args)?.TryQueuePlayback(args[1].AsObject.GetProperty("__audioFrame").AsByteArray(), args[2].ToLong()) ?? false));
+            Value.Bool(Device(args)?.TryQueuePlayback(args[1].AsObject.GetProperty("PCM").AsByteArray(), args[2].ToLong()) ?? false));
         vm.RegisterNativeMethod(Audio, "FlushPlayback", 0, (_, args) => Value.Int(Device(args)?.FlushPlayback() ?? 0));
         RegisterFrame(vm);
     }

@@ -22,15 +22,9 @@ public sealed partial class MobileFormContentHost
     public event Func<MobileBindingToken, MobileEnqueueStatus>? RefreshRequested;
     public event Action<MobileMarkdownLinkPress>? MarkdownLinkPressed;
 
-    public bool IsRefreshing => _refreshing;
-    /// <summary>Whether the top safe inset scrolls with the content (set with the environment).</summary>
-    public bool TopFollowsScroll { get; private set; }
-
-    public MobileArrangementResult? ApplyEnvironment(MobileLayoutEnvironment environment, bool topFollowsScroll)
-    {
-        TopFollowsScroll = topFollowsScroll;
-        return ApplyEnvironment(environment);
-    }
+    /// <summary>The form lays out the same whether or not the top safe inset scrolls with the content.</summary>
+    public MobileArrangementResult? ApplyEnvironment(MobileLayoutEnvironment environment, bool topFollowsScroll) =>
+        ApplyEnvironment(environment);
 
     public void SetPullToRefreshEnabled(bool enabled)
     {

@@ -18,7 +18,6 @@ public sealed class MobileListBoxView : ListBox, IMobileControlAdapter
     /// <summary>Horizontal travel (in points) after which a released drag counts as a swipe.</summary>
     private const double SwipeDistance = 48;
     private bool _projecting;
-    private long? _revision;
     private IReadOnlyList<MobileListRowSnapshot> _rows = [];
 
     public Guid ControlId { get; }
@@ -68,7 +67,6 @@ public sealed class MobileListBoxView : ListBox, IMobileControlAdapter
             try { ItemsSource = rows; }
             finally { _projecting = false; }
         }
-        _revision = state.SelectionRevision;
         Project(state.ListSelectedIndex);
     }
 

@@ -9,7 +9,7 @@ using VM = Telsaren.VM.VM;
 /// <summary>
 /// The helpers the persistence natives name: encodings, cancellation tokens and the stream openers
 /// (a stream opens its file in the requested mode, so a missing file or a refused mode fails at the
-/// constructor; the instance keeps the path, mode and position for the stream's methods).
+/// constructor).
 /// </summary>
 internal static partial class MobilePersistence
 {
@@ -42,36 +42,22 @@ internal static partial class MobilePersistence
         ? CancellationToken.None
         : throw new RuntimeError("Expected a CancellationToken or Nothing.", SourceLocation.None, ErrorCategory.TypeMismatch);
 
-    private static Value OpenTextStream(VM vm, Value[] args, long appendPosition)
-    {
-        var mode = args.Length > 1 ? args[1].AsString : "read";
-        var fileMode = mode switch { "create" => FileMode.Create, "append" => FileMode.Append, _ => FileMode.Open };
-        return OpenStream(args[0], mode, fileMode, appendPosition);
-    }
+    private static Value OpenTextStream(VM vm, Value[] args, long appendPosition) =>
+        OpenStream(args[0], (args.Length > 1 ? args[1].AsString : "read") switch { "create" => FileMode.Create, "append" => FileMode.Append, _ => FileMode.Open });
 
-    private static Value OpenBinaryStream(VM vm, Value[] args, FileMode fileMode, bool allowCreate = false)
-    {
-        var mode = args.Length > 1 ? args[1].AsString : "read";
-        if (mode == "create" && allowCreate) fileMode = FileMode.Create;
-        return OpenStream(args[0], mode, fileMode, 0);
-    }
+    private static Value OpenBinaryStream(VM vm, Value[] args, FileMode fileMode, bool allowCreate = false) =>
+        OpenStream(args[0], allowCreate && args.Length > 1 && args[1].AsString == "create" ? FileMode.Create : fileMode);
 
-    private static Value OpenStream(Value instance, string mode, FileMode fileMode, long position)
+    private static Value OpenStream(Value instance, FileMode fileMode)
     {
-        var path = InstancePath(instance);
         try
         {
-            using var stream = new FileStream(ResolveSharedPath(path), fileMode, fileMode == FileMode.Open ? FileAccess.Read : FileAccess.Write, FileShare.ReadWrite);
-            if (fileMode == FileMode.Append) position = stream.Length;
+            using var stream = new FileStream(InstancePath(instance), fileMode, fileMode == FileMode.Open ? FileAccess.Read : FileAccess.Write, FileShare.ReadWrite);
         }
         catch (Exception error) when (error is IOException or UnauthorizedAccessException)
         {
             throw Wrap(error);
         }
-        instance.AsObject.SetField("$mode", Value.Str(mode));
-        instance.AsObject.SetField("$position", Value.Int(position));
         return instance;
     }
-
-    private static string ResolveSharedPath(string path) => Path.GetFullPath(path);
 }

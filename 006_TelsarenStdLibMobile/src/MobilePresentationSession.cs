@@ -26,7 +26,6 @@ public sealed class MobilePresentationSession : IDisposable
 
     public MobilePresentationToken Attach(IMobilePresentation presentation)
     {
-        ArgumentNullException.ThrowIfNull(presentation);
         MobilePresentationToken token;
         lock (_gate)
         {

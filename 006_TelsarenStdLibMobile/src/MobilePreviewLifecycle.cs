@@ -22,7 +22,6 @@ public sealed class MobilePreviewLifecycle(Action<MobileVisibility> observe)
 
     public void SetSimulation(Simulation simulation)
     {
-        if (!Enum.IsDefined(simulation)) throw new ArgumentOutOfRangeException(nameof(simulation));
         Current = simulation;
         Deliver();
     }

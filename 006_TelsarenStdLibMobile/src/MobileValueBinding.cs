@@ -121,10 +121,6 @@ public sealed class MobileValueBinding<T>
         }, terminal));
     }
 
-    /// <summary>A value whose source is the owner side: applied and committed like an observed one.</summary>
-    public MobileEnqueueStatus ObserveSource(MobileBindingToken token, T value, Func<(bool Accepted, T Value)>? resolve, Action? commit) =>
-        Observe(token, value, resolve: resolve, commit: commit);
-
     private void RequireOwner()
     {
         if (!_isOnOwner()) throw new InvalidOperationException("Binding values are written by the VM owner.");

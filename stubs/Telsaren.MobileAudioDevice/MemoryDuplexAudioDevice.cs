@@ -16,13 +16,12 @@ public sealed class MemoryDuplexAudioDevice : IMobileDuplexAudioDevice
     private long _sequence;
     private bool _muted;
 
-    public bool Available { get; init; } = true;
+    public bool Available => true;
     public bool Running { get; private set; }
-    public bool AllowsBackgroundAudio { get; init; }
+    public bool AllowsBackgroundAudio => false;
     public bool BargeInEnabled { get; set; }
     public long PlaybackGeneration { get; private set; }
     public long RenderedFrames { get; private set; }
-    public bool Foreground { get; private set; }
     /// <summary>What the speaker has played, in order.</summary>
     public MemoryStream Played { get; } = new();
 
@@ -37,7 +36,6 @@ public sealed class MemoryDuplexAudioDevice : IMobileDuplexAudioDevice
 
     public Task<bool> StartAsync()
     {
-        if (!Available) return Task.FromResult(false);
         lock (_gate)
         {
             if (Running) return Task.FromResult(true);
@@ -123,5 +121,6 @@ public sealed class MemoryDuplexAudioDevice : IMobileDuplexAudioDevice
         return ++PlaybackGeneration;
     }
 
-    public void SetForeground(bool foreground) => Foreground = foreground;
+    /// <summary>The in-memory device works the same in the foreground and the background.</summary>
+    public void SetForeground(bool foreground) { }
 }

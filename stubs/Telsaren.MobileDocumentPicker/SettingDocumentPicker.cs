@@ -33,7 +33,6 @@ public static class SettingDocumentPicker
         protected override object? Invoke(MethodInfo? method, object?[]? args) => method!.Name switch
         {
             "get_CanOpen" or "get_CanPickFolder" => true,
-            "get_CanSave" => false,
             "OpenFilePickerAsync" => Task.FromResult<IReadOnlyList<IStorageFile>>(
                 ((FilePickerOpenOptions)args![0]!).AllowMultiple ? [.. Picked().Select(Item<IStorageFile>)] : [.. Picked().Take(1).Select(Item<IStorageFile>)]),
             "OpenFolderPickerAsync" => Task.FromResult<IReadOnlyList<IStorageFolder>>([.. Picked().Take(1).Select(Item<IStorageFolder>)]),

@@ -7,37 +7,26 @@ using Avalonia.Input;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Telsaren.VM;
-using Telsaren.VM.Hosting;
 
 namespace Telsaren.StdLib.Mobile.Tests;
 
 /// <summary>
 /// The gallery sample (stubs/sample-app/gallery) started as the Mobile Preview starts it: a
-/// MobileBootApplication with the desktop lifetime and a shown window, the storage roots under a
-/// temporary folder. The test plays the app's part through the natives 006 registered in the VM.
+/// MobileBootApplication with the desktop lifetime and a shown window, on a ServiceHost. The test
+/// plays the app's part through the natives 006 registered in the VM.
 /// </summary>
-internal sealed class GalleryBoot : IMobileHostServices, IMobileCheckpointStore
+internal sealed class GalleryBoot
 {
     private MobileExecutionSession _execution = null!;
 
-    private GalleryBoot()
-    {
-        var folder = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(folder, "stubs", "sample-app"))) folder = Path.GetDirectoryName(folder)!;
-        var data = Directory.CreateTempSubdirectory("telsaren-gallery-").FullName;
-        Paths = new(Path.Combine(data, "Documents"), Path.Combine(data, "ApplicationData"), Path.Combine(data, "Temporary"),
-            Path.Combine(folder, "stubs", "sample-app", "gallery"));
-    }
-
     public MobileBootApplication App { get; private set; } = null!;
     public Window Window { get; private set; } = null!;
-    public MobileStoragePaths Paths { get; }
-    public IMobileCheckpointStore Checkpoints => this;
 
     public static GalleryBoot Start(double width = 390, double height = 760)
     {
         var gallery = new GalleryBoot();
-        MobileBootApplication.CreateHost = () => gallery;
+        var host = new ServiceHost("gallery");
+        MobileBootApplication.CreateHost = () => host;
         // The preview's geometry falls back to the window of the application that set it first.
         MobileBootApplication.NativeGeometryProvider = null;
         MobileBootApplication.ExecutionCreatedForQualification = (_, execution) => gallery._execution = execution;
@@ -120,10 +109,4 @@ internal sealed class GalleryBoot : IMobileHostServices, IMobileCheckpointStore
         Window.MouseUp(at, MouseButton.Left);
         Wait(Task.CompletedTask);
     }
-
-    public void WriteOutput(string text, bool isError) { }
-    public ValueTask<byte[]?> ReadAsync(string token, CancellationToken cancellationToken = default) => new((byte[]?)null);
-    public ValueTask WriteAsync(string token, long revision, ReadOnlyMemory<byte> record, CancellationToken cancellationToken = default) => default;
-    public ValueTask InvalidateAsync(string token, CancellationToken cancellationToken = default) => default;
-    public Task FlushAsync() => Task.CompletedTask;
 }

@@ -247,7 +247,8 @@ public class PersistenceTests
             return 0;
         });
         app.Session.CaptureCheckpoint();
-        await Until(() => host.Record != null);
+        // The start's own checkpoint may be there already: wait for the one holding the saved state.
+        await Until(() => host.Record is { } record && Encoding.UTF8.GetString(record).Contains("draft"));
         app = await RestartAsync(app);
         page = await app.CurrentPage();
         Assert.Equal(("{\"draft\":\"hello\"}", "kept"), await app.Run(vm => (vm.Get("MobilePage", "RestorationState", page).AsString,

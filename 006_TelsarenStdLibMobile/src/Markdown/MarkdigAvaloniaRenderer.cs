@@ -1,5 +1,4 @@
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Text;
 using Avalonia;
 using Avalonia.Controls;
@@ -42,7 +41,6 @@ public sealed class MarkdownRenderState(StackPanel container)
 public static class MarkdigAvaloniaRenderer
 {
     private static readonly HttpClient Http = new();
-    internal static readonly ConditionalWeakTable<SelectableTextBlock, List<(int Start, int End, string Url)>> Links = new();
 
     public static void Render(MarkdownRenderState state, MarkdownDocument document)
     {
@@ -128,11 +126,6 @@ public static class MarkdigAvaloniaRenderer
                     target.Add(tableRow.IsHeader ? new Border { BorderBrush = Brush(style.Rule), BorderThickness = new Thickness(0, 0, 0, 1), Child = cells } : cells);
                 }
                 break;
-            case HtmlBlock html:
-                var raw = NewText(state, style.BaseFontSize);
-                raw.Text = html.Lines.ToString();
-                target.Add(raw);
-                break;
             case ContainerBlock container:
                 foreach (var child in container) AddBlock(state, target, child, depth);
                 break;
@@ -150,7 +143,6 @@ public static class MarkdigAvaloniaRenderer
         if (offset > 0) target.Add(block);
         if (links.Count > 0)
         {
-            Links.AddOrUpdate(block, links);
             block.Cursor = new Cursor(StandardCursorType.Arrow);
             block.PointerReleased += (_, e) =>
             {
@@ -208,9 +200,6 @@ public static class MarkdigAvaloniaRenderer
                     var struck = emphasis.DelimiterChar == '~';
                     AddInlines(state, target, emphasis, links, images, ref offset,
                         strong ? FontWeight.Bold : weight, !strong && !struck ? FontStyle.Italic : slant, strike || struck);
-                    break;
-                case HtmlInline html:
-                    Add(new Run(html.Tag), ref offset);
                     break;
                 case HtmlEntityInline entity:
                     Add(new Run(entity.Transcoded.ToString()), ref offset);
