@@ -1,4 +1,8 @@
+using System.Linq;
 using Avalonia.Controls;
+using Avalonia.Controls.Presenters;
+using Avalonia.Controls.Templates;
+using Avalonia.Threading;
 
 namespace Telsaren.StdLib.Mobile;
 
@@ -25,7 +29,19 @@ public sealed class MobileTextLimit(TextBox box)
                && current[^(suffix + 1)] == text[^(suffix + 1)]) suffix++;
         var inserted = text[prefix..^suffix];
         var room = limit - (prefix + suffix);
-        return text[..prefix] + (room <= 0 ? "" : MobileTextFieldView.TruncateAtBoundary(inserted, room)) + text[^suffix..];
+        var kept = room <= 0 ? "" : MobileTextFieldView.TruncateAtBoundary(inserted, room);
+        Dispatcher.UIThread.Post(() => ShowHeldText(prefix + kept.Length));
+        return text[..prefix] + kept + text[^suffix..];
+    }
+
+    // Typed or pasted input reaches the box's presenter before the coercion: once the input is
+    // handled, the presenter shows the text the box holds, with the caret after what was kept.
+    private void ShowHeldText(int caret)
+    {
+        if (box.GetTemplateChildren().OfType<TextPresenter>().FirstOrDefault() is not { } presenter) return;
+        presenter.SetCurrentValue(TextPresenter.TextProperty, box.Text);
+        presenter.MoveCaretToTextPosition(caret);
+        box.CaretIndex = caret;
     }
 
     /// <summary>Shortens text that reached the box past the coercion (an edit the box applied itself).</summary>

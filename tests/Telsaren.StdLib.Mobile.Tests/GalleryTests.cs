@@ -1,8 +1,11 @@
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Presenters;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.Input.Platform;
+using Avalonia.VisualTree;
 using Telsaren.VM;
 using Xunit;
 
@@ -24,12 +27,26 @@ public class GalleryTests
         notes.Focus();
         notes.CaretIndex = notes.Text!.Length;
         gallery.Window.KeyTextInput(" More.");
-        name.Focus();
-        gallery.Window.KeyTextInput("!");
         gallery.Wait(Task.CompletedTask);
         Assert.Equal("Notes span\nseveral lines. More.", gallery.Property("Notes", "Text").AsString);
-        // MaximumCharactersAllowed is 12 and the field already holds 12.
-        Assert.Equal(("Ada Lovelace", "Ada Lovelace"), (name.Text, gallery.Property("Name", "Text").AsString));
+
+        // MaximumCharactersAllowed is 12 and the field already holds 12: typing at the end, in the
+        // middle, or pasting leaves the screen showing what the field holds, with the caret in place.
+        var shown = name.GetVisualDescendants().OfType<TextPresenter>().Single();
+        name.Focus();
+        name.CaretIndex = 12;
+        foreach (var key in "XYZ") gallery.Window.KeyTextInput(key.ToString());
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(("Ada Lovelace", 12), (shown.Text, shown.CaretIndex));
+        gallery.Window.KeyPressQwerty(PhysicalKey.Home, RawInputModifiers.None);
+        gallery.Window.KeyTextInput("Q");
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(("Ada Lovelace", 0), (shown.Text, shown.CaretIndex));
+        (name.SelectionStart, name.SelectionEnd) = (3, 4);
+        gallery.Wait(TopLevel.GetTopLevel(name)!.Clipboard!.SetTextAsync("-+-+"));
+        gallery.Window.KeyPressQwerty(PhysicalKey.V, RawInputModifiers.Control);
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(("Ada-Lovelace", "Ada-Lovelace", 4), (gallery.Property("Name", "Text").AsString, shown.Text, shown.CaretIndex));
     }
 
     [AvaloniaFact]
