@@ -1,10 +1,12 @@
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Presenters;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Input.Platform;
+using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using Telsaren.VM;
 using Xunit;
@@ -68,6 +70,31 @@ public class GalleryTests
         Assert.Equal(("False", "80", new DateTime(2027, 1, 2), new TimeSpan(21, 15, 0), "&hFF00AA00"),
             (gallery.Property("Wifi", "Checked").ToString(), gallery.Property("Volume", "Value").ToString(), gallery.Property("Day", "SelectedDate").AsDateTime.Date,
              gallery.Property("Alarm", "SelectedTime").AsDateTime.TimeOfDay, gallery.Property("Tint", "SelectedColour").ToString()));
+    }
+
+    [AvaloniaFact]
+    public void ColourFlyoutDrawsItsSpectrumSlidersAndAGridThatWrapsInsideIt()
+    {
+        var gallery = GalleryBoot.Start();
+        gallery.Navigate("Select", _ => [Value.Int(1)], tabs: true);
+        var tint = gallery.View<MobileColourPickerView>();
+        tint.GetVisualDescendants().OfType<Button>().Single(b => b.Name == "PART_SwatchButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        gallery.Wait(Task.CompletedTask);
+        var flyout = gallery.Views<FlyoutPresenter>().Single();
+        var tabs = flyout.GetVisualDescendants().OfType<TabControl>().Single();
+        // Spectrum, then Sliders: each part has the colour picker package's template.
+        Assert.NotEmpty(flyout.GetVisualDescendants().OfType<ColorSpectrum>().Single().GetVisualChildren());
+        tabs.SelectedIndex = 2;
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(3, flyout.GetVisualDescendants().OfType<ColorSlider>().Count(slider => slider.IsEffectivelyVisible && slider.GetVisualDescendants().OfType<Track>().Any()));
+        tabs.SelectedIndex = 0;
+        gallery.Wait(Task.CompletedTask);
+        var grid = flyout.GetVisualDescendants().OfType<ListBox>().Single();
+        var swatches = grid.GetVisualDescendants().OfType<WrapPanel>().Single();
+        Assert.True(swatches.Bounds.Width <= flyout.Bounds.Width && swatches.Bounds.Height > 3 * 38, $"the swatches take {swatches.Bounds} in a flyout of {flyout.Bounds}");
+        grid.SelectedIndex = 20;
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(grid.SelectedItem, tint.Color);
     }
 
     [AvaloniaFact]

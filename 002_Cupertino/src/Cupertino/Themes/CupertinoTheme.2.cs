@@ -70,8 +70,10 @@ public partial class CupertinoTheme : Styles
             // list.
             paletteList.SetValue(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu), BindingPriority.Template);
             // All three tab contents use a height of 264, so switching tabs does not resize the
-            // picker.
+            // picker; the swatches wrap in rows as wide as the list is high.
             paletteList.SetValue(Layoutable.HeightProperty, 264d, BindingPriority.Template);
+            paletteList.SetValue(Layoutable.WidthProperty, 264d, BindingPriority.Template);
+            paletteList.SetValue(ScrollViewer.HorizontalScrollBarVisibilityProperty, ScrollBarVisibility.Disabled, BindingPriority.Template);
             // The panel's content is built by a deferred factory whenever the template is used,
             // not once here.
             var itemsPanel = new ItemsPanelTemplate
