@@ -10,7 +10,7 @@ namespace Telsaren.StdLib.Mobile;
 public sealed record MobileNativeTermination(int ExitCode, string? Error);
 
 /// <summary>Bridges a mobile VM’s complete debugger protocol to the native IDE.</summary>
-public sealed class MobileNativeDebugger : IMobileHostServices, IDisposable
+public sealed class MobileNativeDebugger : IMobileHostServices, IMobileDuplexAudioHost, IDisposable
 {
     public const string HostArgument = "--telsaren-debug-host";
     public const string PortArgument = "--telsaren-debug-port";
@@ -33,6 +33,8 @@ public sealed class MobileNativeDebugger : IMobileHostServices, IDisposable
     internal Task<MobileNativeTermination> Completion => _completion.Task;
     public MobileStoragePaths Paths => _host.Paths;
     public IMobileCheckpointStore Checkpoints => _host.Checkpoints;
+    /// <summary>The audio device of the host this debugger wraps; none when that host offers none.</summary>
+    public Func<IMobileDuplexAudioDevice> CreateDuplexAudioDevice => (_host as IMobileDuplexAudioHost)?.CreateDuplexAudioDevice;
 
     internal MobileNativeDebugger(IMobileHostServices host, IDebugTransport transport, TimeSpan configurationTimeout)
     {

@@ -1,14 +1,19 @@
 // Stand-in for a native app host: the platform shell that starts a compiled mobile app on a device.
 // It is the example of how such a host calls 006's MobileNativeDebugger: it hands over its launch
 // arguments (the --telsaren-debug-* ones the Studio launched it with) and its data container, where
-// the Studio left the launch secret file. Its "device" is Avalonia's headless platform; its storage
-// is the container's Documents, ApplicationData and Temporary folders, its checkpoints stay in memory.
+// the Studio left the launch secret file. Its "device" is Avalonia's headless platform, with the
+// in-memory audio device (stubs/Telsaren.MobileAudioDevice) and the document picker that picks the
+// files TELSAREN_MOBILE_PICKED_FILES names (stubs/Telsaren.MobileDocumentPicker); its storage is the
+// container's Documents, ApplicationData and Temporary folders, its checkpoints stay in memory.
 //   Telsaren.NativeAppHost <resources-folder> <data-container> [--telsaren-debug-* ...]
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Threading;
+using Telsaren.MobileAudioDevice;
+using Telsaren.MobileDocumentPicker;
 using Telsaren.StdLib.Mobile;
+using Telsaren.VM;
 using Telsaren.VM.Hosting;
 using Telsaren.VM.Serialisation;
 
@@ -47,11 +52,11 @@ internal static class Program
                     (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown(end.Result.ExitCode)), TaskScheduler.Default);
             }
             return AppBuilder.Configure<MobileBootApplication>().UseSkia()
-                .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false }).StartWithClassicDesktopLifetime([]);
+                .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false }).UseSettingDocumentPicker().StartWithClassicDesktopLifetime([]);
         }
     }
 
-    private sealed class NativeHostServices : IMobileHostServices, IMobileCheckpointStore
+    private sealed class NativeHostServices : IMobileHostServices, IMobileCheckpointStore, IMobileDuplexAudioHost
     {
         private readonly Dictionary<string, byte[]> _records = [];
 
@@ -63,6 +68,7 @@ internal static class Program
 
         public MobileStoragePaths Paths { get; }
         public IMobileCheckpointStore Checkpoints => this;
+        public Func<IMobileDuplexAudioDevice> CreateDuplexAudioDevice => () => new MemoryDuplexAudioDevice();
         public void WriteOutput(string text, bool isError) => (isError ? Console.Error : Console.Out).Write(text);
 
         public ValueTask<byte[]?> ReadAsync(string token, CancellationToken cancellationToken = default)

@@ -68,10 +68,11 @@ internal sealed class ServiceApp
     public MobileExecutionSession Session { get; }
     public Window Window { get; }
 
-    public static async Task<ServiceApp> StartAsync(ServiceHost host)
+    /// <param name="services">What the boot is handed instead of the host, such as a native debugger wrapping it.</param>
+    public static async Task<ServiceApp> StartAsync(ServiceHost host, IMobileHostServices? services = null)
     {
         MobileExecutionSession? session = null;
-        MobileBootApplication.CreateHost = () => host;
+        MobileBootApplication.CreateHost = () => services ?? host;
         // The boot keeps the first window's geometry provider it meets; this run's window is the one.
         MobileBootApplication.NativeGeometryProvider = null;
         MobileBootApplication.ExecutionCreatedForQualification = (_, created) => session = created;

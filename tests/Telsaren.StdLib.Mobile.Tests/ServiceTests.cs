@@ -1,3 +1,4 @@
+using System.IO.Pipes;
 using System.Text;
 using System.Text.RegularExpressions;
 using Avalonia.Controls;
@@ -6,8 +7,10 @@ using Avalonia.Input.Platform;
 using Avalonia.Interactivity;
 using Avalonia.Styling;
 using Telsaren.Compiler;
+using Telsaren.DebugProtocol;
 using Telsaren.MobileDocumentPicker;
 using Telsaren.VM;
+using Telsaren.VM.Debugging;
 using Xunit;
 using static Telsaren.StdLib.Mobile.Tests.ServiceApp;
 
@@ -363,5 +366,35 @@ public class DuplexAudioTests
         await Until(() => states.Count == 3);
         Assert.Equal(["running", "muted", "stopped"], states);
         app.Close();
+    }
+
+    private sealed class PipeTransport(Stream pipe) : IDebugTransport
+    {
+        public bool IsConnected => true;
+        public Stream Stream => pipe;
+        public void Dispose() { }
+    }
+
+    [AvaloniaFact]
+    public async Task UnderTheNativeDebuggerTheAppGetsTheDeviceOfTheHostItWraps()
+    {
+        var host = new ServiceHost("navigation");
+        var name = Guid.NewGuid().ToString("N");
+        using var studio = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+        using var pipe = new NamedPipeClientStream(".", name, PipeDirection.InOut, PipeOptions.Asynchronous);
+        var accepted = studio.WaitForConnectionAsync();
+        pipe.Connect();
+        await accepted;
+        using var debugger = new MobileNativeDebugger(host, new PipeTransport(pipe), TimeSpan.FromSeconds(20));
+        DebugProtocolSerializer.WriteMessage(studio, new ConfigurationDoneCommand());
+        MobileBootApplication.PrepareExecutionBeforeStart = debugger.PrepareAsync;
+        try
+        {
+            var app = await StartAsync(host, debugger);
+            Assert.True((await Await(await app.Run(vm => vm.Call("DuplexAudio", "StartAsync", vm.New("DuplexAudio"))))).AsBool);
+            Assert.True(host.Audio.Running);
+            app.Close();
+        }
+        finally { MobileBootApplication.PrepareExecutionBeforeStart = null; }
     }
 }
