@@ -1,7 +1,8 @@
 // Example of the Studio's side of a mobile debug session, as a program (stand-in for the Studio's
 // debugger host). "pipe <name>" waits for the Mobile Preview started with --debug-pipe <name>;
 // "native <data-container>" writes the launch secret into the container, prints the native app's
-// --telsaren-debug-* arguments and waits for it on a loopback port. Either way it sends the initial
+// --telsaren-debug-* arguments and waits for it on a loopback port (an app whose hello does not prove
+// the launch secret is refused with STUDIO-DEBUG-REFUSED and exit code 1). Either way it sends the initial
 // configuration, prints the app's output and its termination, and sends stop when a line is read on
 // standard input or after --stop-after <seconds>.
 using Telsaren.Studio.DebugHost;
@@ -18,7 +19,14 @@ internal static class Program
         using var listener = args[0] == "pipe" ? StudioDebugListener.ListenOnPipe(args[1]) : StudioDebugListener.ListenForNativeApp(args[1]);
         if (args[0] == "native") Console.WriteLine("STUDIO-DEBUG-LAUNCH " + string.Join(' ', listener.NativeLaunchArguments));
         else Console.WriteLine("STUDIO-DEBUG-LISTENING " + args[1]);
-        using var session = await listener.AcceptAsync(CancellationToken.None);
+        StudioDebugSession session;
+        try { session = await listener.AcceptAsync(CancellationToken.None); }
+        catch (InvalidDataException refused)
+        {
+            Console.WriteLine("STUDIO-DEBUG-REFUSED " + refused.Message);
+            return 1;
+        }
+        using var connection = session;
         Console.WriteLine("STUDIO-DEBUG-CONNECTED" + (session.Hello is { } hello ? $" {hello.BundleIdentifier} {hello.BytecodeSha256}" : ""));
         session.SendConfigurationDone();
         _ = Task.Run(async () =>

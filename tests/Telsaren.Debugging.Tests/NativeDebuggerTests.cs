@@ -12,7 +12,7 @@ public class NativeDebuggerTests
 {
     internal static Process Start(string dll, IEnumerable<string> args, Dictionary<string, string?>? environment = null)
     {
-        var start = new ProcessStartInfo("dotnet") { RedirectStandardError = true };
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
         start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, dll));
         foreach (var arg in args) start.ArgumentList.Add(arg);
         foreach (var (name, value) in environment ?? []) start.Environment[name] = value;
@@ -51,6 +51,23 @@ public class NativeDebuggerTests
         Assert.Equal(new TerminatedEvent(1, "The class 'Nope' is not defined."), terminated);
         host.WaitForExit();
         Assert.Equal(1, host.ExitCode);
+        Directory.Delete(root, true);
+    }
+
+    [Fact(Timeout = 60_000)]
+    public void TheStudioSideRefusesAHelloForAnotherSessionAndTheNativeHostEndsWith1()
+    {
+        var root = Directory.CreateTempSubdirectory().FullName;
+        var container = Path.Combine(root, "container");
+        using var studio = Start("Telsaren.Studio.DebugHost.dll", ["native", container]);
+        var launch = studio.StandardOutput.ReadLine()!.Split(' ')[1..];
+        launch[Array.IndexOf(launch, "--telsaren-debug-session") + 1] = "another";
+        using var host = Start("Telsaren.NativeAppHost.dll", [SampleApp("navigation"), container, .. launch]);
+        var (refused, error) = (studio.StandardOutput.ReadToEnd(), host.StandardError.ReadToEnd());
+        studio.WaitForExit();
+        host.WaitForExit();
+        Assert.Equal((1, "STUDIO-DEBUG-REFUSED The app's hello does not prove this session's launch secret."), (studio.ExitCode, refused.Trim()));
+        Assert.Equal((1, ""), (host.ExitCode, error));
         Directory.Delete(root, true);
     }
 
