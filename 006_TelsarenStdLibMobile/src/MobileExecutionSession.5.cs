@@ -83,7 +83,8 @@ public sealed partial class MobileExecutionSession
             _vm.RunApplicationForHost(() => Begin(StartupAsync()), () => !_ending, () => { Queue.Stop(); Queue.DrainOnOwner(); });
             _completed.TrySetResult();
         }
-        catch (Exception exception) { _ready.TrySetException(exception); Fault(exception.Message); _completed.TrySetException(exception); }
+        // The VM has already written the diagnostic of an error its Execute reported.
+        catch (Exception exception) { _ready.TrySetException(exception); Fault(exception.Message, written: exception == _vm.LastError); _completed.TrySetException(exception); }
         finally { SynchronizationContext.SetSynchronizationContext(previous); }
     }
 
@@ -359,14 +360,16 @@ public sealed partial class MobileExecutionSession
         finally { CloseCheckpoints(); Stop(); }
     }
 
-    void Fault(string diagnostic)
+    void Fault(string diagnostic) => Fault(diagnostic, written: false);
+
+    void Fault(string diagnostic, bool written)
     {
         // Only the first terminal reason is recorded and shown.
         if (Interlocked.Exchange(ref _termination, 1) != 0)
             return;
         TerminalDiagnostic = diagnostic;
         _stop.Cancel();
-        _host.WriteOutput(diagnostic + Environment.NewLine, true);
+        if (!written) _host.WriteOutput(diagnostic + Environment.NewLine, true);
         _presentation.Post(_presentation.Token, surface =>
         {
             if (surface is IMobileExecutionPresentation execution)

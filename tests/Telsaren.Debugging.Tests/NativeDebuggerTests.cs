@@ -47,7 +47,8 @@ public class NativeDebuggerTests
         session.SendConfigurationDone();
         var output = new List<OutputEvent>();
         var terminated = session.ReadUntilTerminated(output.Add);
-        Assert.Contains(new OutputEvent("Type error: The class 'Nope' is not defined." + Environment.NewLine, true), output);
+        // The failed start is reported once, as the VM's diagnostic.
+        Assert.Equal([new OutputEvent("Type error: The class 'Nope' is not defined." + Environment.NewLine, true)], output);
         Assert.Equal(new TerminatedEvent(1, "The class 'Nope' is not defined."), terminated);
         host.WaitForExit();
         Assert.Equal(1, host.ExitCode);

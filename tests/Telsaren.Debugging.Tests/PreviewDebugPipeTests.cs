@@ -11,7 +11,7 @@ public class PreviewDebugPipeTests
 {
     [Theory(Timeout = 60_000)]
     [InlineData(false, 0, "")]
-    [InlineData(true, 1, "Type error: The class 'Nope' is not defined.\nThe class 'Nope' is not defined.\n")]
+    [InlineData(true, 1, "Type error: The class 'Nope' is not defined.\n")]
     public async Task ThePreviewSendsItsOutputAndEndsWithTheExitCodeItReports(bool failing, int exitCode, string output)
     {
         var cancel = TestContext.Current.CancellationToken;
