@@ -1,4 +1,5 @@
-// The device contract of duplex audio that a mobile host implements for the mobile standard library.
+// This project's own device contract of duplex audio, not a stand-in: it is written from what the
+// mobile standard library (006) calls. A mobile host implements it for the mobile standard library.
 namespace Telsaren.VM;
 
 /// <summary>One captured block of PCM audio, numbered in capture order.</summary>

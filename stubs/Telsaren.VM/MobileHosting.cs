@@ -1,5 +1,6 @@
-// The VM hosting contract through which a mobile host (the Mobile Preview, a native app) gives the
-// mobile standard library its storage roots, checkpoint storage and output.
+// This project's own VM hosting contract, not a stand-in: it is written from what the Mobile Preview
+// (001) and the mobile standard library (006) call. Through it a mobile host (the Mobile Preview, a
+// native app) gives the mobile standard library its storage roots, checkpoint storage and output.
 namespace Telsaren.VM.Hosting;
 
 /// <summary>The storage roots of one mobile app. Resources is the read-only bundle.</summary>

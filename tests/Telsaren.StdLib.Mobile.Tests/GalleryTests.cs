@@ -70,6 +70,10 @@ public class GalleryTests
         Assert.Equal(("False", "80", new DateTime(2027, 1, 2), new TimeSpan(21, 15, 0), "&hFF00AA00"),
             (gallery.Property("Wifi", "Checked").ToString(), gallery.Property("Volume", "Value").ToString(), gallery.Property("Day", "SelectedDate").AsDateTime.Date,
              gallery.Property("Alarm", "SelectedTime").AsDateTime.TimeOfDay, gallery.Property("Tint", "SelectedColour").ToString()));
+        // And the app's own write reaches the screen.
+        gallery.Set("Volume", "Value", Value.Dbl(55));
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(55d, volume.Value);
     }
 
     [AvaloniaFact]
