@@ -35,10 +35,11 @@ public sealed class MobileTextLimit(TextBox box)
     }
 
     // Typed or pasted input reaches the box's presenter before the coercion: once the input is
-    // handled, the presenter shows the text the box holds, with the caret after what was kept.
+    // handled, a presenter that shows other text than the box holds shows the box's text, with the
+    // caret after what was kept. Text the app set reaches the presenter coerced, and is left alone.
     private void ShowHeldText(int caret)
     {
-        if (box.GetTemplateChildren().OfType<TextPresenter>().FirstOrDefault() is not { } presenter) return;
+        if (box.GetTemplateChildren().OfType<TextPresenter>().FirstOrDefault() is not { } presenter || presenter.Text == box.Text) return;
         presenter.SetCurrentValue(TextPresenter.TextProperty, box.Text);
         presenter.MoveCaretToTextPosition(caret);
         box.CaretIndex = caret;
