@@ -253,6 +253,9 @@ public sealed class MobileCheckpointStore : IMobileCheckpointStore
                 catch (UnauthorizedAccessException)
                 {
                 }
+                catch (Exception)
+                {
+                }
             }
         }
     }
