@@ -6,8 +6,8 @@ using Avalonia.Styling;
 namespace Cupertino.Themes;
 
 /// <summary>
-/// Adds no members, so it only applies styles added to this Styles collection.
+/// This part adds no members; it only applies styles added to this Styles collection.
 /// </summary>
-public class CupertinoTheme : Styles
+public partial class CupertinoTheme : Styles
 {
 }
