@@ -203,10 +203,10 @@ public static class MobileArrangementLayout
             // Each filling row grows by an equal share, and every later row shifts down by what
             // was added above it. Example: 120 spare over 3 fills means each grows by 40, and a
             // row after two of them moves down 80.
-            double share=remaining/fillCount, added=0; var result=new MobileMeasuredRow[group.Rows.Count];
+            double share=remaining/fillCount, added=0, parentExtra=0; var result=new MobileMeasuredRow[group.Rows.Count];
             for(int i=0;i<result.Length;i++){
-                var row=group.Rows[i]; double extra=FillsRemaining(row)?share:0;
-                result[i]=row with{ContentBounds=row.ContentBounds with{Y=row.ContentBounds.Y+added,Height=row.ContentBounds.Height+extra}};
+                var row=group.Rows[i]; double extra=FillsRemaining(row)?share:0; if(!row.IsRowCell) parentExtra=extra;
+                result[i]=row with{ContentBounds=row.ContentBounds with{Y=row.ContentBounds.Y+added-(row.IsRowCell?parentExtra:0),Height=row.ContentBounds.Height+extra}};
                 added+=extra;
             }
             return (result, group.Extent+added);
