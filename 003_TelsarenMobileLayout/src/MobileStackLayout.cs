@@ -1090,18 +1090,12 @@ public static class MobileStackLayout
                     false,
                     RowSizing: child.RowSizing,
                     Cells: child.Cells);
-                foreach (var (nestedCell, bounds) in CellBounds(
+                foreach (var entry in RowCellEntries(
                     nestedRow,
                     childRect,
                     heights,
                     minimumTouchTarget))
-                    yield return new MobileNestedEntry(
-                        nestedCell.ControlId,
-                        group,
-                        bounds,
-                        nestedCell.Interactive,
-                        child.ControlId,
-                        false);
+                    yield return entry;
             }
             else
             {
