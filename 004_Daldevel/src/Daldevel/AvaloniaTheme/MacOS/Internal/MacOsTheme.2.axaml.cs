@@ -18,7 +18,7 @@ internal partial class MacOsTheme : Avalonia.Styling.Styles
 		AvaloniaXamlLoader.Load(this);
 	}
 
-	private static class XamlResourceBuilders
+	private partial class XamlResourceBuilders
 	{
 		public static object CreateStackPanelMarginLeft(IServiceProvider serviceProvider)
 		{
