@@ -263,7 +263,11 @@ public sealed class MobileInputRouter
         // Only a contact that is still unclassified can become a long press.
         if (!_contacts.TryGetValue(pointerId, out var contact) || contact.Sequence.Owner != MobileInputOwner.Pending) return;
         var now = _clock();
-        if (now < dueAt) return;
+        if (now < dueAt)
+        {
+            contact.LongPressTimer = _schedule(() => LongPressDue(pointerId, dueAt), dueAt - now);
+            return;
+        }
         var begin = contact.Sequence.Begin;
         // The press is replayed as a Move at its own position, so the sequence can classify it by
         // elapsed time alone.
