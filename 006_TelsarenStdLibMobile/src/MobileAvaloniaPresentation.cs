@@ -197,7 +197,7 @@ public sealed class MobileAvaloniaPresentation : IMobileExecutionPresentation
         // The form derives its viewport from the actual window. Passing the
         // container here would implicitly wrap that viewport in one final,
         // destructive safe-area subtraction.
-        return host.CaptureEnvironment(_container, residualSafeInsets, direction, textScaleToken, windowKeyboard, windowExclusions, interaction, displayScale);
+        return host.CaptureEnvironment(TopLevel.GetTopLevel(host) ?? _container, residualSafeInsets, direction, textScaleToken, windowKeyboard, windowExclusions, interaction, displayScale);
     }
 
     public void Post(Action action) => Dispatcher.UIThread.Post(action);
