@@ -20,9 +20,9 @@ public sealed class MobileBackGesture
 
     public long Begin()
     {
-        // A still-provisional gesture is closed as Superseded before the new token is issued; one
-        // already committing is left to its own Resolve.
-        if (_live is { } old && _phase == MobileBackPhase.Provisional)
+        // A still-live gesture, provisional or committing, is closed as Superseded before the new
+        // token is issued.
+        if (_live is { } old)
             Complete(old, MobileBackOutcome.Superseded);
 
         _live = ++_nextToken;
