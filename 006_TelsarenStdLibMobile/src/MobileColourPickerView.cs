@@ -24,6 +24,7 @@ public sealed class MobileColourPickerView : ColorPicker, IMobileControlAdapter
     private int _popoverVersion;
     private int _appliedView;
     private int _appliedPalette;
+    private bool _paletteApplied;
 
     public event Action<long, long?>? ColourObserved;
 
@@ -58,10 +59,12 @@ public sealed class MobileColourPickerView : ColorPicker, IMobileControlAdapter
         IsVisible = state.Visible;
         IsAlphaVisible = state.ColourShowAlpha;
         MobileLabelView.ApplyAccessibility(this, state);
-        // View and palette are only reassigned when they differ from the last applied value.
+        // View and palette are only reassigned when they differ from the last applied value;
+        // the palette is always assigned the first time.
         if (state.ColourView != _appliedView) ApplyView(state.ColourView);
-        if (state.ColourPalette != _appliedPalette)
+        if (!_paletteApplied || state.ColourPalette != _appliedPalette)
         {
+            _paletteApplied = true;
             _appliedPalette = state.ColourPalette;
             Palette = MobileColourPalettes.Create(state.ColourPalette);
         }
