@@ -155,7 +155,7 @@ public sealed partial class MobileExecutionSession
         // queue sets, so TextCommitted is not overtaken by a separate focus item.
         if (!focused && text is not null && _controlsByPage.TryGetValue(pageId, out var associated) &&
             associated.TryGetValue(controlId, out editing) && editing.TextBinding is { } textBinding)
-            textBinding.Observe(textBinding.Token, text, false, false, null, commit: () => CommitTextField(editing), cancel: () => DeliverFocusChange(editing, false));
+            textBinding.Observe(textBinding.Token, text, false, false, null, commit: () => CommitTextField(editing), deliver: () => DeliverFocusChange(editing, false), cancel: () => DeliverFocusChange(editing, false));
         else Queue.Admit([new MobileVmWork(token, MobileVmWorkCategory.ValueEvent, "focus", () =>
         {
             // The queued work checks again that the page token is still current and the control is
