@@ -872,6 +872,11 @@ public sealed partial class MobileExecutionSession
                 ReleaseRowIcon(state,index);
                 state.ListRowIcons.RemoveAt(index);
             }
+            var selected = Selection(state);
+            if (selected == index)
+                SetListSelection(state, -1);
+            else if (selected > index)
+                SetListSelection(state, selected - 1);
             return Value.NothingValue;
         });
         _vm.RegisterNativeMethod("ListBox", "RemoveAllRows", 0, (_, args) =>
