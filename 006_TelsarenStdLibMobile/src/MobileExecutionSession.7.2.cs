@@ -156,7 +156,7 @@ public sealed partial class MobileExecutionSession
 	{
 		_vm.RegisterBuiltInClass(new TelsarenClass("Picture"));
 		// A relative path resolves against the documents folder; see ResolvePicturePath.
-		_vm.RegisterNativeMethod("Picture","Constructor",1,(_,a)=>CreatePictureValue(MobilePictureCodec.Decode(a[0],ResolvePicturePath(a[0].AsString()))));
+		_vm.RegisterNativeMethod("Picture","Constructor",1,(_,a)=>{var path=ResolvePicturePath(a[0].AsString());return CreatePictureValue(MobilePictureCodec.Decode(File.ReadAllBytes(path),path));});
 		_vm.RegisterNativeMethod("Picture","Constructor",2,(_,a)=>
 		{
 			var picture=CreatePictureValue(new MobilePictureState());
