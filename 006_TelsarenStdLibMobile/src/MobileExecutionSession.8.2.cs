@@ -164,6 +164,7 @@ public sealed partial class MobileExecutionSession
             else PostTree(state);
             return;
         }
+        state.TreeSnapshotDirty = true;
         ApplyTreeSelection(state, nodeId);
     }
 
@@ -551,6 +552,7 @@ public sealed partial class MobileExecutionSession
             lock (_stateLock)
             {
                 var state = State(args[0]);
+                EnsureGraphicsDrawing(state, graphics);
                 if (graphics.GetOpaqueState() is not MobileGraphicsState drawing)
                     throw Error("Graphics state is unavailable.");
                 // args[0] is the receiver, so the draw callback gets only the arity-1 drawing
