@@ -134,7 +134,7 @@ public sealed partial class MobileExecutionSession
                 // message: the token is stale, a navigation is running, the session is disposed or
                 // closing, the host is detached, startup has not completed successfully, or the VM
                 // is not executing.
-                if (!_presentation.IsCurrent(surface) || _busy || _disposed || _closing || _host.Detached || !Ready.IsCompletedSuccessfully || !_vm.IsExecuting) { _host.MessageBox(request); return Value.NothingValue; }
+                if (!_presentation.IsCurrent(surface) || _busy || _disposed || _closing || _host.Detached || !Ready.IsCompletedSuccessfully || !_vm.IsExecuting) { completion.TrySetResult(); _host.MessageBox(request); return Value.NothingValue; }
                 PostMessageToPresentation(surface.Value, request.Message, completion);
             }
             catch (ObjectDisposedException) { throw; }
