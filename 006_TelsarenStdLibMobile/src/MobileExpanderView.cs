@@ -120,7 +120,7 @@ public sealed class MobileExpanderView : Expander, IMobileControlAdapter
     public void SetPressedVisual(bool pressed)
     {
         if (_headerToggle is not null)
-            _headerToggle.Classes.Set(":pressed", pressed);
+            ((IPseudoClasses)_headerToggle.Classes).Set(":pressed", pressed);
     }
 
     void IMobileControlAdapter.ApplyState(MobileControlVisualState state)
@@ -191,6 +191,13 @@ public sealed class MobileExpanderView : Expander, IMobileControlAdapter
         }
         else
             base.OnKeyDown(e);
+    }
+
+    protected override void OnLostFocus(FocusChangedEventArgs e)
+    {
+        // Key-up no longer reaches this control once focus leaves.
+        _heldKeys.Clear();
+        base.OnLostFocus(e);
     }
 
     protected override void OnKeyUp(KeyEventArgs e)
