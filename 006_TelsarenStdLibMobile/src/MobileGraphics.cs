@@ -259,9 +259,9 @@ internal static class MobileSvgImages
 			string? viewBox = reader.GetAttribute("viewBox");
 			if (viewBox is not null)
 			{
-				// The viewBox is split on whitespace only, so four whitespace-separated numbers
-				// are required.
-				string[] parts = viewBox.Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries);
+				// The viewBox is split on whitespace and commas, so four numbers separated by
+				// either are required.
+				string[] parts = viewBox.Split(new[] { ' ', '\t', '\r', '\n', '\f', ',' }, StringSplitOptions.RemoveEmptyEntries);
 				if (parts.Length == 4 &&
 					double.TryParse(parts[2], CultureInfo.InvariantCulture, out double width) &&
 					double.TryParse(parts[3], CultureInfo.InvariantCulture, out double height) &&
