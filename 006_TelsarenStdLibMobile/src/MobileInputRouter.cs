@@ -165,7 +165,12 @@ public sealed class MobileInputRouter
         // are checked again.
         if (!_contacts.TryGetValue(pointerId, out var c) || c.Sequence.Owner != MobileInputOwner.Pending) return;
         var now = _clock();
-        if (now < dueAt) return;
+        if (now < dueAt)
+        {
+            c.LongPressTimer?.Dispose();
+            c.LongPressTimer = _schedule(() => LongPressDue(pointerId, dueAt), dueAt - now);
+            return;
+        }
         var token = c.Sequence.Begin;
         // A synthetic move at the start position lets the sequence decide the long press without
         // moving the contact.
