@@ -51,24 +51,24 @@ internal static partial class MobilePersistence
         vm.RegisterNativePropertySetter("FileSystemItem", "$path",
             static (vm, args) =>
             {
-                var value = args[0];
-                var instance = value.AsObject;
+                var value = args[1];
+                var instance = args[0].AsObject;
                 // The class check runs twice on the same value so the raw path and the returned
                 // object agree; an item whose stored path is relative comes out resolved against
                 // Documents.
-                var raw = value.IsObject && instance.Class.EffectiveName == "FileSystemItem"
+                var raw = value.IsObject && value.AsObject.Class.EffectiveName == "FileSystemItem"
                     ? InstancePath(value)
                     : value.AsString;
                 var resolved = ResolvePath(vm, raw);
 
-                if (value.IsObject && instance.Class.EffectiveName == "FileSystemItem")
+                if (value.IsObject && value.AsObject.Class.EffectiveName == "FileSystemItem")
                 {
                     instance.SetField("$path", Value.Str(resolved));
                     return value;
                 }
 
                 var item = FileSystemItemMethods.CreateInstance(vm, resolved);
-                instance.SetField("$path", item);
+                instance.SetField("$path", Value.Str(resolved));
                 return item;
             });
     }
@@ -247,6 +247,14 @@ internal static partial class MobilePersistence
                         // mirroring WriteError's shape but with "read".
                         task.Fault(new RuntimeError($"Could not read file '{path}': {error.Message}",
                             SourceLocation.None, ErrorCategory.IO));
+                        vmInner.CompletePendingAsyncOp();
+                    });
+                }
+                catch (Exception error)
+                {
+                    v.EnqueueCallback(vmInner =>
+                    {
+                        task.Fault(Wrap(error));
                         vmInner.CompletePendingAsyncOp();
                     });
                 }
