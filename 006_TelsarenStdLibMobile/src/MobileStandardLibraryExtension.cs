@@ -49,6 +49,7 @@ internal static class MobilePictureCodec
         // Checked again on the decoded bitmap, since the decode can still succeed when the header
         // could not be read.
         CheckCap(decoded.Width, decoded.Height, sourceDescription);
+        var hasAlpha = decoded.AlphaType != SKAlphaType.Opaque;
         var raster = Normalise(decoded);
         return new MobilePictureState
         {
@@ -56,7 +57,7 @@ internal static class MobilePictureCodec
             Width = raster.Bitmap.Width,
             Height = raster.Bitmap.Height,
             ScaleFactor = 1,
-            HasAlpha = raster.Bitmap.AlphaType != SKAlphaType.Opaque,
+            HasAlpha = hasAlpha,
         };
     }
 
