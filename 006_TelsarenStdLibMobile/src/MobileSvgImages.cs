@@ -116,7 +116,7 @@ internal static class MobileSvgImages
 		using var stream = new MemoryStream(data, writable: false);
 		// The same bytes are decoded a second time as UTF-8 text for the dimension check, which
 		// runs before Svg.Skia loads the stream.
-		return CreateValidated(stream, Encoding.UTF8.GetString(data), "the supplied bytes");
+		return CreateValidated(stream, Encoding.UTF8.GetString(data).TrimStart('\uFEFF'), "the supplied bytes");
 	}
 
 	private static MobilePictureState CreateValidated(Stream stream, string markup, string description)
@@ -363,6 +363,7 @@ internal sealed class MobileGraphicsState
 	public SkiaSharp.SKPaint CreateShadow(SkiaSharp.SKPaint source)
 	{
 		var shadow = source.Clone();
+		shadow.Shader = null;
 		shadow.Color = WithOpacity(ShadowColour, Opacity);
 		// Half the blur value is used as the Skia blur sigma; for example a blur of 8 gives a
 		// sigma of 4.
