@@ -146,7 +146,7 @@ public sealed class MobileTreeViewView : ContentControl, IMobileControlAdapter
         header.ContainerPrepared += (_, e) => WireContainer(e.Container);
         header.Padding = new Thickness(8 + (header.Level * 16), 0, 8, 0);
         header.Bind(TreeViewItem.IsExpandedProperty, CompiledBinding.Create<MobileTreeViewItem, bool>(value => value.Expanded, null, null, BindingMode.TwoWay));
-        if (header.DataContext is MobileTreeViewItem item) item.PropertyChanged += HandleItemChanged;
+        if (header.DataContext is MobileTreeViewItem item) { item.PropertyChanged -= HandleItemChanged; item.PropertyChanged += HandleItemChanged; }
     }
     private void HandleItemChanged(object? sender, PropertyChangedEventArgs e)
     {
