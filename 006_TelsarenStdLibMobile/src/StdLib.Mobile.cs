@@ -251,7 +251,7 @@ public sealed partial class MobileExecutionSession
             _vm.RegisterNativePropertySetter("TreeViewNode", "IsExpanded", (vm, args) =>
             {
                 var node = NodeState(args[0].AsObject);
-                if (node.Parent == null || node.Children.Count == 0)
+                if ((node.Parent == null && node.OwningTree == null) || node.Children.Count == 0)
                     throw Error("TreeView expansion applies only to an attached node with children.");
                 ApplyNodeExpanded(node, args[1].AsBool);
                 return args[1];
@@ -267,14 +267,14 @@ public sealed partial class MobileExecutionSession
             {
                 var parent = NodeState(args[0].AsObject);
                 RequireNodeDepth(parent);
-                var child = InsertTreeNode(null, parent, parent.Children.Count, args[1].AsString);
+                var child = InsertTreeNode(TreeOf(parent), parent, parent.Children.Count, args[1].AsString);
                 return Value.Obj(child.Owner);
             });
             _vm.RegisterNativeMethod("TreeViewNode", "AddNode", 2, (vm, args) =>
             {
                 var parent = NodeState(args[0].AsObject);
                 RequireNodeDepth(parent);
-                var child = InsertTreeNode(null, parent, parent.Children.Count, args[1].AsString, args[2]);
+                var child = InsertTreeNode(TreeOf(parent), parent, parent.Children.Count, args[1].AsString, args[2]);
                 return Value.Obj(child.Owner);
             });
             _vm.RegisterNativeMethod("TreeViewNode", "InsertNode", 2, (vm, args) =>
@@ -282,18 +282,19 @@ public sealed partial class MobileExecutionSession
                 var parent = NodeState(args[0].AsObject);
                 RequireNodeDepth(parent);
                 var index = Index(args[1], parent.Children.Count + 1);
-                var child = InsertTreeNode(null, parent, index, args[2].AsString);
+                var child = InsertTreeNode(TreeOf(parent), parent, index, args[2].AsString);
                 return Value.Obj(child.Owner);
             });
             _vm.RegisterNativeMethod("TreeViewNode", "RemoveNode", 1, (vm, args) =>
             {
                 var parent = NodeState(args[0].AsObject);
-                RemoveChildNode(null, parent, Index(args[1], parent.Children.Count));
+                RemoveChildNode(TreeOf(parent), parent, Index(args[1], parent.Children.Count));
                 return args[0];
             });
             _vm.RegisterNativeMethod("TreeViewNode", "RemoveAllNodes", 0, (vm, args) =>
             {
-                RemoveAllChildren(null, NodeState(args[0].AsObject));
+                var parent = NodeState(args[0].AsObject);
+                RemoveAllChildren(TreeOf(parent), parent);
                 return args[0];
             });
             _vm.RegisterNativeMethod("TreeViewNode", "ChildAt", 1, (vm, args) =>
