@@ -183,7 +183,7 @@ namespace Telsaren.StdLib.Mobile
             // Disabling then re-enabling the input method on the focused field starts a new
             // keyboard session.
             InputMethod.SetIsInputMethodEnabled(this, false);
-            InputMethod.SetIsInputMethodEnabled(this, true);
+            InputMethod.SetIsInputMethodEnabled(this, PasswordChar == '\0');
         }
 
         protected override void OnPointerPressed(PointerPressedEventArgs e)
