@@ -197,6 +197,13 @@ public sealed class MobileCanvasView : Border, IMobileControlAdapter, IDisposabl
         if (!e.Handled) base.OnKeyDown(e);
     }
 
+    protected override void OnLostFocus(FocusChangedEventArgs e)
+    {
+        // Key-up no longer reaches this canvas once focus leaves.
+        _heldKeys.Clear();
+        base.OnLostFocus(e);
+    }
+
     protected override void OnKeyUp(KeyEventArgs e)
     {
         if (_observedKeys.Remove(e.Key)) KeyObserved?.Invoke(PublicKeyName(e.Key), false);

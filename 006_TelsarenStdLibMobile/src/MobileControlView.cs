@@ -213,6 +213,14 @@ public sealed class MobileButtonView : Button, IMobileControlAdapter
         }
     }
 
+    protected override void OnLostFocus(FocusChangedEventArgs e)
+    {
+        // Key-up no longer reaches this button once focus leaves.
+        if (_heldKeys.Remove(Key.Space)) SetPressedVisual(false);
+        _heldKeys.Clear();
+        base.OnLostFocus(e);
+    }
+
     protected override void OnKeyUp(KeyEventArgs e)
     {
         // Only keys recorded by OnKeyDown are handled here, so a keyup whose keydown went

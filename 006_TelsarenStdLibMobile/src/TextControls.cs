@@ -739,6 +739,13 @@ namespace Telsaren.StdLib.Mobile
             base.OnKeyDown(e);
         }
 
+        protected override void OnLostFocus(FocusChangedEventArgs e)
+        {
+            // Key-up no longer reaches this switch once focus leaves.
+            _heldKeys.Clear();
+            base.OnLostFocus(e);
+        }
+
         protected override void OnKeyUp(KeyEventArgs e)
         {
             // Space and Enter key-ups are not passed to the base, so its own key handling cannot
