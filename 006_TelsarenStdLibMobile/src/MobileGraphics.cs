@@ -114,7 +114,7 @@ internal static class MobileSvgImages
 	{
 		using MemoryStream stream = new(data, writable: false);
 		// The same bytes are decoded for the attribute check while the stream goes to the parser.
-		string markup = System.Text.Encoding.UTF8.GetString(data);
+		string markup = System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
 		return CreateValidated(stream, markup, "the supplied bytes");
 	}
 
@@ -417,6 +417,7 @@ internal sealed class MobileGraphicsState
 	public SKPaint CreateShadow(SKPaint source)
 	{
 		SKPaint paint = source.Clone();
+		paint.Shader = null;
 		paint.Color = WithOpacity(ShadowColour);
 		if (ShadowBlur > 0)
 		{
