@@ -234,9 +234,8 @@ internal static class MobileSvgImages
 			var view = reader.GetAttribute("viewBox");
 			if (view is not null)
 			{
-				// A null separator array splits on whitespace only, so a comma-separated viewBox
-				// does not give four parts and is rejected.
-				var parts = view.Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries);
+				// The viewBox is split on whitespace and commas, the separators SVG allows.
+				var parts = view.Split(new[] { ' ', '\t', '\r', '\n', '\f', ',' }, StringSplitOptions.RemoveEmptyEntries);
 				if (parts.Length == 4 &&
 					double.TryParse(parts[2], CultureInfo.InvariantCulture, out var width) &&
 					double.TryParse(parts[3], CultureInfo.InvariantCulture, out var height) &&
