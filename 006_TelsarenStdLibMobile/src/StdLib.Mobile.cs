@@ -586,6 +586,7 @@ public sealed partial class MobileExecutionSession
 
         private void ApplyTreeAndSelection(MobileControlState state, Guid? nodeId)
         {
+            state.TreeSnapshotDirty = true;
             if (state.TreeSelectionBinding is { } binding)
             {
                 // When the binding already holds this id, Set is skipped, so the tree is posted
