@@ -61,6 +61,10 @@ public class MobilePreviewLaunchTests
         File.WriteAllBytes(Path.Combine(data, "checkpoints", "short.record"), [0, 0, 1]);
         Assert.Null(await next.ReadAsync("short", default));
         Assert.Throws<InvalidOperationException>(() => next.ReadAsync("../session", default));
+        // A write whose token cannot name a record does not stop the writes queued after it.
+        await next.WriteAsync("../session", 4, "lost"u8.ToArray(), default);
+        await next.WriteAsync("session", 4, "after"u8.ToArray(), default).AsTask().WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal("after", Encoding.UTF8.GetString((await next.ReadAsync("session", default))!));
         Directory.Delete(data, true);
     }
 

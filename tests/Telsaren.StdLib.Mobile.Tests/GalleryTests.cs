@@ -82,6 +82,8 @@ public class GalleryTests
         var gallery = GalleryBoot.Start();
         gallery.Navigate("Select", _ => [Value.Int(1)], tabs: true);
         var tint = gallery.View<MobileColourPickerView>();
+        // Palette 0, the default, is assigned too.
+        Assert.IsType<TelsarenStandardColourPalette>(tint.Palette);
         tint.GetVisualDescendants().OfType<Button>().Single(b => b.Name == "PART_SwatchButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
         gallery.Wait(Task.CompletedTask);
         var flyout = gallery.Views<FlyoutPresenter>().Single();
@@ -127,6 +129,29 @@ public class GalleryTests
         more.IsExpanded = false;
         gallery.Wait(Task.CompletedTask);
         Assert.Equal("False", gallery.Property("More", "Expanded").ToString());
+
+        // The app's edits: removing a row above the selection keeps Banana selected. A root folds
+        // by script, a child added to a shown node is shown and can be selected, and removing the
+        // selected child takes it off the screen.
+        gallery.OnVm((vm, page) => vm.InvokeByName(page.GetField("Fruit"), "RemoveRow", [Value.Int(0)]));
+        Assert.Equal(("0", "Banana"), (gallery.Property("Fruit", "SelectedRowIndex").ToString(), gallery.Property("Fruit", "SelectedRowText").ToString()));
+        var tree = gallery.View<MobileTreeViewView>();
+        gallery.OnVm((vm, page) =>
+        {
+            var folders = page.GetField("Folders");
+            vm.Set("TreeViewNode", "IsExpanded", vm.InvokeByName(folders, "RootNodeAt", [Value.Int(0)]), Value.Bool(false));
+            var pictures = vm.InvokeByName(folders, "RootNodeAt", [Value.Int(1)]);
+            var receipts = vm.InvokeByName(pictures, "AddNode", [Value.Str("Receipts")]);
+            vm.Set("TreeViewNode", "IsExpanded", pictures, Value.Bool(true));
+            vm.Set("TreeView", "SelectedNode", folders, receipts);
+            return pictures;
+        });
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(["Documents", "Pictures", "Receipts"], Texts(tree));
+        Assert.Equal("Receipts", (tree.NativeTree.SelectedItem as MobileTreeViewItem)?.Text);
+        gallery.OnVm((vm, page) => vm.InvokeByName(vm.InvokeByName(page.GetField("Folders"), "RootNodeAt", [Value.Int(1)]), "RemoveNode", [Value.Int(0)]));
+        gallery.Wait(Task.CompletedTask);
+        Assert.Equal(["Documents", "Pictures"], Texts(tree));
     }
 
     [AvaloniaFact]
@@ -204,6 +229,27 @@ public class GalleryTests
         gallery.Presented();
         Assert.Equal("TextPage", Current());
         Assert.DoesNotContain(gallery.Views<MobileLabelView>(), label => label.Text == "Pushed onto the stack");
+    }
+
+    // The timer that ends a held press may fire before the router's clock reaches the due time.
+    [Fact]
+    public void AHeldPressBecomesALongPressEvenWhenItsTimerFiresEarly()
+    {
+        long now = 1000;
+        var due = new List<Action>();
+        var router = new MobileInputRouter(Telsaren.Mobile.Layout.MobileInteractionMetrics.IosBaseline, () => now, (action, _) => { due.Add(action); return Stream.Null; });
+        var target = new MobileInputTarget(Guid.NewGuid(), Guid.NewGuid(), MobileInputSourceKind.Button, true, false, () => new MobileBindingToken(1, 1));
+        router.RegisterTarget(target);
+        var gestures = new List<MobileGestureKind>();
+        router.GestureRecognised += gesture => gestures.Add(gesture.Gesture);
+        router.Press(1, target.TargetId, new(5, 5), MobileInputKind.Touch, default, true);
+        now += 495;
+        var early = due.Single();
+        due.Clear();
+        early();
+        now += 5;
+        due.Single()();
+        Assert.Equal([MobileGestureKind.LongPressed], gestures);
     }
 
     [AvaloniaFact]

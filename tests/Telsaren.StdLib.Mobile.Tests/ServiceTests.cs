@@ -113,6 +113,26 @@ public class DrawingTests
     }
 
     [AvaloniaFact]
+    public async Task PicturesReadFromBytesKeepTheirSizeAndAGradientsShadowHasTheShadowColour()
+    {
+        var app = await StartAsync(new ServiceHost("navigation"));
+        var read = await app.Run(vm =>
+        {
+            string Size(Value picture) => vm.Get("Picture", "Width", picture).AsDouble + "x" + vm.Get("Picture", "Height", picture).AsDouble;
+            var marked = Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes("<svg xmlns='http://www.w3.org/2000/svg' width='8' height='8'/>")).ToArray();
+            var commas = Encoding.UTF8.GetBytes("<svg xmlns='http://www.w3.org/2000/svg' viewBox='0,0,8,6'/>");
+            var picture = vm.New("Picture", Value.Dbl(40), Value.Dbl(20));
+            var g = vm.Get("Picture", "Graphics", picture);
+            vm.Set("Graphics", "ShadowColour", g, Value.Colour(0xFF00FF00));
+            vm.Set("Graphics", "ShadowOffsetX", g, Value.Dbl(20));
+            vm.Call("Graphics", "FillLinearGradient", g, Value.Dbl(0), Value.Dbl(0), Value.Dbl(10), Value.Dbl(10), Value.Colour(Red), Value.Colour(Blue));
+            return (Size(vm.CallShared("Picture", "FromBytes", vm.Bytes(marked))), Size(vm.CallShared("Picture", "FromSVG", vm.Bytes(commas))), Pixel(vm, picture, 25, 5));
+        });
+        Assert.Equal(("8x8", "8x6", 0xFF00FF00u), read);
+        app.Close();
+    }
+
+    [AvaloniaFact]
     public async Task BadDrawingArgumentsRaiseTheRuntimeErrorsTheCodeNames()
     {
         var app = await StartAsync(new ServiceHost("navigation"));
@@ -256,6 +276,22 @@ public class PersistenceTests
         page = await app.CurrentPage();
         Assert.Equal(("{\"draft\":\"hello\"}", "kept"), await app.Run(vm => (vm.Get("MobilePage", "RestorationState", page).AsString,
             vm.Call("FileSystemItem", "ReadAllText", vm.New("FileSystemItem", Value.Str(Path.Combine(host.Paths.Documents, "notes.txt")))).AsString)));
+        app.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task AnAssignedPathIsKeptAndAReadOfABadPathFaultsItsTask()
+    {
+        var host = new ServiceHost("navigation");
+        var app = await StartAsync(host);
+        var (path, read) = await app.Run(vm =>
+        {
+            var item = vm.New("FileSystemItem", Value.Str("x.txt"));
+            vm.Set("FileSystemItem", "$path", item, Value.Str("notes.txt"));
+            return (vm.Get("FileSystemItem", "Path", item).AsString, vm.CallShared("FileSystemItem", "ReadAllTextAsync", Value.Str("bad\0name.txt")));
+        });
+        Assert.Equal(Path.Combine(host.Paths.Documents, "notes.txt"), path);
+        await Assert.ThrowsAsync<RuntimeError>(() => Await(read));
         app.Close();
     }
 
