@@ -1,4 +1,4 @@
-// The context type and factory the builders of CheckBoxStyles (CheckBoxStyles.3.cs and
+// The context type and factory the builders of CheckBoxStyles (CheckBoxStyles.ContentPresenter.cs and
 // Daldevel.AvaloniaTheme.MacOS.Assets.buildtransient.GeneratedMSBuildEditorConfig.cs) call; in the first
 // commit they came from the XAML compiler's output, which is not part of it.
 using System;
