@@ -13,18 +13,18 @@ namespace Cupertino.Themes;
 
 public partial class CupertinoTheme
 {
-    // The search and glass classes share the rounded template that Build_234 builds.
-    private static object BuildRoundedTextBoxTemplate(IServiceProvider serviceProvider) => XamlClosure_45.Build_234(serviceProvider);
+    // The search and glass classes share the rounded template that BuildRoundedTemplate builds.
+    private static object BuildRoundedTextBoxTemplate(IServiceProvider serviceProvider) => TemplateBuilders.BuildRoundedTemplate(serviceProvider);
 
-    private partial class XamlClosure_45
+    private partial class TemplateBuilders
     {
         public static Context CreateContext(IServiceProvider serviceProvider) => new(serviceProvider);
 
         /// <summary>The palette's items panel: swatches wrap in rows.</summary>
-        public static object Build_295(IServiceProvider serviceProvider) => new WrapPanel { Orientation = Orientation.Horizontal };
+        public static object BuildPaletteItemsPanel(IServiceProvider serviceProvider) => new WrapPanel { Orientation = Orientation.Horizontal };
 
         /// <summary>One palette swatch: a 28 by 28 square filled with the item's colour.</summary>
-        public static object Build_296(IServiceProvider serviceProvider)
+        public static object BuildPaletteSwatch(IServiceProvider serviceProvider)
         {
             var context = CreateContext(serviceProvider);
             var swatch = new Border { Width = 28, Height = 28, CornerRadius = new CornerRadius(6), BorderThickness = new Thickness(0.5) };

@@ -28,7 +28,7 @@ public partial class CupertinoTheme
     public unsafe CupertinoTheme()
     {
         AddResources(Resources);
-        var context = XamlClosure_45.CreateContext(XamlIlRuntimeHelpers.CreateRootServiceProviderV3(null));
+        var context = TemplateBuilders.CreateContext(XamlIlRuntimeHelpers.CreateRootServiceProviderV3(null));
         context.PushParent(this);
         context.IntermediateRoot = this;
         Resources["CupertinoTextBox"] = TextBoxThemeBuilder.BuildTextBoxTheme(context);
@@ -37,12 +37,12 @@ public partial class CupertinoTheme
         Resources[typeof(ColorView)] = new ControlTheme(typeof(ColorView))
         {
             Setters = { new Setter(TemplatedControl.TemplateProperty, new ControlTemplate { TargetType = typeof(ColorView),
-                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&XamlClosure_45.Build_294, context) }) }
+                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&TemplateBuilders.BuildColorViewTemplate, context) }) }
         };
         Resources[typeof(ColorPicker)] = new ControlTheme(typeof(ColorPicker))
         {
             Setters = { new Setter(ColorView.PaletteProperty, new FlatHalfColorPalette()), new Setter(TemplatedControl.TemplateProperty, new ControlTemplate { TargetType = typeof(ColorPicker),
-                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&XamlClosure_45.Build_300, context) }) }
+                Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)&TemplateBuilders.BuildColorPickerTemplate, context) }) }
         };
         Resources[typeof(CupertinoNavigationPage)] = CupertinoNavigationPage.CreateTheme();
         Resources[typeof(CupertinoSearchView)] = CupertinoSearchView.CreateTheme();

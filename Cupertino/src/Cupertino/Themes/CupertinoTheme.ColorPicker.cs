@@ -33,9 +33,9 @@ namespace Cupertino.Themes
 {
 public partial class CupertinoTheme : Avalonia.Styling.Styles
 {
-    private partial class XamlClosure_45
+    private partial class TemplateBuilders
     {
-        public static object Build_300(global::System.IServiceProvider param)
+        public static object BuildColorPickerTemplate(global::System.IServiceProvider param)
         {
             var context = CreateContext(param);
 
@@ -54,25 +54,24 @@ public partial class CupertinoTheme : Avalonia.Styling.Styles
             }
 
     // /Controls/ColorPicker.axaml:321:10
-    var temp = new global::Avalonia.Controls.Button();
-    context.IntermediateRoot = temp;
-        global::Avalonia.Controls.Button temp_2 = (global::Avalonia.Controls.Button)context.IntermediateRoot;
-    ((temp_2)).BeginInit();
-        context.PushParent(temp_2);
-    ((global::Avalonia.Controls.Button)temp_2)
+    var swatchButton = new global::Avalonia.Controls.Button();
+    context.IntermediateRoot = swatchButton;
+    swatchButton.BeginInit();
+        context.PushParent(swatchButton);
+    swatchButton
         .Name
         = "PART_SwatchButton";
     {
-        var elementName = ((global::Avalonia.Controls.Button)temp_2).Name;
-            context.AvaloniaNameScope.Register(elementName, temp_2);
+        var elementName = swatchButton.Name;
+            context.AvaloniaNameScope.Register(elementName, swatchButton);
     }
-    ((temp_2).Classes).Add("plain");
-    ((temp_2).Classes).Add("colour-swatch");
-    ((global::Avalonia.Controls.Button)temp_2)
+    (swatchButton.Classes).Add("plain");
+    (swatchButton.Classes).Add("colour-swatch");
+    swatchButton
         .SetValue(global::Avalonia.Controls.Button.PaddingProperty, new global::Avalonia.Thickness(0.000000, 0.000000, 0.000000, 0.000000), global::Avalonia.Data.BindingPriority.LocalValue);
-    ((global::Avalonia.Controls.Button)temp_2)
+    swatchButton
         .SetValue(global::Avalonia.Controls.Button.CornerRadiusProperty, new global::Avalonia.CornerRadius(999.000000, 999.000000, 999.000000, 999.000000), global::Avalonia.Data.BindingPriority.LocalValue);
-    ((global::Avalonia.Controls.Button)temp_2)
+    swatchButton
         .SetValue(global::Avalonia.Layout.Layoutable.HorizontalAlignmentProperty, global::Avalonia.Layout.HorizontalAlignment.Left, global::Avalonia.Data.BindingPriority.LocalValue);
 
     // /Controls/ColorPicker.axaml:324:14
@@ -97,13 +96,13 @@ public partial class CupertinoTheme : Avalonia.Styling.Styles
         context.PopParent();
     ((colorView)).EndInit();
         context.PopParent();
-    ((global::Avalonia.Controls.Button)temp_2)
+    swatchButton
         .SetValue(global::Avalonia.Controls.Button.FlyoutProperty, flyout, global::Avalonia.Data.BindingPriority.LocalValue);
 
     // /Controls/ColorPicker.axaml:332:12
     var panel = new global::Avalonia.Controls.Panel();
     ((panel)).BeginInit();
-    ((global::Avalonia.Controls.Button)temp_2)
+    swatchButton
         .Content = panel;
         context.PushParent(panel);
     var widthResource = new global::Avalonia.Markup.Xaml.MarkupExtensions.StaticResourceExtension("CupertinoColourSwatchSize");
@@ -161,8 +160,8 @@ public partial class CupertinoTheme : Avalonia.Styling.Styles
         context.PopParent();
     ((panel)).EndInit();
         context.PopParent();
-    ((temp_2)).EndInit();
-    return temp;
+    swatchButton.EndInit();
+    return swatchButton;
         }
     }
 }

@@ -17,13 +17,13 @@ namespace Cupertino.Themes;
 
 public partial class CupertinoTheme : Styles
 {
-    private partial class XamlClosure_45
+    private partial class TemplateBuilders
     {
         /// <summary>
         /// Builds the ColorView template tree. Named parts are registered in the template name
         /// scope so they can be found by name, and a lookup by any other spelling finds nothing.
         /// </summary>
-        public static unsafe object Build_294(IServiceProvider serviceProvider)
+        public static unsafe object BuildColorViewTemplate(IServiceProvider serviceProvider)
         {
             var context = CreateContext(serviceProvider);
 
@@ -79,15 +79,15 @@ public partial class CupertinoTheme : Styles
             var itemsPanel = new ItemsPanelTemplate
             {
                 Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>(
-                    (nint)(delegate*<IServiceProvider, object>)&Build_295, context)
+                    (nint)(delegate*<IServiceProvider, object>)&BuildPaletteItemsPanel, context)
             };
             paletteList.SetValue(ItemsControl.ItemsPanelProperty, itemsPanel, BindingPriority.Template);
             var itemTemplate = new DataTemplate();
-            // PushParent makes the DataTemplate the parent seen by the deferred Build_296 factory.
+            // PushParent makes the DataTemplate the parent seen by the deferred BuildPaletteSwatch factory.
             // PopParent must follow, or later parts of the template would see the wrong parent.
             context.PushParent(itemTemplate);
             itemTemplate.Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>(
-                (nint)(delegate*<IServiceProvider, object>)&Build_296, context);
+                (nint)(delegate*<IServiceProvider, object>)&BuildPaletteSwatch, context);
             context.PopParent();
             paletteList.SetValue(ItemsControl.ItemTemplateProperty, itemTemplate, BindingPriority.Template);
 

@@ -19,13 +19,13 @@ namespace Cupertino.Themes;
 
 public partial class CupertinoTheme : Styles
 {
-    private partial class XamlClosure_45
+    private partial class TemplateBuilders
     {
         /// <summary>
         /// Builds the text box template. Children of root are stacked in add order: glass
         /// background at the back, then the flat background, then the content grid on top.
         /// </summary>
-        public static object Build_234(IServiceProvider serviceProvider)
+        public static object BuildRoundedTemplate(IServiceProvider serviceProvider)
         {
             // With no name scope available, the controls are still built but none of them can be
             // found by name.
