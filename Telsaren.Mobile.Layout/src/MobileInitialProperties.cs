@@ -294,8 +294,8 @@ public static class MobileInitialProperties
         ForType(MobileLayoutControlType type) =>
         type == MobileLayoutControlType.Timer
             ? TimerProperties
-            : Specific.TryGetValue(type, out var type_specific)
-                ? Common.Concat(type_specific).ToArray()
+            : Specific.TryGetValue(type, out var typeSpecific)
+                ? Common.Concat(typeSpecific).ToArray()
                 : [];
 
     /// <summary>
@@ -318,20 +318,20 @@ public static class MobileInitialProperties
             // Only exactly 6 or 8 hex digits are accepted, so "#FFF" and a bare "#" fail.
             if ((hex.Length != 6 && hex.Length != 8)
                 || !uint.TryParse(hex, NumberStyles.HexNumber,
-                    CultureInfo.InvariantCulture, out var hex_value))
+                    CultureInfo.InvariantCulture, out var hexValue))
                 return false;
             if (hex.Length == 6)
             {
                 // Six digits mean opaque: "#102030" → 0xFF102030.
-                argb = unchecked((uint)0xFF000000 | hex_value);
+                argb = unchecked(0xFF000000 | hexValue);
                 return true;
             }
             // The literal stores alpha last, but the value keeps it in the top byte: "#11223344" →
             // 0x44112233.
-            var red = (byte)(hex_value >> 24);
-            var green = (byte)(hex_value >> 16);
-            var blue = (byte)(hex_value >> 8);
-            var alpha = (byte)hex_value;
+            var red = (byte)(hexValue >> 24);
+            var green = (byte)(hexValue >> 16);
+            var blue = (byte)(hexValue >> 8);
+            var alpha = (byte)hexValue;
             argb = unchecked(
                 ((uint)alpha << 24) | ((uint)red << 16)
                 | ((uint)green << 8) | blue);
@@ -470,9 +470,9 @@ public static class MobileInitialProperties
                 var index = int.Parse(selected, CultureInfo.InvariantCulture);
                 // Rows are newline-separated: "" → 0 rows, "a\nb" → 2. With no rows, any stated
                 // index fails.
-                var row_count = ValueFor(control, "Rows").Length == 0
+                var rowCount = ValueFor(control, "Rows").Length == 0
                     ? 0 : ValueFor(control, "Rows").Split('\n').Length;
-                if (index >= row_count)
+                if (index >= rowCount)
                     Fail($"Control '{control.Name}' selected row index must be below its row count.");
             }
         }

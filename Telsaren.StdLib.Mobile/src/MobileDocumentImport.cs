@@ -19,7 +19,7 @@ internal static class MobileDocumentImport
         string staging, destination;
         List<Entry> entries;
         HashSet<string> names;
-        string[] names2;
+        string[] importedPaths;
         // The lease holds an exclusive handle on the lock file for the whole import, so a second
         // import fails here instead of sharing the staging folder.
         using (AcquireLease(imports)) {
@@ -49,7 +49,7 @@ internal static class MobileDocumentImport
             } while (TryGetAttributes(destination) is not null);
             // Returned paths point into the final destination, which exists only after the move
             // below succeeds.
-            names2 = sources.Select(source => Path.Combine(destination, source.Name)).ToArray();
+            importedPaths = sources.Select(source => Path.Combine(destination, source.Name)).ToArray();
             token.ThrowIfCancellationRequested();
             byte[] buffer = ArrayPool<byte>.Shared.Rent(128 * 1024);
             try {
@@ -75,7 +75,7 @@ internal static class MobileDocumentImport
                 try { RemoveStaging(staging); } catch (IOException) { } catch (UnauthorizedAccessException) { }
             }
         }
-        return names2;
+        return importedPaths;
     }
 
     private static FileStream AcquireLease(string workRoot)

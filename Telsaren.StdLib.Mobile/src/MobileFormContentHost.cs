@@ -898,28 +898,28 @@ public sealed partial class MobileFormContentHost : ContentControl
                 slider.ApplyNativeValue(slider.ValueForLocalX(
                     decision.Snapshot.SourceLocalPosition.X));
         }
-        if (adapter is not MobileSliderView slider2) return;
+        if (adapter is not MobileSliderView draggedSlider) return;
         if (decision.Cancelled)
         {
-            if (_sliderTracking.Remove(pointer)) EndSliderTracking(slider2);
+            if (_sliderTracking.Remove(pointer)) EndSliderTracking(draggedSlider);
             return;
         }
         // Only drag updates reach the tracking logic. A plain tap was handled above.
         if (!decision.DragChanged && !decision.DragFinal) return;
         // A slider disabled mid-drag stops tracking and reports its last value instead of taking
         // the new position.
-        if (!slider2.InteractionAllowed)
+        if (!draggedSlider.InteractionAllowed)
         {
-            if (_sliderTracking.Remove(pointer)) EndSliderTracking(slider2);
+            if (_sliderTracking.Remove(pointer)) EndSliderTracking(draggedSlider);
             return;
         }
-        slider2.SetTracking(true);
-        _sliderTracking[pointer] = slider2;
-        slider2.ApplyNativeValue(slider2.ValueForLocalX(decision.Snapshot.SourceLocalPosition.X));
+        draggedSlider.SetTracking(true);
+        _sliderTracking[pointer] = draggedSlider;
+        draggedSlider.ApplyNativeValue(draggedSlider.ValueForLocalX(decision.Snapshot.SourceLocalPosition.X));
         // The final drag sample is applied before tracking ends, so the terminal report carries
         // the release position.
         if (decision.DragFinal && _sliderTracking.Remove(pointer))
-            EndSliderTracking(slider2);
+            EndSliderTracking(draggedSlider);
     }
 
     private void EndSliderTracking(MobileSliderView slider)

@@ -118,13 +118,13 @@ internal sealed class MobilePreviewMenus
                 var parent = new MenuItem { Header = group.Header! };
                 foreach (var child in group.Menu!.Items.OfType<NativeMenuItem>())
                 {
-                    var child2 = new MenuItem { Header = child.Header!, Command = child.Command, InputGesture = child.Gesture };
+                    var portableItem = new MenuItem { Header = child.Header!, Command = child.Command, InputGesture = child.Gesture };
                     // The portable "Select Device" copy is captured so RebuildDevices can fill it;
                     // until it exists, only the native device submenu is populated.
-                    if (ReferenceEquals(child, _selectDevice)) { child2.IsEnabled = request != null; _portableSelectDevice = child2; }
-                    if (ReferenceEquals(child, _keyboard)) _portableKeyboard = child2;
-                    if (ReferenceEquals(child, _appearance)) { child2.ToggleType = MenuItemToggleType.CheckBox; _portableAppearance = child2; }
-                    parent.Items.Add(child2);
+                    if (ReferenceEquals(child, _selectDevice)) { portableItem.IsEnabled = request != null; _portableSelectDevice = portableItem; }
+                    if (ReferenceEquals(child, _keyboard)) _portableKeyboard = portableItem;
+                    if (ReferenceEquals(child, _appearance)) { portableItem.ToggleType = MenuItemToggleType.CheckBox; _portableAppearance = portableItem; }
+                    parent.Items.Add(portableItem);
                     // The portable menu bar does not register gestures itself, so each shortcut is
                     // bound on the window directly; it runs the same command object as the menu
                     // item.
