@@ -49,11 +49,10 @@ internal class Program
         // teardown bracket the Avalonia run; with no debugger the first argument is null.
         return await MobilePreviewDebugger.RunDesktopLifetimeAsync(connectedDebugger, () =>
         {
-            var debugger = connectedDebugger;
             // The debugger wraps host services when present, so output and checkpoints pass
             // through it; otherwise the plain services are used.
-            MobileBootApplication.CreateHost = () => (IMobileHostServices)debugger ?? services;
-            MobileBootApplication.PrepareExecutionBeforeStart = debugger == null ? null : debugger.PrepareAsync;
+            MobileBootApplication.CreateHost = () => (IMobileHostServices)connectedDebugger ?? services;
+            MobileBootApplication.PrepareExecutionBeforeStart = connectedDebugger == null ? null : connectedDebugger.PrepareAsync;
             MobileBootApplication.DesktopWindowTitle = "Mobile Preview";
             // Cancelled when the window closes so the background stdin reader stops without being
             // reported as a scenario failure.
@@ -95,8 +94,8 @@ internal class Program
                     presentation.ScenarioApplied += menus.Update;
                 }
             };
-            if (debugger != null)
-                debugger.Completion.ContinueWith(result => Dispatcher.UIThread.Post(() => (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown(result.Result.ExitCode)), TaskScheduler.Default);
+            if (connectedDebugger != null)
+                connectedDebugger.Completion.ContinueWith(result => Dispatcher.UIThread.Post(() => (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown(result.Result.ExitCode)), TaskScheduler.Default);
             MobileBootApplication.BootCompleted = services.Record;
             if (!String.IsNullOrWhiteSpace(Environment.GetEnvironmentVariable("TELSAREN_MOBILE_PREVIEW_TERMINATE_RECREATE")))
                 MobileBootApplication.TerminateRecreateRequested = true;

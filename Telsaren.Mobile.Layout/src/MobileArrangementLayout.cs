@@ -242,10 +242,9 @@ public static class MobileArrangementLayout
             var bookmark = AtTop(result.Rows, clamped, result.Footer?.Rows[0].ControlId);
             // The compact bookmark is mirrored into the group that owns the control, so switching
             // to columns keeps the position.
-            var updated = next with {CompactBookmark=bookmark,CompactScrollOffset=clamped,
+            return next with {CompactBookmark=bookmark,CompactScrollOffset=clamped,
                 PrimaryBookmark = bookmark is not null && result.Primary?.Rows.Any(row=>row.ControlId==bookmark.ControlId)==true ? bookmark : next.PrimaryBookmark,
                 SecondaryBookmark = bookmark is not null && result.Secondary?.Rows.Any(row=>row.ControlId==bookmark.ControlId)==true ? bookmark with{WithinControlOffset=Math.Max(0,bookmark.WithinControlOffset)} : next.SecondaryBookmark};
-            return updated;
         }
         var arranged=group==MobileLayoutGroupSlot.Primary?result.Primary:result.Secondary; if(arranged is null)return next;
         double value=Math.Min(offset,arranged.MaximumScroll);

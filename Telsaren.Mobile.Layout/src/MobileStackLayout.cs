@@ -261,10 +261,9 @@ public static class MobileStackLayout
                 // empty slot. The column is visibleIndex % columns and the line is visibleIndex /
                 // columns.
                 var visibleLogicalX = visibleIndex % columns * (slotWidth + spacing);
-                var outerLogicalX = visibleLogicalX;
                 // Right-to-left mirrors each slot within the row. With the numbers above, the
                 // first slot sits at 208.
-                var x = gridLeftToRight ? outerLogicalX : rowWidth - outerLogicalX - slotWidth;
+                var x = gridLeftToRight ? visibleLogicalX : rowWidth - visibleLogicalX - slotWidth;
                 gridCells.Add(PlannedCell(childId, visibleIndex / columns, x, slotWidth));
                 visibleIndex++;
             }

@@ -145,10 +145,9 @@ public sealed class MobileAvaloniaPresentation : IMobileExecutionPresentation
         foreach (var host in _stacks.Values)
         {
             var navigation = host.Navigation;
-            if (!((Visual)navigation).IsEffectivelyVisible)
+            if (!navigation.IsEffectivelyVisible)
                 continue;
-            var localNullable = LayoutInformation.GetPreviousArrangeBounds(navigation);
-            if (localNullable is not { } local)
+            if (LayoutInformation.GetPreviousArrangeBounds(navigation) is not { } local)
                 continue;
             if (Avalonia.VisualTree.VisualExtensions.GetVisualParent(navigation) is not { } parent ||
                 (geometryRoot ?? TopLevel.GetTopLevel(navigation)) is not { } root ||

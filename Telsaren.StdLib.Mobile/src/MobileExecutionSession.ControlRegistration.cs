@@ -321,7 +321,7 @@ public sealed partial class MobileExecutionSession
         RegisterProperty<string>("Label", "Text", state => state.Text,
             (state, value) => state.Text = value);
         _vm.RegisterNativeProperty("Label", "TextStyle", (_, args) =>
-            Value.Int((int)State(args[0]).TextStyle));
+            Value.Int(State(args[0]).TextStyle));
         RegisterPropertySetter("Label", "TextStyle", (state, value) =>
         {
             var style = (int)value.AsInt;
@@ -331,7 +331,7 @@ public sealed partial class MobileExecutionSession
             state.TextStyle = style;
         });
         _vm.RegisterNativeProperty("Label", "TextAlignment", (_, args) =>
-            Value.Int((int)State(args[0]).TextAlignment));
+            Value.Int(State(args[0]).TextAlignment));
         RegisterPropertySetter("Label", "TextAlignment", (state, value) =>
         {
             var alignment = (int)value.AsInt;
@@ -377,7 +377,7 @@ public sealed partial class MobileExecutionSession
         RegisterPropertySetter("TextField", "TextColour",
             (state, value) => state.TextColour = value.AsColour);
         _vm.RegisterNativeProperty("TextField", "TextAlignment", (_, args) =>
-            Value.Int((int)State(args[0]).TextAlignment));
+            Value.Int(State(args[0]).TextAlignment));
         RegisterPropertySetter("TextField", "TextAlignment", (state, value) =>
         {
             var alignment = (int)value.AsInt;
@@ -409,7 +409,7 @@ public sealed partial class MobileExecutionSession
             if (state.TextBinding is { } binding) binding.Set(MobileTextFieldView.TruncateAtBoundary(binding.Value, maximum));
         });
         _vm.RegisterNativeProperty("TextField", "KeyboardType", (_, args) =>
-            Value.Int((int)State(args[0]).KeyboardType));
+            Value.Int(State(args[0]).KeyboardType));
         RegisterPropertySetter("TextField", "KeyboardType", (state, value) =>
         {
             var keyboardType = (int)value.AsInt;
@@ -421,7 +421,7 @@ public sealed partial class MobileExecutionSession
             state.KeyboardType = keyboardType;
         });
         _vm.RegisterNativeProperty("TextField", "ReturnKey", (_, args) =>
-            Value.Int((int)State(args[0]).ReturnKey));
+            Value.Int(State(args[0]).ReturnKey));
         RegisterPropertySetter("TextField", "ReturnKey", (state, value) =>
         {
             var returnKey = (int)value.AsInt;
@@ -468,7 +468,7 @@ public sealed partial class MobileExecutionSession
         RegisterPropertySetter("TextArea", "TextColour",
             (state, value) => state.TextColour = value.AsColour);
         _vm.RegisterNativeProperty("TextArea", "TextAlignment", (_, args) =>
-            Value.Int((int)State(args[0]).TextAlignment));
+            Value.Int(State(args[0]).TextAlignment));
         RegisterPropertySetter("TextArea", "TextAlignment", (state, value) =>
         {
             var alignment = (int)value.AsInt;
@@ -517,7 +517,7 @@ public sealed partial class MobileExecutionSession
         RegisterPropertySetter("SearchField", "TextColour",
             (state, value) => state.TextColour = value.AsColour);
         _vm.RegisterNativeProperty("SearchField", "TextAlignment", (_, args) =>
-            Value.Int((int)State(args[0]).TextAlignment));
+            Value.Int(State(args[0]).TextAlignment));
         RegisterPropertySetter("SearchField", "TextAlignment", (state, value) =>
         {
             var alignment = (int)value.AsInt;
@@ -953,7 +953,7 @@ public sealed partial class MobileExecutionSession
             // previous image and its retain count unchanged. The assignability check also accepts
             // classes derived from Picture, and Nothing clears the image.
             if (!image.IsNothing && !(image.IsObject && _vm.IsRuntimeTypeAssignableTo(
-                    ((TelsarenObject)image.AsObject).Class.Name,"Picture")))
+                    image.AsObject.Class.Name,"Picture")))
                 throw Error("ImageViewer.Image requires a Picture or Nothing.");
             // Native storage holds one retain per stored image. Release the outgoing image and
             // retain the incoming one so the count stays balanced; Nothing is never retained or

@@ -128,7 +128,7 @@ public sealed partial class MobileExecutionSession
                 // Watchdog for the message: the task ends once the presentation acknowledges the
                 // message, or faults with a TimeoutException after MessageWatchdogMilliseconds
                 // (500 ms).
-                Begin(() => Task.Run(async () => { await ((Task)completion.Task).WaitAsync(TimeSpan.FromMilliseconds(MessageWatchdogMilliseconds)); return true; }));
+                Begin(() => Task.Run(async () => { await completion.Task.WaitAsync(TimeSpan.FromMilliseconds(MessageWatchdogMilliseconds)); return true; }));
                 surface = _presentation.Token;
                 // Falls back to the host message box when the presentation cannot show the
                 // message: the token is stale, a navigation is running, the session is disposed or

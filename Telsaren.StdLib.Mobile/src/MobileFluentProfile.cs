@@ -9,13 +9,9 @@ public static class MobileFluentProfile
     public const string ThemePackage = "Avalonia.Themes.Fluent 12.1.2";
     public const double IosTouchTarget = 44.0;
 
-    /// <summary>
-    /// The casts assume the application's Styles and Resources support these interfaces; if they do
-    /// not, this throws InvalidCastException.
-    /// </summary>
     public static void Install(Avalonia.Application app)
     {
-        Install((Avalonia.Styling.Styles)app.Styles, (Avalonia.Controls.IResourceDictionary)app.Resources);
+        Install(app.Styles, app.Resources);
     }
 
     /// <summary>
@@ -26,13 +22,13 @@ public static class MobileFluentProfile
     {
         // The light and dark dictionaries must define the same three keys so a theme switch always
         // resolves each brush.
-        resources.ThemeDictionaries[Avalonia.Styling.ThemeVariant.Light] = (Avalonia.Controls.IThemeVariantProvider)new Avalonia.Controls.ResourceDictionary
+        resources.ThemeDictionaries[Avalonia.Styling.ThemeVariant.Light] = new Avalonia.Controls.ResourceDictionary
         {
             ["MobilePreviewBackgroundBrush"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.FromRgb(242, 242, 247)),
             ["MobilePreviewObstructionBorderBrush"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.FromRgb(128, 128, 128)),
             ["MobilePreviewStatusForegroundBrush"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.FromRgb(32, 33, 36))
         };
-        resources.ThemeDictionaries[Avalonia.Styling.ThemeVariant.Dark] = (Avalonia.Controls.IThemeVariantProvider)new Avalonia.Controls.ResourceDictionary
+        resources.ThemeDictionaries[Avalonia.Styling.ThemeVariant.Dark] = new Avalonia.Controls.ResourceDictionary
         {
             ["MobilePreviewBackgroundBrush"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.FromRgb(0, 0, 0)),
             ["MobilePreviewObstructionBorderBrush"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.FromRgb(160, 160, 160)),
@@ -47,45 +43,45 @@ public static class MobileFluentProfile
         // The button, text box, toggle switch and slider styles only set a minimum height; a
         // control can still grow taller, but none of these types can shrink below 44.
         styles.Add(
-            (Avalonia.Styling.IStyle) new Avalonia.Styling.Style(
-                (System.Func<Avalonia.Styling.Selector, Avalonia.Styling.Selector>)(x => Avalonia.Styling.Selectors.OfType<Avalonia.Controls.Button>(x))) 
+            new Avalonia.Styling.Style(
+                (x => Avalonia.Styling.Selectors.OfType<Avalonia.Controls.Button>(x))) 
             { 
                 Setters = 
                 {
-                    (Avalonia.Styling.SetterBase)new Avalonia.Styling.Setter(Avalonia.Layout.Layoutable.MinHeightProperty, (object)IosTouchTarget) 
+                    new Avalonia.Styling.Setter(Avalonia.Layout.Layoutable.MinHeightProperty, IosTouchTarget) 
                 }
             }
         );
 
         styles.Add(
-            (Avalonia.Styling.IStyle) new Avalonia.Styling.Style(
-                (System.Func<Avalonia.Styling.Selector, Avalonia.Styling.Selector>)(x => Avalonia.Styling.Selectors.OfType<Avalonia.Controls.TextBox>(x))) 
+            new Avalonia.Styling.Style(
+                (x => Avalonia.Styling.Selectors.OfType<Avalonia.Controls.TextBox>(x))) 
             { 
                 Setters = 
                 {
-                    (Avalonia.Styling.SetterBase)new Avalonia.Styling.Setter(Avalonia.Layout.Layoutable.MinHeightProperty, (object)IosTouchTarget) 
+                    new Avalonia.Styling.Setter(Avalonia.Layout.Layoutable.MinHeightProperty, IosTouchTarget) 
                 }
             }
         );
 
         styles.Add(
-            (Avalonia.Styling.IStyle) new Avalonia.Styling.Style(
-                (System.Func<Avalonia.Styling.Selector, Avalonia.Styling.Selector>)(x => Avalonia.Styling.Selectors.OfType<Avalonia.Controls.ToggleSwitch>(x))) 
+            new Avalonia.Styling.Style(
+                (x => Avalonia.Styling.Selectors.OfType<Avalonia.Controls.ToggleSwitch>(x))) 
             { 
                 Setters = 
                 {
-                    (Avalonia.Styling.SetterBase)new Avalonia.Styling.Setter(Avalonia.Layout.Layoutable.MinHeightProperty, (object)IosTouchTarget) 
+                    new Avalonia.Styling.Setter(Avalonia.Layout.Layoutable.MinHeightProperty, IosTouchTarget) 
                 }
             }
         );
 
         styles.Add(
-            (Avalonia.Styling.IStyle) new Avalonia.Styling.Style(
-                (System.Func<Avalonia.Styling.Selector, Avalonia.Styling.Selector>)(x => Avalonia.Styling.Selectors.OfType<Avalonia.Controls.Slider>(x))) 
+            new Avalonia.Styling.Style(
+                (x => Avalonia.Styling.Selectors.OfType<Avalonia.Controls.Slider>(x))) 
             { 
                 Setters = 
                 {
-                    (Avalonia.Styling.SetterBase)new Avalonia.Styling.Setter(Avalonia.Layout.Layoutable.MinHeightProperty, (object)IosTouchTarget) 
+                    new Avalonia.Styling.Setter(Avalonia.Layout.Layoutable.MinHeightProperty, IosTouchTarget) 
                 }
             }
         );
