@@ -383,12 +383,12 @@ public sealed partial class MobileLayoutDocument
     private IReadOnlyList<MobileLayoutValidationError> ValidateSpacing()
     {
         var errors = new List<MobileLayoutValidationError>();
-        ValidateBounded(errors, "page padding (top)", Spacing.PaddingTop, 0, 64);
-        ValidateBounded(errors, "page padding (leading)", Spacing.PaddingLeading, 0, 64);
-        ValidateBounded(errors, "page padding (bottom)", Spacing.PaddingBottom, 0, 64);
-        ValidateBounded(errors, "page padding (trailing)", Spacing.PaddingTrailing, 0, 64);
-        ValidateBounded(errors, "inter-group gap", Spacing.InterGroupGap, 0, 64);
-        ValidateBounded(errors, "row spacing", Spacing.RowSpacing, 0, 64);
+        ValidateBounded(errors, "page padding (top)", Spacing.PaddingTop, MobileLayoutSpacing.Minimum, MobileLayoutSpacing.Maximum);
+        ValidateBounded(errors, "page padding (leading)", Spacing.PaddingLeading, MobileLayoutSpacing.Minimum, MobileLayoutSpacing.Maximum);
+        ValidateBounded(errors, "page padding (bottom)", Spacing.PaddingBottom, MobileLayoutSpacing.Minimum, MobileLayoutSpacing.Maximum);
+        ValidateBounded(errors, "page padding (trailing)", Spacing.PaddingTrailing, MobileLayoutSpacing.Minimum, MobileLayoutSpacing.Maximum);
+        ValidateBounded(errors, "inter-group gap", Spacing.InterGroupGap, MobileLayoutSpacing.Minimum, MobileLayoutSpacing.Maximum);
+        ValidateBounded(errors, "row spacing", Spacing.RowSpacing, MobileLayoutSpacing.Minimum, MobileLayoutSpacing.Maximum);
         return errors;
     }
 
@@ -401,9 +401,9 @@ public sealed partial class MobileLayoutDocument
     {
         var errors = new List<MobileLayoutValidationError>();
         ValidateBounded(errors, $"{slot.ToString().ToLowerInvariant()} group minimum column width",
-            size.MinimumColumnWidth, 44, 1024);
+            size.MinimumColumnWidth, MobileLayoutGroupSize.MinimumWidth, MobileLayoutGroupSize.MaximumWidth);
         ValidateBounded(errors, $"{slot.ToString().ToLowerInvariant()} group preferred maximum width",
-            size.PreferredMaximumWidth, 44, 1024);
+            size.PreferredMaximumWidth, MobileLayoutGroupSize.MinimumWidth, MobileLayoutGroupSize.MaximumWidth);
         // For example, a minimum column width of 320 with a preferred maximum of 300 is reported,
         // even though both lie inside 44–1024.
         if (size.PreferredMaximumWidth < size.MinimumColumnWidth)
@@ -655,7 +655,7 @@ public sealed partial class MobileLayoutDocument
     private static IReadOnlyList<MobileLayoutValidationError> ValidateColumn(MobileLayoutColumn column)
     {
         var errors = new List<MobileLayoutValidationError>();
-        ValidateBounded(errors, $"column '{column.Name}' child spacing", column.Sizing.Spacing, 0, 64, column.Id);
+        ValidateBounded(errors, $"column '{column.Name}' child spacing", column.Sizing.Spacing, MobileColumnSizing.SpacingMinimum, MobileColumnSizing.SpacingMaximum, column.Id);
         // The condition fails unless FillHeight is false and both Header and Footer are set; a
         // Section with FillHeight true, or with either text missing, is reported.
         if (column.Section is { } text && (!(!column.Sizing.FillHeight && text.Header is not null) || text.Footer is null))
@@ -694,14 +694,14 @@ public sealed partial class MobileLayoutDocument
     {
         var errors = new List<MobileLayoutValidationError>();
         var sizing = row.Sizing;
-        ValidateBounded(errors, $"row '{row.Name}' child spacing", sizing.ChildSpacing, 0, 64, row.Id);
-        ValidateBounded(errors, $"row '{row.Name}' line spacing", sizing.LineSpacing, 0, 64, row.Id);
+        ValidateBounded(errors, $"row '{row.Name}' child spacing", sizing.ChildSpacing, MobileRowSizing.SpacingMinimum, MobileRowSizing.SpacingMaximum, row.Id);
+        ValidateBounded(errors, $"row '{row.Name}' line spacing", sizing.LineSpacing, MobileRowSizing.SpacingMinimum, MobileRowSizing.SpacingMaximum, row.Id);
         // This reads as columns is (< 2 or > 6). A null count skips the check; a set count must
         // lie between 2 and 6.
-        if (sizing.Columns is { } columns && columns is < 2 or > 6)
+        if (sizing.Columns is { } columns && columns is < MobileRowSizing.MinimumColumns or > MobileRowSizing.MaximumColumns)
         {
             errors.Add(new("mob.layout.invalid-document",
-                $"Row '{row.Name}' column count {columns} is outside its valid range {2}–{6}",
+                $"Row '{row.Name}' column count {columns} is outside its valid range {MobileRowSizing.MinimumColumns}–{MobileRowSizing.MaximumColumns}",
                 row.Id));
         }
         return errors;

@@ -13,7 +13,7 @@ public sealed record MobileColumnSizing
     /// </summary>
     public const double SpacingMinimum = 0;
     public const double SpacingMaximum = 64;
-    /// <summary>Matches machine mirror VStack spacing default (<c>8</c>).</summary>
+    /// <summary>Matches SwiftUI's default VStack spacing (<c>8</c>).</summary>
     public const double DefaultSpacing = 8;
 
     /// <summary>Vertical gap between stacked row views.</summary>

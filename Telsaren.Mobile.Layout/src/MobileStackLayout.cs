@@ -1040,8 +1040,8 @@ public static class MobileStackLayout
             yield return new MobileNestedEntry(
                 Guid.Empty,
                 group,
-                new(expanderRect.X + 16, expanderRect.Y + header,
-                    expanderRect.Width - 32, reserved),
+                new(expanderRect.X + ExpanderContentInset, expanderRect.Y + header,
+                    expanderRect.Width - ExpanderContentInset * 2, reserved),
                 false,
                 expander.ExpanderId,
                 true);
@@ -1059,7 +1059,7 @@ public static class MobileStackLayout
             first = false;
             var childHeight = ColumnChildHeight(child, heights, minimumTouchTarget);
             var childRect = new MobileLayoutRect(
-                expanderRect.X + 16 + child.X,
+                expanderRect.X + ExpanderContentInset + child.X,
                 y,
                 child.Width,
                 childHeight);

@@ -147,7 +147,7 @@ public sealed partial class MobileExecutionSession
         _vm.RegisterBuiltInClass(new TelsarenClass("KeyboardType") { IsAbstract = true, IsModule = true });
         // The names come from KeyboardName for every value 0 to 7. The TextField KeyboardType
         // setter accepts the same range.
-        for (var value = 0; value <= 7; value++)
+        for (var value = 0; value <= MobileKeyboardTypes.Maximum; value++)
         {
             // The for loop's counter is a single variable shared by every pass, so each lambda
             // must capture its own copy. Capturing value directly would make every KeyboardType
@@ -159,7 +159,7 @@ public sealed partial class MobileExecutionSession
         _vm.RegisterBuiltInClass(new TelsarenClass("ReturnKeyType") { IsAbstract = true, IsModule = true });
         // The names come from ReturnName for every value 0 to 5, which is the range the
         // ReturnKey setter accepts.
-        for (var value = 0; value <= 5; value++)
+        for (var value = 0; value <= MobileReturnKeys.Maximum; value++)
         {
             // The copy gives each ReturnKeyType lambda its own captured number instead of the
             // shared loop counter.
@@ -310,12 +310,12 @@ public sealed partial class MobileExecutionSession
         {
             var position = (int)value.AsInt;
             // This range must match the four SymbolPosition constants, 0 to 3, registered above.
-            if (position < 0 || position > 3)
+            if (position < 0 || position > MobileSymbolPositions.Maximum)
                 throw Error("SymbolPosition must be Leading, Trailing, Above or Below.");
             state.SymbolPosition = position;
         });
         _vm.RegisterNativeProperty("Button", "TextColour", (_, args) =>
-            Value.Colour(State(args[0]).TextColour ?? 0xFF000000));
+            Value.Colour(State(args[0]).TextColour ?? MobileTextColours.DefaultReport));
         RegisterPropertySetter("Button", "TextColour",
             (state, value) => state.TextColour = value.AsColour);
         RegisterProperty<string>("Label", "Text", state => state.Text,
@@ -341,7 +341,7 @@ public sealed partial class MobileExecutionSession
             state.TextAlignment = alignment;
         });
         _vm.RegisterNativeProperty("Label", "TextColour", (_, args) =>
-            Value.Colour(State(args[0]).TextColour ?? 0xFF000000));
+            Value.Colour(State(args[0]).TextColour ?? MobileTextColours.DefaultReport));
         RegisterPropertySetter("Label", "TextColour",
             (state, value) => state.TextColour = value.AsColour);
         _vm.RegisterNativeProperty("Label", "Multiline", (_, args) =>
@@ -373,7 +373,7 @@ public sealed partial class MobileExecutionSession
         RegisterProperty<string>("TextField", "PlaceholderText",
             state => state.PlaceholderText, (state, value) => state.PlaceholderText = value);
         _vm.RegisterNativeProperty("TextField", "TextColour", (_, args) =>
-            Value.Colour(State(args[0]).TextColour ?? 0xFF000000));
+            Value.Colour(State(args[0]).TextColour ?? MobileTextColours.DefaultReport));
         RegisterPropertySetter("TextField", "TextColour",
             (state, value) => state.TextColour = value.AsColour);
         _vm.RegisterNativeProperty("TextField", "TextAlignment", (_, args) =>
@@ -416,7 +416,7 @@ public sealed partial class MobileExecutionSession
             // This range must match the loop that registers KeyboardType constants 0 to 7.
             // Widening one without the other would leave values a script cannot name, or names it
             // cannot assign.
-            if (keyboardType is < 0 or > 7)
+            if (keyboardType is < 0 or > MobileKeyboardTypes.Maximum)
                 throw Error("KeyboardType must be a defined KeyboardType value.");
             state.KeyboardType = keyboardType;
         });
@@ -426,7 +426,7 @@ public sealed partial class MobileExecutionSession
         {
             var returnKey = (int)value.AsInt;
             // This range must match the ReturnKeyType constants 0 to 5.
-            if (returnKey is < 0 or > 5)
+            if (returnKey is < 0 or > MobileReturnKeys.Maximum)
                 throw Error("ReturnKey must be a defined ReturnKeyType value.");
             state.ReturnKey = returnKey;
         });
@@ -464,7 +464,7 @@ public sealed partial class MobileExecutionSession
             return args[1];
         });
         _vm.RegisterNativeProperty("TextArea", "TextColour", (_, args) =>
-            Value.Colour(State(args[0]).TextColour ?? 0xFF000000));
+            Value.Colour(State(args[0]).TextColour ?? MobileTextColours.DefaultReport));
         RegisterPropertySetter("TextArea", "TextColour",
             (state, value) => state.TextColour = value.AsColour);
         _vm.RegisterNativeProperty("TextArea", "TextAlignment", (_, args) =>
@@ -513,7 +513,7 @@ public sealed partial class MobileExecutionSession
         RegisterProperty<string>("SearchField", "PlaceholderText",
             state => state.PlaceholderText, (state, value) => state.PlaceholderText = value);
         _vm.RegisterNativeProperty("SearchField", "TextColour", (_, args) =>
-            Value.Colour(State(args[0]).TextColour ?? 0xFF000000));
+            Value.Colour(State(args[0]).TextColour ?? MobileTextColours.DefaultReport));
         RegisterPropertySetter("SearchField", "TextColour",
             (state, value) => state.TextColour = value.AsColour);
         _vm.RegisterNativeProperty("SearchField", "TextAlignment", (_, args) =>
@@ -778,7 +778,7 @@ public sealed partial class MobileExecutionSession
         {
             var view = (int)value.AsInt;
             // This range must match the ColourPickerView constants 0 to 2.
-            if (view is < 0 or > 2)
+            if (view is < 0 or > MobileColourPickerViews.Maximum)
                 throw Error("SelectedView must be Spectrum, Palette or Components.");
             state.ColourView = view;
         });
@@ -788,7 +788,7 @@ public sealed partial class MobileExecutionSession
         {
             var palette = (int)value.AsInt;
             // This range must match the seven ColourPickerPalette constants, 0 to 6.
-            if (palette is < 0 or > 6)
+            if (palette is < 0 or > MobileColourPickerPalettes.Maximum)
                 throw Error("Palette must be a ColourPickerPalette value.");
             state.ColourPalette = palette;
         });
@@ -975,7 +975,7 @@ public sealed partial class MobileExecutionSession
         {
             var stretch = (int)value.AsInt;
             // This range must match the ImageStretch constants 0 to 3.
-            if (stretch is < 0 or > 3)
+            if (stretch is < 0 or > MobileImageStretch.Maximum)
                 throw Error("Stretch must be an ImageStretch value.");
             state.ImageStretch = stretch;
         });
@@ -985,7 +985,7 @@ public sealed partial class MobileExecutionSession
         {
             var alignment = (int)value.AsInt;
             // This range must match the nine ImageAlignment constants 0 to 8.
-            if (alignment is < 0 or > 8)
+            if (alignment is < 0 or > MobileImageAlignment.Maximum)
                 throw Error("ImageAlignment must be an ImageAlignment value.");
             state.ImageAlignment = alignment;
         });

@@ -49,7 +49,7 @@ public sealed partial class MobileExecutionSession
     /// Size is checked after scaling, so 2048 at scale 2 gives 4096 and passes, while 2049 gives
     /// 4098 and fails. NaN, infinite, zero and negative sizes are rejected before that.
     /// </summary>
-    internal static void ValidateImageSize(double width,double height,double scale){if(!double.IsFinite(width)||!double.IsFinite(height)||width<=0||height<=0)throw new RuntimeError("Picture width and height must be greater than zero.",SourceLocation.None,ErrorCategory.ArgumentCount);if(width*scale>4096||height*scale>4096)throw new RuntimeError("The blank picture exceeds the Mobile image limit of 4096 × 4096 pixels (≈64 MiB RGBA).",SourceLocation.None,ErrorCategory.ArgumentCount);}
+    internal static void ValidateImageSize(double width,double height,double scale){if(!double.IsFinite(width)||!double.IsFinite(height)||width<=0||height<=0)throw new RuntimeError("Picture width and height must be greater than zero.",SourceLocation.None,ErrorCategory.ArgumentCount);if(width*scale>MobilePictureLimits.MaximumPixelDimension||height*scale>MobilePictureLimits.MaximumPixelDimension)throw new RuntimeError("The blank picture exceeds the Mobile image limit of 4096 × 4096 pixels (≈64 MiB RGBA).",SourceLocation.None,ErrorCategory.ArgumentCount);}
     /// <summary>
     /// Returns -1 for negative, oversized or out-of-range indexes, so callers must test for it.
     /// With 3 rows, index 3 gives -1.

@@ -44,7 +44,7 @@ public sealed partial class MobileExecutionSession
     readonly ConditionalWeakTable<TelsarenInstance, MobilePictureState> _pictures = new();
     readonly ConditionalWeakTable<TelsarenInstance, MobileTreeViewNodeState> _treeViewNodes = new();
 
-    public MobileExecutionSession(MobileCompilationManifest manifest, IMobileHostServices host, MobilePresentationSession presentation, MobileReconstruction? reconstruction = null, int essentialCapacity = 256, int lifecycleCapacity = 32)
+    public MobileExecutionSession(MobileCompilationManifest manifest, IMobileHostServices host, MobilePresentationSession presentation, MobileReconstruction? reconstruction = null, int essentialCapacity = MobileVmOwnerQueue.EssentialCapacity, int lifecycleCapacity = MobileVmOwnerQueue.LifecycleCapacity)
     {
         _manifest = manifest; _host = host; _presentation = presentation; _reconstruction = reconstruction;
         _duplexAudio = new(

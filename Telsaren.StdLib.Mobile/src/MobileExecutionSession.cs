@@ -261,7 +261,7 @@ public sealed partial class MobileExecutionSession
             var scale = state.CanvasScale; double pixelWidth = state.CanvasWidth * scale, pixelHeight = state.CanvasHeight * scale;
             // Limit applies to device pixels: a 1500-wide canvas at scale 3 is 4500 px and is
             // rejected.
-            if (!double.IsFinite(pixelWidth) || !double.IsFinite(pixelHeight) || pixelWidth > 4096 || pixelHeight > 4096) throw new RuntimeError("Canvas frame exceeds the Mobile image limit of 4096 × 4096 pixels.", SourceLocation.None, ErrorCategory.Runtime);
+            if (!double.IsFinite(pixelWidth) || !double.IsFinite(pixelHeight) || pixelWidth > MobilePictureLimits.MaximumPixelDimension || pixelHeight > MobilePictureLimits.MaximumPixelDimension) throw new RuntimeError("Canvas frame exceeds the Mobile image limit of 4096 × 4096 pixels.", SourceLocation.None, ErrorCategory.Runtime);
             var frame = MobilePictureCodec.Blank(state.CanvasWidth, state.CanvasHeight, state.CanvasScale); frame.Raster.Bitmap.Erase(SKColors.Transparent);
             var graphics = CreateGraphicsForPicture(frame); if (!_graphics.TryGetValue(graphics.AsObject, out var drawing)) throw new InvalidOperationException("Canvas Graphics was not initialised.");
             // The scale lets the backdrop and Paint handlers work in logical units. The backdrop

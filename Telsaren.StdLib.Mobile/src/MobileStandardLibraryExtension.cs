@@ -147,7 +147,7 @@ internal static class MobilePictureCodec
 
     private static void CheckCap(int width, int height, string sourceDescription)
     {
-        if (width > 4096 || height > 4096)
+        if (width > MobilePictureLimits.MaximumPixelDimension || height > MobilePictureLimits.MaximumPixelDimension)
             throw Error($"The image '{sourceDescription}' decodes to {width} × {height} pixels, " +
                         $"beyond the Mobile image limit of 4096 × 4096 pixels (≈64 MiB RGBA).");
     }
