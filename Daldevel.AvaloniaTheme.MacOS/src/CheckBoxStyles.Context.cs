@@ -1,6 +1,6 @@
 // The context type and factory the builders of CheckBoxStyles (CheckBoxStyles.ContentPresenter.cs and
-// Daldevel.AvaloniaTheme.MacOS.Assets.buildtransient.GeneratedMSBuildEditorConfig.cs) call; in the first
-// commit they came from the XAML compiler's output, which is not part of it.
+// Daldevel.AvaloniaTheme.MacOS.Assets.buildtransient.GeneratedMSBuildEditorConfig.cs) call; they would
+// come from the XAML compiler's output, which this project does not hold.
 using System;
 using Avalonia.Controls;
 

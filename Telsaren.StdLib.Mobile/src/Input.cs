@@ -402,7 +402,7 @@ public sealed class MobileInputRouter
         // Clamped so that a clock that steps backwards never reverses the glide.
         var elapsedMs = Math.Max(0, now - momentum.LastTick);
         momentum.LastTick = now;
-        // D13a exponential glide: v = v0*e^(-k*t) at k = 0.002/ms. The delta is
+        // Exponential glide: v = v0*e^(-k*t) at k = 0.002/ms. The delta is
         // the integral since the last tick so consumers still see additive
         // deltas.
         var factor = Math.Exp(-MomentumDecay * elapsedMs);

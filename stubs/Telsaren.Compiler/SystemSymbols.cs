@@ -1,4 +1,4 @@
-// Stand-in for the Telsaren compiler's system symbol catalogue: only the symbols the first commit
+// Stand-in for the Telsaren compiler's system symbol catalogue: only the symbols this project's code
 // names (None, ChevronLeft, WiFiMedium), with values of this stand-in's own.
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

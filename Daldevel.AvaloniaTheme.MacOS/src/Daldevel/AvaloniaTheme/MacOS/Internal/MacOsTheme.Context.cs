@@ -1,5 +1,5 @@
-// The context factory and dynamic setter the builders of MacOsTheme call (in the first commit they came
-// from the XAML compiler's output, which is not part of it).
+// The context factory and dynamic setter the builders of MacOsTheme call; they would come from the XAML
+// compiler's output, which this project does not hold.
 using System;
 using Avalonia.Data;
 using Avalonia.Media;
