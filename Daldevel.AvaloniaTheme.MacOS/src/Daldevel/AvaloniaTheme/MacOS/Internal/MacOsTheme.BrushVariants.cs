@@ -166,14 +166,12 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object BuildAccentLight1Brush(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var newObj5 = new global::Avalonia.Media.SolidColorBrush();
-                var obj1=newObj5;
+                var brush = new global::Avalonia.Media.SolidColorBrush();
                 // The brush is pushed as the current parent so the dynamic lookup below resolves
                 // from the brush's place in the resource tree. Every PushParent must be matched by
                 // the PopParent further down, or later lookups on this context resolve against the
                 // wrong parent.
-                context.PushParent(obj1);
-                var obj2 = obj1;
+                context.PushParent(brush);
                 {
                     var bind = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension
                     {
@@ -190,13 +188,12 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                     // Binding rather than assigning is what lets the brush follow changes to
                     // SystemAccentColorLight1; a one-time Color assignment would keep the first
                     // accent colour forever.
-                    obj2.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
+                    brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
                 }
                 // Pops the parent pushed above; this must come after the Bind call so the binding
                 // is created while the brush is still the current parent.
                 context.PopParent();
-                return
-                newObj5;
+                return brush;
             }
             public static object ResolveHighlightTransparentBrush4(global::System.IServiceProvider param)
             {
@@ -231,11 +228,9 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object BuildAccentLight1BrushVariant2(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var newObj5 = new global::Avalonia.Media.SolidColorBrush();
-                var obj1=newObj5;
+                var brush = new global::Avalonia.Media.SolidColorBrush();
                 // Push and pop must stay paired around the binding, as in BuildAccentLight1Brush.
-                context.PushParent(obj1);
-                var obj2 = obj1;
+                context.PushParent(brush);
                 {
                     var bind = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension
                     {
@@ -246,11 +241,10 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                     context.ProvideTargetProperty = SolidColorBrush.ColorProperty;
                     var bindRes = bind.ProvideValue(context);
                     context.ProvideTargetProperty = null;
-                    obj2.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
+                    brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
                 }
                 context.PopParent();
-                return
-                newObj5;
+                return brush;
             }
             /// <summary>
             /// Builds a fresh SolidColorBrush whose Color stays bound to SystemAccentColorDark1, so
@@ -259,12 +253,10 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object BuildAccentDark1Brush(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var newObj5 = new global::Avalonia.Media.SolidColorBrush();
-                var obj1=newObj5;
+                var brush = new global::Avalonia.Media.SolidColorBrush();
                 // The brush becomes the lookup parent for the dynamic resource below; PopParent
                 // further down must always undo this.
-                context.PushParent(obj1);
-                var obj2 = obj1;
+                context.PushParent(brush);
                 {
                     var bind = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension
                     {
@@ -276,11 +268,10 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                     var bindRes = bind.ProvideValue(context);
                     // Reset so the shared context carries no stale target into later lookups.
                     context.ProvideTargetProperty = null;
-                    obj2.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
+                    brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
                 }
                 context.PopParent();
-                return
-                newObj5;
+                return brush;
             }
             public static object ResolveTransparentBrushVariant15(global::System.IServiceProvider param)
             {
@@ -331,10 +322,8 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object BuildAccentLight1BrushVariant3(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var newObj5 = new global::Avalonia.Media.SolidColorBrush();
-                var obj1=newObj5;
-                context.PushParent(obj1);
-                var obj2 = obj1;
+                var brush = new global::Avalonia.Media.SolidColorBrush();
+                context.PushParent(brush);
                 {
                     var bind = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension
                     {
@@ -343,11 +332,10 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                     context.ProvideTargetProperty = SolidColorBrush.ColorProperty;
                     var bindRes = bind.ProvideValue(context);
                     context.ProvideTargetProperty = null;
-                    obj2.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
+                    brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
                 }
                 context.PopParent();
-                return
-                newObj5;
+                return brush;
             }
             /// <summary>
             /// Another separate brush bound to SystemAccentColorDark1; same push, target and pop
@@ -356,10 +344,8 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object BuildAccentDark1BrushVariant2(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var newObj5 = new global::Avalonia.Media.SolidColorBrush();
-                var obj1=newObj5;
-                context.PushParent(obj1);
-                var obj2 = obj1;
+                var brush = new global::Avalonia.Media.SolidColorBrush();
+                context.PushParent(brush);
                 {
                     var bind = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension
                     {
@@ -368,11 +354,10 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                     context.ProvideTargetProperty = SolidColorBrush.ColorProperty;
                     var bindRes = bind.ProvideValue(context);
                     context.ProvideTargetProperty = null;
-                    obj2.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
+                    brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
                 }
                 context.PopParent();
-                return
-                newObj5;
+                return brush;
             }
             public static object ResolveBackgroundBaseLowBrush4(global::System.IServiceProvider param)
             {
@@ -394,10 +379,8 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object BuildAccentLight1BrushVariant4(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var newObj5 = new global::Avalonia.Media.SolidColorBrush();
-                var obj1=newObj5;
-                context.PushParent(obj1);
-                var obj2 = obj1;
+                var brush = new global::Avalonia.Media.SolidColorBrush();
+                context.PushParent(brush);
                 {
                     var bind = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension
                     {
@@ -406,11 +389,10 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                     context.ProvideTargetProperty = SolidColorBrush.ColorProperty;
                     var bindRes = bind.ProvideValue(context);
                     context.ProvideTargetProperty = null;
-                    obj2.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
+                    brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
                 }
                 context.PopParent();
-                return
-                newObj5;
+                return brush;
             }
             /// <summary>
             /// Separate brush bound to SystemAccentColorDark1, following the same order of steps.
@@ -418,10 +400,8 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object BuildAccentDark1BrushVariant3(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var newObj5 = new global::Avalonia.Media.SolidColorBrush();
-                var obj1=newObj5;
-                context.PushParent(obj1);
-                var obj2 = obj1;
+                var brush = new global::Avalonia.Media.SolidColorBrush();
+                context.PushParent(brush);
                 {
                     var bind = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension
                     {
@@ -430,11 +410,10 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                     context.ProvideTargetProperty = SolidColorBrush.ColorProperty;
                     var bindRes = bind.ProvideValue(context);
                     context.ProvideTargetProperty = null;
-                    obj2.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
+                    brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, bindRes);
                 }
                 context.PopParent();
-                return
-                newObj5;
+                return brush;
             }
             public static object ResolveBackgroundBaseLowBrushVariant2(global::System.IServiceProvider param)
             {

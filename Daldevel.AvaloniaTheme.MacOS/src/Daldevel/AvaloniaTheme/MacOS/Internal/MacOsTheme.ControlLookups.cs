@@ -23,11 +23,11 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                 // The context carries the parent stack and target property that the markup
                 // extension reads while providing its value.
                 var context = CreateContext(param);
-                var rv = new global::Avalonia.Media.SolidColorBrush();
+                var brush = new global::Avalonia.Media.SolidColorBrush();
                 // The brush must be on the parent stack before ProvideValue runs. The dynamic
                 // resource lookup needs an anchor to resolve the key against, and without it the
                 // brush could not follow later resource changes.
-                context.PushParent(rv);
+                context.PushParent(brush);
                 // Setting the target property tells the extension what it feeds, so it can produce
                 // a binding for Color instead of a plain value.
                 context.ProvideTargetProperty = global::Avalonia.Media.SolidColorBrush.ColorProperty;
@@ -37,11 +37,11 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
                 // The target is cleared right after ProvideValue so a later lookup on this context
                 // does not inherit a stale target property.
                 context.ProvideTargetProperty = null;
-                ((global::Avalonia.AvaloniaObject)rv).Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, binding);
+                brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, binding);
                 // The pop balances the push above. Leaving the brush on the stack would make it
                 // the parent for whatever this context resolves next.
                 context.PopParent();
-                return rv;
+                return brush;
             }
             
             /// <summary>
@@ -52,20 +52,20 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             {
                 // The context must exist before the push, and each call gets its own context.
                 var context = CreateContext(param);
-                var rv = new global::Avalonia.Media.SolidColorBrush();
+                var brush = new global::Avalonia.Media.SolidColorBrush();
                 // The brush is pushed as parent before the lookup so the dynamic reference can
                 // resolve and keep updating.
-                context.PushParent(rv);
+                context.PushParent(brush);
                 // The target is set to ColorProperty so the extension returns a binding suited to
                 // a Color.
                 context.ProvideTargetProperty = global::Avalonia.Media.SolidColorBrush.ColorProperty;
                 var binding = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension((Object) ("SystemAccentColorDark1")).ProvideValue(context);
                 // The target is reset to null once the binding exists and before it is attached.
                 context.ProvideTargetProperty = null;
-                ((global::Avalonia.AvaloniaObject)rv).Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, binding);
+                brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, binding);
                 // The pop matches the earlier push; the stack must end as it started.
                 context.PopParent();
-                return rv;
+                return brush;
             }
             
             /// <summary>
@@ -285,18 +285,18 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object CreateAccentLight1BrushAlt(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var rv = new global::Avalonia.Media.SolidColorBrush();
+                var brush = new global::Avalonia.Media.SolidColorBrush();
                 // The push comes before the dynamic lookup, as in CreateAccentLight1Brush.
-                context.PushParent(rv);
+                context.PushParent(brush);
                 context.ProvideTargetProperty = global::Avalonia.Media.SolidColorBrush.ColorProperty;
                 var binding = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension((Object) ("SystemAccentColorLight1")).ProvideValue(context);
                 // The target is cleared before Bind so the context holds no leftover target
                 // property.
                 context.ProvideTargetProperty = null;
-                ((global::Avalonia.AvaloniaObject)rv).Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, binding);
+                brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, binding);
                 // The pop keeps the parent stack balanced with the push above.
                 context.PopParent();
-                return rv;
+                return brush;
             }
             
             /// <summary>
@@ -306,18 +306,18 @@ namespace Daldevel.AvaloniaTheme.MacOS.Internal
             public static object CreateAccentDark1BrushAlt(global::System.IServiceProvider param)
             {
                 var context = CreateContext(param);
-                var rv = new global::Avalonia.Media.SolidColorBrush();
+                var brush = new global::Avalonia.Media.SolidColorBrush();
                 // The push comes before the dynamic lookup, as in CreateAccentDark1Brush.
-                context.PushParent(rv);
+                context.PushParent(brush);
                 context.ProvideTargetProperty = global::Avalonia.Media.SolidColorBrush.ColorProperty;
                 var binding = new global::Avalonia.Markup.Xaml.MarkupExtensions.DynamicResourceExtension((Object) ("SystemAccentColorDark1")).ProvideValue(context);
                 // The target is cleared before Bind so the context holds no leftover target
                 // property.
                 context.ProvideTargetProperty = null;
-                ((global::Avalonia.AvaloniaObject)rv).Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, binding);
+                brush.Bind(global::Avalonia.Media.SolidColorBrush.ColorProperty, binding);
                 // The pop keeps the parent stack balanced with the push above.
                 context.PopParent();
-                return rv;
+                return brush;
             }
             
             /// <summary>
