@@ -456,41 +456,38 @@ partial class MacOsTheme : global::Avalonia.Styling.Styles
             var closure = CreateContext(serviceProvider);
             // Opacity is set before the colour is looked up. The lookup below changes only Color,
             // so the 0.1 stays whatever colour is found.
-            var rootInstance = new SolidColorBrush() {
-                Opacity=((double)((0.1))),
+            var brush = new SolidColorBrush() {
+                Opacity=0.1,
             };
             // The brush is pushed as the current parent so the lookup treats it as the object
             // being filled in.
-            var parent = rootInstance;
             // The push must come before ProvideValue and be matched by the PopParent below. A
             // missing pop leaves this brush as the parent for later lookups that share this
             // context.
-            closure.PushParent(parent);
-            var reference_ = parent;
+            closure.PushParent(brush);
             // The extension is built here and run after the target property is set, so it knows
             // which property its result is meant for.
-            var context = new StaticResourceExtension()
+            var resourceExtension = new StaticResourceExtension()
             {
                ResourceKey = (global::System.Object)(
               "SystemBaseHighColor"),
             };
-            var closure_ = closure;
             // The target is set to SolidColorBrush.ColorProperty so the result is fitted to a
             // Color before it is assigned.
             closure.ProvideTargetProperty = global::Avalonia.Media.SolidColorBrush.ColorProperty;
             // The key is resolved only now, while the brush is the parent and ColorProperty is the
             // target. Running it earlier would lose both.
-            var provideValueResult = context.ProvideValue(closure_);
+            var provideValueResult = resourceExtension.ProvideValue(closure);
             // The target property is cleared straight after the lookup so it does not carry over
             // into another lookup on this context.
             closure.ProvideTargetProperty = null;
             // Assigns the looked-up value to the brush. This must run before the return so the
             // brush leaves here with its colour set.
-            SetBrushColor(reference_, provideValueResult);
+            SetBrushColor(brush, provideValueResult);
             // Pops the parent pushed above, which keeps pushes and pops paired on this context.
             closure.PopParent();
             // Returns the brush itself, not the looked-up colour.
-            return rootInstance;
+            return brush;
         }
         /// <summary>
         /// Builds the same colour as CreateWhiteSolidBrush, as a separate new instance.
