@@ -247,14 +247,10 @@ public sealed class MobileCheckpointStore : IMobileCheckpointStore
                 {
                     await work();
                 }
-                catch (IOException)
-                {
-                }
-                catch (UnauthorizedAccessException)
-                {
-                }
                 catch (Exception)
                 {
+                    // A failed item, an I/O error or a token that names no record, does not end the
+                    // loop: the items queued after it still run.
                 }
             }
         }
