@@ -219,9 +219,9 @@ public sealed class MobilePopupMenuView : ComboBox, IMobileControlAdapter
         {
             _tagged = true; _revision = revision;
             // When a new revision is applied, the selection is reported even if it matches the
-            // rebuilt one; if the index did not change, no SelectionChanged fires and nothing is
-            // reported.
-            try { SelectedIndex = ClampSelection(state.ListSelectedIndex); }
+            // rebuilt one; an unchanged index fires no SelectionChanged, so it is reported here.
+            var index = ClampSelection(state.ListSelectedIndex);
+            try { if (index == SelectedIndex) SelectionObserved?.Invoke(index, index >= 0 ? _rows![index].Id : null, revision); else SelectedIndex = index; }
             finally { _tagged = false; }
         }
     }

@@ -135,6 +135,13 @@ public class GalleryTests
         // selected child takes it off the screen.
         gallery.OnVm((vm, page) => vm.InvokeByName(page.GetField("Fruit"), "RemoveRow", [Value.Int(0)]));
         Assert.Equal(("0", "Banana"), (gallery.Property("Fruit", "SelectedRowIndex").ToString(), gallery.Property("Fruit", "SelectedRowText").ToString()));
+        // Clearing the menu's rows writes the selection -1 with a revision; the menu reports it
+        // even though its rebuild already cleared the selection.
+        var echoes = new List<long?>();
+        size.SelectionObserved += (_, _, revision) => echoes.Add(revision);
+        gallery.OnVm((vm, page) => vm.InvokeByName(page.GetField("Size"), "RemoveAllRows", []));
+        gallery.Wait(Task.CompletedTask);
+        Assert.Contains(echoes, revision => revision is not null);
         var tree = gallery.View<MobileTreeViewView>();
         gallery.OnVm((vm, page) =>
         {
