@@ -334,8 +334,8 @@ public sealed partial class MobileExecutionSession
 		_vm.RegisterBuiltInClass(new TelsarenClass("TreeViewNode"));
 		// The constructor is also reached through CreateNode, which sets the text; icons are
 		// applied separately.
-		_vm.RegisterNativeMethod("TreeViewNode","Constructor",1,(_,a)=>{var node=CreateNode(a[0].AsString());ApplyNodeIcon(node,Value.NothingValue);return Value.Obj(node.Owner);});
-		_vm.RegisterNativeMethod("TreeViewNode","Constructor",2,(_,a)=>{var node=CreateNode(a[0].AsString());ApplyNodeIcon(node,a[1]);return Value.Obj(node.Owner);});
+		_vm.RegisterNativeMethod("TreeViewNode","Constructor",1,(_,a)=>{var node=_treeViewNodes.GetValue(a[0].AsObject,owner=>new MobileTreeViewNodeState{Owner=owner});node.Text=a[1].AsString();ApplyNodeIcon(node,Value.NothingValue);return a[0];});
+		_vm.RegisterNativeMethod("TreeViewNode","Constructor",2,(_,a)=>{var node=_treeViewNodes.GetValue(a[0].AsObject,owner=>new MobileTreeViewNodeState{Owner=owner});node.Text=a[1].AsString();ApplyNodeIcon(node,a[2]);return a[0];});
 		_vm.RegisterNativeProperty("TreeViewNode","Text",(_,a)=>Value.Str(NodeState(a[0].AsObject).Text));
 		_vm.RegisterNativePropertySetter("TreeViewNode","Text",(_,a)=>{var node=NodeState(a[0].AsObject);node.Text=a[1].AsString();var tree=node.OwningTree;if(tree!=null)PostTree(tree);return a[1];});
 		_vm.RegisterNativeProperty("TreeViewNode","Icon",(_,a)=>NodeState(a[0].AsObject).Icon);
